@@ -1,0 +1,9 @@
+using Microsoft.Xna.Framework;
+
+namespace BattleHighLibrary.Animation
+{
+    public class BHSprite
+    {
+        public string FileName = "";
+    }
+}

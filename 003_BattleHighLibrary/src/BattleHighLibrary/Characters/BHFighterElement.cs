@@ -1,0 +1,12 @@
+namespace BattleHighLibrary.Characters
+{
+    public enum BHFighterElement
+    {
+        Lightning,
+        Fire,
+        Rock,
+        Water,
+        Air,
+        Psychic
+    }
+}
