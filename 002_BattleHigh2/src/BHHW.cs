@@ -5,9 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 using BattleHighLibrary;
 using BattleHighLibrary.Characters;
 using BattleHighLibrary.Animation;
-using BattleHighLibrary.Effects;
 using BattleHighLibraryTwo;
-using BattleHighLibrary.Services;
 
 namespace CydeVex.Characters.Individual {
 	public class BHHW : BHFighterBase {

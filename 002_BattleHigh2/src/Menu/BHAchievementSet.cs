@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework.Content;
 using CydeVex.Characters;
 using BattleHighLibrary;
-using BattleHighLibrary.Components.Serialization;
 
 namespace CydeVex.Menu
 {

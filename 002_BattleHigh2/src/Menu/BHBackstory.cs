@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using BattleHighLibrary;
-using BattleHighLibrary.Components.Global;
 
 namespace CydeVex.Menu
 {

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
 using BattleHighLibrary;
 using BattleHighLibrary.Animation;
-using CydeVex.FX;
 namespace CydeVex.Menu
 {
     public class BHCredits : DrawableGameComponent

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using BattleHighLibrary;
-using BattleHighLibrary.Components.Global;
 using Microsoft.Xna.Framework.Input;
 
 namespace CydeVex.Menu

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using BattleHighLibrary;
 using CydeVex.Characters;
 using Microsoft.Xna.Framework.Input;
-using BattleHighLibrary.Components.Global;
 
 namespace CydeVex.Menu
 {

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using BattleHighLibrary;
-using BattleHighLibrary.Utilities;
 
 namespace CydeVex
 {

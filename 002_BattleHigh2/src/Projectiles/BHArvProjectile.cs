@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using BattleHighLibrary;
 using BattleHighLibrary.Animation;
-using BattleHighLibrary.Utilities;
 using CydeVex.Characters;
 namespace CydeVex.Characters.Individual
 {

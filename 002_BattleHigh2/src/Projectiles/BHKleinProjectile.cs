@@ -7,7 +7,6 @@ using ProjectMercury;
 using ProjectMercury.Emitters;
 using BattleHighLibrary;
 using BattleHighLibrary.Animation;
-using BattleHighLibrary.Utilities;
 using CydeVex.Characters;
 
 

@@ -6,24 +6,13 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using BattleHighLibrary.Input;
 using Microsoft.Xna.Framework.Storage;
-using CydeVex.SaveData;
 using CydeVex;
-using CydeVex.SaveData.ReplaySystem;
 using CydeVex.Characters;
-using CydeVex.Screens.Empty;
-using CydeVex.Screens.WorldMap;
 using CydeVex.Match;
 using System.Xml.Serialization;
-using CydeVex.Screens.Title.Background;
-using CydeVex.Screens.CustomMatch.MidBlackScreen;
-using CydeVex.Achievements;
-using CydeVex.Screens.Cutscene;
 using BattleHighLibrary;
 using CydeVex.Characters.Individual;
-using CydeVex.Story.Level.Env.StageIntro;
-using CydeVex.Slate;
 
 #endregion
 

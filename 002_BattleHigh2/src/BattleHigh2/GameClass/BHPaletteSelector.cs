@@ -1,17 +1,9 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using BattleHighLibraryTwo.Specials;
-using BattleHighLibraryTwo.Character;
-using BattleHighLibraryTwo.Screen;
-using BattleHighLibraryTwo.Physics;
-using BattleHighLibraryTwo.Battle;
-using BattleHighLibraryTwo.Menu;
 using BattleHighLibraryTwo.Input;
-using BattleHighLibraryTwo.HUD;
 using CydeVex.Characters;
 using CydeVex.Menu;
-using CydeVex.Boards;
 using ProjectMercury;
 
 namespace CydeVex.Menu

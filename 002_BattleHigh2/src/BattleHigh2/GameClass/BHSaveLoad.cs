@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Storage;
 using System.Threading;
 using System.IO;
 using System.Xml.Serialization;
-using BattleHighLibraryTwo.Character;
 using CydeVex.Characters;
 using BattleHighLibraryTwo.Input;
 

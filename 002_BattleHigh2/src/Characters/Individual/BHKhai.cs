@@ -1,7 +1,6 @@
 using BattleHighLibrary;
 using BattleHighLibrary.Characters;
 using BattleHighLibrary.Animation;
-using BattleHighLibrary.Particle_System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -7,7 +7,6 @@ using BattleHighLibrary.Animation;
 using BattleHighLibrary.Characters;
 using BattleHighLibraryTwo;
 
-using CydeVex.Animation;
 
 namespace CydeVex.Characters.Individual
 {

@@ -11,10 +11,8 @@ using CydeVex.Menu;
 using BattleHighLibrary.Characters;
 using BattleHighLibrary.Stages;
 using System.Xml.Serialization;
-using BattleHighLibrary.Jiro;
 using BattleHighLibraryTwo;
 using BattleHighLibrary;
-using BattleHighLibrary.Callbacks;
 using ProjectMercury.Renderers;
 using Microsoft.Xna.Framework.Media;
 

@@ -4,9 +4,7 @@ using Microsoft.Xna.Framework;
 
 using BattleHighLibrary;
 using BattleHighLibraryTwo.Input;
-using BattleHighLibraryTwo.Graphics;
 using BattleHighLibraryTwo;
-using BattleHighLibraryTwo.Physics;
 
 using CydeVex.Match;
 using CydeVex.Menu;

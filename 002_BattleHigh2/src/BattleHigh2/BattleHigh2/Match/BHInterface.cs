@@ -6,9 +6,6 @@ using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using CydeVex.Characters;
-using CydeVex.Match.DataStructs;
-using CydeVex.Match.Effects;
-using CydeVex.Match.SuperMove;
 
 namespace CydeVex.Match
 {

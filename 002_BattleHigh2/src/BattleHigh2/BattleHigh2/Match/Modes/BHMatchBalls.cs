@@ -7,7 +7,6 @@ namespace CydeVex
     using System.Linq;
     using BattleHighLibrary.Animation;
     using BattleHighLibrary.Characters;
-    using BattleHighLibrary.Graphics;
     using BattleHighLibrary.Stages;
     using CydeVex.Characters;
     using CydeVex.Menu;

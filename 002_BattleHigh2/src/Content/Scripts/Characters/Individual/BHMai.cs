@@ -7,7 +7,6 @@ using BattleHighLibrary.Characters;
 using BattleHighLibraryTwo;
 using BattleHighLibrary;
 using ProjectMercury;
-using BattleHighLibrary.Collisions;
 using CydeVex.Menu;
 
 namespace CydeVex.Characters.Individual

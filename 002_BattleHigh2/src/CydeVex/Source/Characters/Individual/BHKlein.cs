@@ -8,10 +8,8 @@ using BattleHighLibrary.Characters;
 using BattleHighLibrary.Animation;
 using BattleHighLibraryTwo;
 using BattleHighLibraryTwo.Input;
-using CydeVex.Characters.Components;
 
 using Microsoft.Xna.Framework.Storage;
-using CydeVex.Screens;
 using ProjectMercury;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -5,8 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using BattleHighLibrary.Animation;
 using BattleHighLibrary.Characters;
-using BattleHighLibrary.ART;
-using CydeVex.MenuSelect;
 using CydeVex.Menu;
 using BattleHighLibraryTwo;
 using BattleHighLibraryTwo.Input;

@@ -14,13 +14,8 @@ using BattleHighLibrary;
 using BattleHighLibrary.Animation;
 using BattleHighLibrary.Characters;
 using CydeVex.Menu;
-using CydeVex.Effects;
-using BattleHighLibrary.Input;
 using BattleHighLibraryTwo;
-using BattleHighLibraryTwo.Animation;
-using BattleHighLibraryTwo.HUD;
 using BattleHighLibraryTwo.Input;
-using CydeVex.Input;
 
 namespace CydeVex.Characters.Individual
 {

@@ -1,9 +1,7 @@
 using CydeVex.Characters;
 using BattleHighLibrary;
-using BattleHighLibrary.Components.Global;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using BattleHighLibrary.BaseClasses;
 using BattleHighLibrary.Animation;
 
 namespace CydeVex.Characters.Individual

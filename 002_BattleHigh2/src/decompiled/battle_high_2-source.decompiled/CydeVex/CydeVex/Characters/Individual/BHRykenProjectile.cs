@@ -10,7 +10,6 @@ using ProjectMercury;
 using ProjectMercury.Emitters;
 using ProjectMercury.Modifiers;
 using ProjectMercury.Renderers;
-using ExtensionMethods;
 using Microsoft.Xna.Framework.Media;
 using BattleHighLibrary.Animation;
 
