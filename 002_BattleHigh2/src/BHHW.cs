@@ -6,6 +6,7 @@ using BattleHighLibrary;
 using BattleHighLibrary.Characters;
 using BattleHighLibrary.Animation;
 using BattleHighLibraryTwo;
+using BattleHighLibraryTwo.Input;
 
 namespace CydeVex.Characters.Individual {
 	public class BHHW : BHFighterBase {
@@ -139,7 +140,7 @@ namespace CydeVex.Characters.Individual {
 				"ExitThrow", new object[2] { 50f, 146 }, "UpdateThrow", new object[] { 160 });
 			this.fsm.AddState(161, "EnterThrow", new object[4] { "hw_throw_back", "hw_throw_back_fall", 146, 2f }, 
 				"ExitThrow", new object[2] { 50f, 146 }, "UpdateThrow", new object[] { 161 });
-			this.fsm.AddState(170, "EnterBeingThrown", null, "ExitBeingThrown");
+			this.fsm.AddState(170, "EnterBeingThrown", (object[])null, "ExitBeingThrown");
 			this.fsm.AddState(142, "EnterLieDown", new object[] { "hw_knock_out" }, "ExitLieDown", null, "UpdateLieDown");
 			this.fsm.AddState(123, "EnterFallBack", new object[] { "hw_fall_stand", 1f }, "", null, "UpdateFallBack");
 			this.fsm.AddState(139, "EnterWin", new object[3] { "hw_win_pose", 1f, "hw_jump_down" }, "", null, "UpdateWin", new object[] { "hw_win_pose" });
@@ -388,7 +389,7 @@ namespace CydeVex.Characters.Individual {
 					this.progLowDash = 2;
 				}
 			} else if (this.progLowDash == 2) {
-				if (this.input.testBtnQueue(BHMatchInput.LP, 0) || this.input.testBtnQueue(BHMatchInput.HP, 0)) {
+				if (this.input.testBtnQueue((int)BHInputButtons.LPunch, 0) || this.input.testBtnQueue((int)BHInputButtons.HPunch, 0)) {
 					this.input.cleanBtnQueue();
 					this.speed.X *= 0.5f;
 					this.speed.Y *= 0.5f;
@@ -444,7 +445,7 @@ namespace CydeVex.Characters.Individual {
 
 		protected override bool StandingSpecialCheck() {
 			if (this.SuperToken && this.input.testDirQueue(BHMatchInput.QCBx2, true)) {
-				if (this.input.testBtnQueue(BHMatchInput.LK, 0) || this.input.testBtnQueue(BHMatchInput.HK, 0)) {
+				if (this.input.testBtnQueue((int)BHInputButtons.LKick, 0) || this.input.testBtnQueue((int)BHInputButtons.HKick, 0)) {
 					Match.activateSuper = (byte)this.FighterIndex;
 					this.input.cleanBtnQueue();
 					this.input.cleanDirQueue();
@@ -453,7 +454,7 @@ namespace CydeVex.Characters.Individual {
 					this.SuperToken = false;
 					return true;
 				}
-			} else if (this.SuperToken && this.input.testDirQueue(BHMatchInput.Downx3, false) && this.input.testBtnQueue(BHMatchInput.Z1, 0)) {
+			} else if (this.SuperToken && this.input.testDirQueue(BHMatchInput.Downx3, false) && this.input.testBtnQueue((int)BHInputButtons.JAttack, 0)) {
 				Match.activateSuper = (byte)this.FighterIndex;
 				this.fsm.ChangeState(190);
 				this.input.cleanBtnQueue();
@@ -462,12 +463,12 @@ namespace CydeVex.Characters.Individual {
 				return true;
 			}
 			if (Input.testDirQueue(BHMatchInput.Z_FORWARD[0], false)) {
-				if (this.input.testBtnQueue(BHMatchInput.LP, 0)) {
+				if (this.input.testBtnQueue((int)BHInputButtons.LPunch, 0)) {
 					this.input.cleanBtnQueue();
 					this.input.cleanDirQueue();
 					this.fsm.ChangeState(STATE_ANTI_AIR_LIGHT);
 					return true;
-				} else if (this.input.testBtnQueue(BHMatchInput.HP, 0)) {
+				} else if (this.input.testBtnQueue((int)BHInputButtons.HPunch, 0)) {
 					this.input.cleanBtnQueue();
 					this.input.cleanDirQueue();
 					this.fsm.ChangeState(STATE_ANTI_AIR_HEAVY);
@@ -475,12 +476,12 @@ namespace CydeVex.Characters.Individual {
 				}
 			}
 			if (this.input.testDirQueue(BHMatchInput.QCB, true)) {
-				if (this.input.testBtnQueue(BHMatchInput.LP, 0)) {
+				if (this.input.testBtnQueue((int)BHInputButtons.LPunch, 0)) {
 					this.input.cleanBtnQueue();
 					this.input.cleanDirQueue();
 					this.fsm.ChangeState(STATE_BUSTER_INTRO_LIGHT);
 					return true;
-				} else if (this.input.testBtnQueue(BHMatchInput.HP, 0)) {
+				} else if (this.input.testBtnQueue((int)BHInputButtons.HPunch, 0)) {
 					this.input.cleanBtnQueue();
 					this.input.cleanDirQueue();
 					this.fsm.ChangeState(STATE_BUSTER_INTRO_HEAVY);
@@ -488,12 +489,12 @@ namespace CydeVex.Characters.Individual {
 				}
 			}
 			if (this.input.testDirQueue(BHMatchInput.QCF, true)) {
-				if (this.input.testBtnQueue(BHMatchInput.LK, 0)) {
+				if (this.input.testBtnQueue((int)BHInputButtons.LKick, 0)) {
 					this.input.cleanBtnQueue();
 					this.input.cleanDirQueue();
 					this.fsm.ChangeState(STATE_LOW_DASH_LIGHT);
 					return true;
-				} else if (this.input.testBtnQueue(BHMatchInput.HK, 0)) {
+				} else if (this.input.testBtnQueue((int)BHInputButtons.HKick, 0)) {
 					this.input.cleanBtnQueue();
 					this.input.cleanDirQueue();
 					this.fsm.ChangeState(STATE_LOW_DASH_HEAVY);

@@ -12,14 +12,14 @@ namespace CydeVex.Characters
     {
         public static readonly Dictionary<Buttons, BHInputButtons> DefaultInputDict = new Dictionary<Buttons, BHInputButtons>
         {
-            { Buttons.X, BHInputButtons.A },
-            { Buttons.A, BHInputButtons.B },
-            { Buttons.Y, BHInputButtons.C },
-            { Buttons.B, BHInputButtons.D },
-            { Buttons.LeftShoulder, BHInputButtons.E },
-            { Buttons.RightShoulder, BHInputButtons.F },
-            { Buttons.LeftTrigger, BHInputButtons.E },
-            { Buttons.RightTrigger, BHInputButtons.F },
+            { Buttons.X, BHInputButtons.LPunch },
+            { Buttons.A, BHInputButtons.LKick },
+            { Buttons.Y, BHInputButtons.HPunch },
+            { Buttons.B, BHInputButtons.HKick },
+            { Buttons.LeftShoulder, BHInputButtons.Throw },
+            { Buttons.RightShoulder, BHInputButtons.JAttack },
+            { Buttons.LeftTrigger, BHInputButtons.Throw },
+            { Buttons.RightTrigger, BHInputButtons.JAttack },
             { Buttons.DPadLeft, BHInputButtons.Left },
             { Buttons.DPadRight, BHInputButtons.Right },
             { Buttons.DPadUp, BHInputButtons.Up },
@@ -30,25 +30,25 @@ namespace CydeVex.Characters
         {
             new Dictionary<Buttons, BHInputButtons>
             {
-                { Buttons.X, BHInputButtons.A },
-                { Buttons.A, BHInputButtons.B },
-                { Buttons.Y, BHInputButtons.C },
-                { Buttons.B, BHInputButtons.D },
-                { Buttons.LeftShoulder, BHInputButtons.E },
-                { Buttons.RightShoulder, BHInputButtons.F },
-                { Buttons.LeftTrigger, BHInputButtons.E },
-                { Buttons.RightTrigger, BHInputButtons.F },
+                { Buttons.X, BHInputButtons.LPunch },
+                { Buttons.A, BHInputButtons.LKick },
+                { Buttons.Y, BHInputButtons.HPunch },
+                { Buttons.B, BHInputButtons.HKick },
+                { Buttons.LeftShoulder, BHInputButtons.Throw },
+                { Buttons.RightShoulder, BHInputButtons.JAttack },
+                { Buttons.LeftTrigger, BHInputButtons.Throw },
+                { Buttons.RightTrigger, BHInputButtons.JAttack },
             },
             new Dictionary<Buttons, BHInputButtons>
             {
-                { Buttons.X, BHInputButtons.A },
-                { Buttons.A, BHInputButtons.B },
-                { Buttons.Y, BHInputButtons.C },
-                { Buttons.B, BHInputButtons.D },
-                { Buttons.LeftShoulder, BHInputButtons.E },
-                { Buttons.RightShoulder, BHInputButtons.F },
-                { Buttons.LeftTrigger, BHInputButtons.E },
-                { Buttons.RightTrigger, BHInputButtons.F },
+                { Buttons.X, BHInputButtons.LPunch },
+                { Buttons.A, BHInputButtons.LKick },
+                { Buttons.Y, BHInputButtons.HPunch },
+                { Buttons.B, BHInputButtons.HKick },
+                { Buttons.LeftShoulder, BHInputButtons.Throw },
+                { Buttons.RightShoulder, BHInputButtons.JAttack },
+                { Buttons.LeftTrigger, BHInputButtons.Throw },
+                { Buttons.RightTrigger, BHInputButtons.JAttack },
             }
         };
 
@@ -434,12 +434,12 @@ namespace CydeVex.Characters
             {BHInputButtons.Right, BHFakeInputState.Up},
             {BHInputButtons.Up, BHFakeInputState.Up},
             {BHInputButtons.Down, BHFakeInputState.Up},
-            {BHInputButtons.A, BHFakeInputState.Up},
-            {BHInputButtons.B, BHFakeInputState.Up},
-            {BHInputButtons.C, BHFakeInputState.Up},
-            {BHInputButtons.D, BHFakeInputState.Up},
-            {BHInputButtons.E, BHFakeInputState.Up},
-            {BHInputButtons.F, BHFakeInputState.Up},
+            {BHInputButtons.LPunch, BHFakeInputState.Up},
+            {BHInputButtons.LKick, BHFakeInputState.Up},
+            {BHInputButtons.HPunch, BHFakeInputState.Up},
+            {BHInputButtons.HKick, BHFakeInputState.Up},
+            {BHInputButtons.Throw, BHFakeInputState.Up},
+            {BHInputButtons.JAttack, BHFakeInputState.Up},
         };
 
         private BHInputButtons[] _keyCollection;

@@ -6,6 +6,7 @@ using BattleHighLibrary;
 using BattleHighLibrary.Characters;
 using BattleHighLibrary.Animation;
 using BattleHighLibraryTwo;
+using BattleHighLibraryTwo.Input;
 using Microsoft.Xna.Framework.Graphics;
 using CydeVex.Menu;
 
@@ -331,12 +332,12 @@ namespace CydeVex.Characters.Individual
             sfx.Add("VO\\Bryan_Win_C");
             sfx.Add("VO\\Bryan_Win_D");
 
-            switch ((FighterIndexEnum)opponent.ExtraParameters.CharIndex)
+            switch (opponent.ExtraParameters.CharIndex)
             {
-                case FighterIndexEnum.Ryken:
+                case BHCharSelect.RYKEN_INDEX:
                     sfx.Add("VO\\Bryan_Win_Versus_Ryken");
                     break;
-                case FighterIndexEnum.Principal:
+                case BHCharSelect.PRINCIPAL_INDEX:
                     sfx.Add("VO\\Bryan_Win_Versus_Principal_A");
                     sfx.Add("VO\\Bryan_Win_Versus_Principal_B");
                     break;
@@ -450,7 +451,7 @@ namespace CydeVex.Characters.Individual
             {
                 if (input.testDirQueue(BHMatchInput.QCF_HCB, true))
                 {
-                    if (input.testBtnQueue(BHMatchInput.Button.MPA) || input.testBtnQueue(BHMatchInput.Button.MPB))
+                    if (input.testBtnQueue((int)BHInputButtons.LPunch) || input.testBtnQueue((int)BHInputButtons.HPunch))
                     {
                         Match.activateSuper = (byte)FighterIndex;
                         fsm.ChangeState(STATE_SUPER_COMBO);
@@ -461,7 +462,7 @@ namespace CydeVex.Characters.Individual
                         return true;
                     }
                 }
-                else if(Input.testDirQueue(BHMatchInput.Downx3,false) && Input.testBtnQueue(BHMatchInput.Button.HA))
+                else if(Input.testDirQueue(BHMatchInput.Downx3,false) && Input.testBtnQueue((int)BHInputButtons.JAttack))
                 {
                     Match.activateSuper = (byte)FighterIndex;
                     fsm.ChangeState(190);
@@ -474,14 +475,14 @@ namespace CydeVex.Characters.Individual
             if (progressAntiAir < 2 && fsm.State != STATE_ANTI_AIR && fsm.State != STATE_ANTI_AIR_HEAVY && fsm.State != STATE_ANTI_AIR_LIGHT
                 && input.testDirQueue(BHMatchInput.Z_FORWARD[0], false))
             {
-                if (input.testBtnQueue(BHMatchInput.Button.LP))
+                if (input.testBtnQueue((int)BHInputButtons.LPunch))
                 {
                     fsm.ChangeState(STATE_ANTI_AIR_LIGHT);
                     input.cleanBtnQueue();
                     input.cleanDirQueue();
                     return true;
                 }
-                else if (input.testBtnQueue(BHMatchInput.Button.HP))
+                else if (input.testBtnQueue((int)BHInputButtons.HPunch))
                 {
                     fsm.ChangeState(STATE_ANTI_AIR_HEAVY);
                     input.cleanBtnQueue();
@@ -491,14 +492,14 @@ namespace CydeVex.Characters.Individual
             }
             if (input.testDirQueue(BHMatchInput.QCF, true))
             {
-                if (input.testBtnQueue(BHMatchInput.Button.LK))
+                if (input.testBtnQueue((int)BHInputButtons.LKick))
                 {
                     fsm.ChangeState(STATE_PROJ_LIGHT);
                     input.cleanBtnQueue();
                     input.cleanDirQueue();
                     return true;
                 }
-                else if (input.testBtnQueue(BHMatchInput.Button.HK))
+                else if (input.testBtnQueue((int)BHInputButtons.HKick))
                 {
                     fsm.ChangeState(STATE_PROJ_HEAVY);
                     input.cleanBtnQueue();
@@ -508,7 +509,7 @@ namespace CydeVex.Characters.Individual
             }
             if (input.testDirQueue(BHMatchInput.HCB, true))
             {
-                if (input.testBtnQueue(BHMatchInput.Button.MK))
+                if (input.testBtnQueue((int)BHInputButtons.Throw))
                 {
                     fsm.ChangeState(STATE_SLAM_THROW_ATTEMPT);
                     input.cleanBtnQueue();

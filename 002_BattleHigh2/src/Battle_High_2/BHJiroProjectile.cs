@@ -63,7 +63,7 @@ namespace CydeVex.Characters.Individual
                 else
                 {//rock
                     UpdatePosition();
-                    for (int i = 0; i < target.Projectiles.Count; ++i)
+                    for (int i = 0; i < target.Projectiles.Length; ++i)
                     {
                         if (target.Projectiles[i].Active && target.Projectiles[i].Bounds.Intersects(Bounds))
                         {

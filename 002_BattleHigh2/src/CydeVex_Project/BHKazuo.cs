@@ -46,7 +46,7 @@ namespace CydeVex.Characters.Individual
 
 
         //charge move handling
-        BHInputButtons chargeButton = BHInputButtons.K;
+        BHInputButtons chargeButton = BHInputButtons.LKick;
         static readonly float[][] CHARGE_LEVELS = new float[][] {
             new float[] { 0.5f, 1f, 1.5f, 2f }, new float[] { 0f, 0f, 0f, 0f }
         };
@@ -237,17 +237,17 @@ namespace CydeVex.Characters.Individual
                 "VO\\Kaz_Win_A", "VO\\Kaz_Win_B", "VO\\Kaz_Win_C", "VO\\Kaz_Win_Versus_HW"
             };
             switch (opponent.ExtraParameters.CharIndex) {
-                case BHCharacterIndex.ARVID:
+                case BHCharSelect.ARVID_INDEX:
                     winVoList.Add("VO\\Kaz_Win_Versus_Arvid");
                     break;
-                case BHCharacterIndex.SHINJI:
+                case BHCharSelect.SHINJI_INDEX:
                     winVoList.Add("VO\\Kaz_Win_Versus_Shinji");
                     winVoList.Add("VO\\Kaz_Win_Versus_Shinji_B");
                     break;
-                case BHCharacterIndex.JIRO:
+                case BHCharSelect.JIRO_INDEX:
                     winVoList.Add("VO\\Kaz_Win_Versus_Jiro");
                     break;
-                case BHCharacterIndex.MITZI:
+                case BHCharSelect.HW_INDEX:
                     winVoList.Add("VO\\Kaz_Win_Versus_HW");
                     break;
                 default:
@@ -655,19 +655,19 @@ namespace CydeVex.Characters.Individual
         public void EnterCharging(string animation, float rate, int nextState) {
             switch (this.fsm.State) {
                 case STATE_RUSH_CHARGE_L:
-                    chargeButton = BHInputButtons.LK;
+                    chargeButton = BHInputButtons.LKick;
                     break;
                 case STATE_RUSH_CHARGE_H:
-                    chargeButton = BHInputButtons.HK;
+                    chargeButton = BHInputButtons.HKick;
                     break;
                 case STATE_LEAP_CHARGE_L:
-                    chargeButton = BHInputButtons.LP;
+                    chargeButton = BHInputButtons.LPunch;
                     break;
                 case STATE_LEAP_CHARGE_H:
-                    chargeButton = BHInputButtons.HP;
+                    chargeButton = BHInputButtons.HPunch;
                     break;
                 default:
-                    chargeButton = BHInputButtons.SP;
+                    chargeButton = BHInputButtons.HPunch;
                     break;
             }
             Input.cleanHold(chargeButton);

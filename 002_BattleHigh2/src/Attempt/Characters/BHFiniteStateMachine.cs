@@ -48,7 +48,7 @@ namespace CydeVex {
             stateDictionary[number][UPDATE_FUNC] = this.owner.GetType().GetMethod(updateFunc);
         }
 
-        public void AddState(int number, String openFunc, Object[] openArgs, String closeFunc, Object[] closeArgs, String updateFunc, Object[] updateArgs) {
+        public void AddState(int number, String openFunc, Object[] openArgs, String closeFunc = "", Object[] closeArgs = null, String updateFunc = "", params Object[] updateArgs) {
             AddState(number, openFunc, closeFunc, updateFunc);
             stateDictionary[number][OPEN_ARGS] = openArgs;
             stateDictionary[number][CLOSE_ARGS] = closeArgs;

@@ -106,7 +106,7 @@ namespace CydeVex.Match
             Active = false;
         }
 
-        public void AssignNewSet(GameTime gameTime, BHRecordMoment[] moments)
+        public void AssignNewSet(GameTime gameTime, BHRecordMoment[] moments = null)
         {
             currentIndex = 0;
             delay = 0;

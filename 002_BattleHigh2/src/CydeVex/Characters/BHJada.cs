@@ -704,13 +704,13 @@ namespace CydeVex.Characters.Individual
                     SFXToggle = !SFXToggle;
                 }
 
-                Parameters.GetAttackIndex(STATE_LIGHTNING_WHIP_L).Strength = BHAttackStrength.Medium;
-                Parameters.GetAttackIndex(STATE_LIGHTNING_WHIP_H).Strength = BHAttackStrength.Medium;
+                Parameters.GetAttackIndex(STATE_LIGHTNING_WHIP_L).Strength = BHAttackStrength.Heavy;
+                Parameters.GetAttackIndex(STATE_LIGHTNING_WHIP_H).Strength = BHAttackStrength.Heavy;
             }
             else
             {
-                Parameters.GetAttackIndex(STATE_LIGHTNING_WHIP_L).Strength = BHAttackStrength.UltraHeavy;
-                Parameters.GetAttackIndex(STATE_LIGHTNING_WHIP_H).Strength = BHAttackStrength.UltraHeavy;
+                Parameters.GetAttackIndex(STATE_LIGHTNING_WHIP_L).Strength = BHAttackStrength.Launch;
+                Parameters.GetAttackIndex(STATE_LIGHTNING_WHIP_H).Strength = BHAttackStrength.Launch;
             }
 
             WhipCount++;

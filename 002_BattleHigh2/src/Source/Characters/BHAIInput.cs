@@ -187,40 +187,40 @@ namespace CydeVex.Characters
                 case DEF_ACTION_NONE:
                     return;
                 case DEF_ACTION_RESET:
-                    _fakeInput.SetButtonState(BHInputButtons.Forward, BHFakeInputState.WillRelease);
-                    _fakeInput.SetButtonState(BHInputButtons.Back, BHFakeInputState.WillRelease);
-                    _fakeInput.SetButtonState(BHInputButtons.Jump, BHFakeInputState.WillRelease);
-                    _fakeInput.SetButtonState(BHInputButtons.Crouch, BHFakeInputState.WillRelease);
+                    _fakeInput.SetButtonState(BHInputButtons.Left, BHFakeInputState.WillRelease);
+                    _fakeInput.SetButtonState(BHInputButtons.Right, BHFakeInputState.WillRelease);
+                    _fakeInput.SetButtonState(BHInputButtons.Up, BHFakeInputState.WillRelease);
+                    _fakeInput.SetButtonState(BHInputButtons.Down, BHFakeInputState.WillRelease);
                     break;
                 case DEF_ACTION_BLOCK_HIGH:
                     attackPlayer.AssignNewSet(gameTime);
-                    _fakeInput.SetButtonState(BHInputButtons.Forward, BHFakeInputState.WillRelease);
-                    _fakeInput.SetButtonState(BHInputButtons.Back, BHFakeInputState.WillRelease);
-                    _fakeInput.SetButtonState(BHInputButtons.Jump, BHFakeInputState.WillRelease);
-                    _fakeInput.SetButtonState((side == 1 ? BHInputButtons.Forward : BHInputButtons.Back), BHFakeInputState.WillPress);
-                    _fakeInput.SetButtonState(BHInputButtons.Crouch, BHFakeInputState.WillRelease);
+                    _fakeInput.SetButtonState(BHInputButtons.Left, BHFakeInputState.WillRelease);
+                    _fakeInput.SetButtonState(BHInputButtons.Right, BHFakeInputState.WillRelease);
+                    _fakeInput.SetButtonState(BHInputButtons.Up, BHFakeInputState.WillRelease);
+                    _fakeInput.SetButtonState((side == 1 ? BHInputButtons.Left : BHInputButtons.Right), BHFakeInputState.WillPress);
+                    _fakeInput.SetButtonState(BHInputButtons.Down, BHFakeInputState.WillRelease);
                     break;
                 case DEF_ACTION_JUMP:
                     attackPlayer.AssignNewSet(gameTime);
-                    _fakeInput.SetButtonState(BHInputButtons.Crouch, BHFakeInputState.WillRelease);
-                    _fakeInput.SetButtonState(BHInputButtons.Jump, BHFakeInputState.WillPress);
+                    _fakeInput.SetButtonState(BHInputButtons.Down, BHFakeInputState.WillRelease);
+                    _fakeInput.SetButtonState(BHInputButtons.Up, BHFakeInputState.WillPress);
                     break;
                 case DEF_ACTION_BLOCK_LOW:
                     attackPlayer.AssignNewSet(gameTime);
-                    _fakeInput.SetButtonState(BHInputButtons.Forward, BHFakeInputState.WillRelease);
-                    _fakeInput.SetButtonState(BHInputButtons.Back, BHFakeInputState.WillRelease);
-                    _fakeInput.SetButtonState(BHInputButtons.Jump, BHFakeInputState.WillRelease);
-                    _fakeInput.SetButtonState(BHInputButtons.Crouch, BHFakeInputState.Pressed);
-                    _fakeInput.SetButtonState((side == 1 ? BHInputButtons.Forward : BHInputButtons.Back), BHFakeInputState.WillPress);
+                    _fakeInput.SetButtonState(BHInputButtons.Left, BHFakeInputState.WillRelease);
+                    _fakeInput.SetButtonState(BHInputButtons.Right, BHFakeInputState.WillRelease);
+                    _fakeInput.SetButtonState(BHInputButtons.Up, BHFakeInputState.WillRelease);
+                    _fakeInput.SetButtonState(BHInputButtons.Down, BHFakeInputState.Pressed);
+                    _fakeInput.SetButtonState((side == 1 ? BHInputButtons.Left : BHInputButtons.Right), BHFakeInputState.WillPress);
                     break;
                 case DEF_ACTION_RANDOM_ATK:
                     ChooseRandomAttack(gameTime);
                     break;
                 default:
-                    _fakeInput.SetButtonState(BHInputButtons.Forward, BHFakeInputState.WillRelease);
-                    _fakeInput.SetButtonState(BHInputButtons.Back, BHFakeInputState.WillRelease);
-                    _fakeInput.SetButtonState(BHInputButtons.Jump, BHFakeInputState.WillRelease);
-                    _fakeInput.SetButtonState(BHInputButtons.Crouch, BHFakeInputState.WillRelease);
+                    _fakeInput.SetButtonState(BHInputButtons.Left, BHFakeInputState.WillRelease);
+                    _fakeInput.SetButtonState(BHInputButtons.Right, BHFakeInputState.WillRelease);
+                    _fakeInput.SetButtonState(BHInputButtons.Up, BHFakeInputState.WillRelease);
+                    _fakeInput.SetButtonState(BHInputButtons.Down, BHFakeInputState.WillRelease);
                     ChooseNewAttackID(gameTime, _fighter.Side, recordSetDictionary[p]);
                     break;
             }
@@ -242,10 +242,10 @@ namespace CydeVex.Characters
                     set.energyReq <= _fighter.Energy &&
                     (set.energyReq >= 0 || _fighter.SuperToken) &&
                     ((AttackInfo)set.ID[0] != AttackInfo.ChargeDown ||
-                    testButtonHold(BHInputButtons.Crouch, 1.5f)) &&
+                    testButtonHold(BHInputButtons.Down, 1.5f)) &&
                     ((AttackInfo)set.ID[0] != AttackInfo.ChargeBack ||
-                    (_fighter.Side == 1 ? testButtonHold(BHInputButtons.Forward, 1.5f) :
-                    testButtonHold(BHInputButtons.Back, 1.5f))) &&
+                    (_fighter.Side == 1 ? testButtonHold(BHInputButtons.Left, 1.5f) :
+                    testButtonHold(BHInputButtons.Right, 1.5f))) &&
                     ((AttackInfo)set.ID[0] != AttackInfo.Super || _fighter.SuperToken))
                 {
                     allSets.Add(set);
@@ -321,7 +321,7 @@ namespace CydeVex.Characters
             Console.WriteLine("This attack was chosen:  " + set.ID);
             if ((char)set.ID[0] == '#')
             {
-                _fakeInput.SetButtonState(BHInputButtons.Jump, BHFakeInputState.WillPress);
+                _fakeInput.SetButtonState(BHInputButtons.Up, BHFakeInputState.WillPress);
             }
             else if ((char)set.ID[0] == '$')
             {
@@ -329,10 +329,10 @@ namespace CydeVex.Characters
             }
             else
             {
-                _fakeInput.SetButtonState(BHInputButtons.Jump, BHFakeInputState.Released);
-                _fakeInput.SetButtonState(BHInputButtons.Crouch, BHFakeInputState.Released);
-                _fakeInput.SetButtonState(BHInputButtons.Forward, BHFakeInputState.Released);
-                _fakeInput.SetButtonState(BHInputButtons.Back, BHFakeInputState.Released);
+                _fakeInput.SetButtonState(BHInputButtons.Up, BHFakeInputState.Released);
+                _fakeInput.SetButtonState(BHInputButtons.Down, BHFakeInputState.Released);
+                _fakeInput.SetButtonState(BHInputButtons.Left, BHFakeInputState.Released);
+                _fakeInput.SetButtonState(BHInputButtons.Right, BHFakeInputState.Released);
             }
             attackPlayer.AssignNewSet(gameTime, set.recordedMoments);
         }
@@ -344,10 +344,10 @@ namespace CydeVex.Characters
             {
                 return;
             }
-            _fakeInput.SetButtonState(BHInputButtons.Jump, BHFakeInputState.WillRelease);
-            _fakeInput.SetButtonState(BHInputButtons.Forward, BHFakeInputState.WillRelease);
-            _fakeInput.SetButtonState(BHInputButtons.Back, BHFakeInputState.WillRelease);
-            _fakeInput.SetButtonState(BHInputButtons.Crouch, BHFakeInputState.WillPress);
+            _fakeInput.SetButtonState(BHInputButtons.Up, BHFakeInputState.WillRelease);
+            _fakeInput.SetButtonState(BHInputButtons.Left, BHFakeInputState.WillRelease);
+            _fakeInput.SetButtonState(BHInputButtons.Right, BHFakeInputState.WillRelease);
+            _fakeInput.SetButtonState(BHInputButtons.Down, BHFakeInputState.WillPress);
         }
 
         private void SetAttackInfoFromID(char p)
@@ -399,22 +399,22 @@ namespace CydeVex.Characters
 
         void ApproachOpponent(bool approach, bool crouch, int side)
         {
-            _fakeInput.SetButtonState(BHInputButtons.Jump, BHFakeInputState.WillRelease);
+            _fakeInput.SetButtonState(BHInputButtons.Up, BHFakeInputState.WillRelease);
 
             if (approach)
             {
                 if (_fighter.CurrentState != 101)
                 {
-                    _fakeInput.SetButtonState(BHInputButtons.Forward, BHFakeInputState.Released);
-                    _fakeInput.SetButtonState(BHInputButtons.Back, BHFakeInputState.Released);
-                    _fakeInput.SetButtonState((side == 1 ? BHInputButtons.Back : BHInputButtons.Forward), BHFakeInputState.Pressed);
+                    _fakeInput.SetButtonState(BHInputButtons.Left, BHFakeInputState.Released);
+                    _fakeInput.SetButtonState(BHInputButtons.Right, BHFakeInputState.Released);
+                    _fakeInput.SetButtonState((side == 1 ? BHInputButtons.Right : BHInputButtons.Left), BHFakeInputState.Pressed);
                 }
                 if (_fighter.CurrentState != 105)
                 {
                     if (DangerPointInRange())
                     {
-                        _fakeInput.SetButtonState(BHInputButtons.Jump, BHFakeInputState.Released);
-                        _fakeInput.SetButtonState(BHInputButtons.Jump, BHFakeInputState.WillPress);
+                        _fakeInput.SetButtonState(BHInputButtons.Up, BHFakeInputState.Released);
+                        _fakeInput.SetButtonState(BHInputButtons.Up, BHFakeInputState.WillPress);
                     }
                 }
             }
@@ -422,26 +422,26 @@ namespace CydeVex.Characters
             {
                 if (_fighter.CurrentState != 102)
                 {
-                    _fakeInput.SetButtonState(BHInputButtons.Forward, BHFakeInputState.Released);
-                    _fakeInput.SetButtonState(BHInputButtons.Back, BHFakeInputState.Released);
-                    _fakeInput.SetButtonState((side != 1 ? BHInputButtons.Back : BHInputButtons.Forward), BHFakeInputState.Pressed);
+                    _fakeInput.SetButtonState(BHInputButtons.Left, BHFakeInputState.Released);
+                    _fakeInput.SetButtonState(BHInputButtons.Right, BHFakeInputState.Released);
+                    _fakeInput.SetButtonState((side != 1 ? BHInputButtons.Right : BHInputButtons.Left), BHFakeInputState.Pressed);
                 }
                 if (!crouch && _fighter.CurrentState != 105)
                 {
                     if (DangerPointInRange())
                     {
-                        _fakeInput.SetButtonState(BHInputButtons.Forward, BHFakeInputState.WillRelease);
-                        _fakeInput.SetButtonState(BHInputButtons.Back, BHFakeInputState.WillRelease);
+                        _fakeInput.SetButtonState(BHInputButtons.Left, BHFakeInputState.WillRelease);
+                        _fakeInput.SetButtonState(BHInputButtons.Right, BHFakeInputState.WillRelease);
 
-                        _fakeInput.SetButtonState(BHInputButtons.Jump, BHFakeInputState.Released);
-                        _fakeInput.SetButtonState(BHInputButtons.Jump, BHFakeInputState.WillPress);
+                        _fakeInput.SetButtonState(BHInputButtons.Up, BHFakeInputState.Released);
+                        _fakeInput.SetButtonState(BHInputButtons.Up, BHFakeInputState.WillPress);
                     }
                 }
             }
             if (crouch && _fighter.CurrentState != 109 &&
                 _fighter.CurrentState != 108)
             {
-                _fakeInput.SetButtonState(BHInputButtons.Crouch, BHFakeInputState.WillPress);
+                _fakeInput.SetButtonState(BHInputButtons.Down, BHFakeInputState.WillPress);
             }
         }
 

@@ -22,6 +22,7 @@ namespace BattleHighLibrary.Characters
         Middle          = 1 << 3, //8
         High            = 1 << 4, //16
         Unblockable     = 1 << 5, //32
+        Air             = 1 << 6, //64
     }
 
     public struct BHAtkSoundParameter

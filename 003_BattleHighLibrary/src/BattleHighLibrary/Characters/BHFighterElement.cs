@@ -7,6 +7,8 @@ namespace BattleHighLibrary.Characters
         Rock,
         Water,
         Air,
-        Psychic
+        Psychic,
+        Life,
+        Metal
     }
 }

@@ -9,6 +9,7 @@ using Microsoft.Xna.Framework.Audio;
 using BattleHighLibrary.Characters;
 using BattleHighLibrary.Animation;
 using BattleHighLibraryTwo;
+using BattleHighLibraryTwo.Input;
 using CydeVex.Menu;
 
 namespace CydeVex.Characters.Individual
@@ -47,7 +48,7 @@ namespace CydeVex.Characters.Individual
                 throw new Exception("Jiro's parameters must be used for his character");
             }
 
-            SUPER_MOVE_INPUT = new int[] { (int)BHMatchInput.Inputs.D, (int)BHMatchInput.Inputs.DB, (int)BHMatchInput.Inputs.D, (int)BHMatchInput.Inputs.F };
+            SUPER_MOVE_INPUT = new int[] { (int)BHInputButtons.Down, (int)BHInputButtons.Left, (int)BHInputButtons.Down, (int)BHInputButtons.Right };
 
             BHMatch.LoadParticleAndStore(game, "Jiro_Particle", "ProjPart_Jiro");
             BHMatch.LoadParticleAndStore(game, "Jiro_AA_Particle", "Dust_Land");
@@ -163,10 +164,10 @@ namespace CydeVex.Characters.Individual
             fsm.AddState(STATE_SUPER_INTRO,                     "EnterAttack",              new object[] { "jiro_super_suplex_ground_punch", 2f, STATE_SUPER_APPEAR },                          "ExitSuperIntro",   null,                       "UpdateSuperIntro",     null);
             fsm.AddState(STATE_SUPER_APPEAR,                    "EnterSuperAppearAttack",   new object[] { "jiro_super_suplex_ground_appear", 1.75f, 100 }, "ExitSuperAppear", null, "UpdateSuper", new object[] { Parameters.GetAttackIndex(STATE_SUPER_APPEAR) });
             fsm.AddState(STATE_SUPER_SUCCESS,                   "EnterSuperThrow",          new object[] { "jiro_super_suplex_throw", "jiro_super_suplex_hit", 142, 1f},                        "ExitSuperThrow",   new object[] { 142 },       "UpdateSuperThrow", new object[] { STATE_SUPER_SUCCESS });
-            fsm.AddState(BHMatch.STATE_COUNTER,                 "EnterCounter",             new object[] { "jiro_counter_charge", 2.5f },                                                       "ExitCounter",      null,                       "UpdateCounter", new object[] {2,11,8});
-            fsm.AddState(BHMatch.STATE_PARRY,                   "EnterParry",               new object[] { "jiro_counter_parry", 3f },                                                         "ExitParry",        null,                       "" ,null);
-            fsm.AddState(BHMatch.STATE_COUNTER_ATTACK,          "EnterAttack",              new object[] { "jiro_counter_punch", 2f, 100 },                                                     "ExitCounterAttack",null,                       "UpdateAttack", new object[] { Parameters.GetAttackIndex(BHMatch.STATE_COUNTER_ATTACK) });
-            fsm.AddState(BHMatch.STATE_STATUS_UP,               "EnterStatusUp",            new object[] { "jiro_win_pose", 1f, 6f },                                                           "ExitStatusUp",     null,                       "UpdateStatusUp", null);
+            fsm.AddState(STATE_COUNTER_ENTER,                 "EnterCounter",             new object[] { "jiro_counter_charge", 2.5f },                                                       "ExitCounter",      null,                       "UpdateCounter", new object[] {2,11,8});
+            fsm.AddState(STATE_COUNTER_PARRY,                   "EnterParry",               new object[] { "jiro_counter_parry", 3f },                                                         "ExitParry",        null,                       "" ,null);
+            fsm.AddState(STATE_COUNTER_ATTACK,          "EnterAttack",              new object[] { "jiro_counter_punch", 2f, 100 },                                                     "ExitCounterAttack",null,                       "UpdateAttack", new object[] { Parameters.GetAttackIndex(STATE_COUNTER_ATTACK) });
+            fsm.AddState(STATE_STATUS_UP,               "EnterStatusUp",            new object[] { "jiro_win_pose", 1f, 6f },                                                           "ExitStatusUp",     null,                       "UpdateStatusUp", null);
 
             base.BuildFSM();
         }
@@ -186,7 +187,7 @@ namespace CydeVex.Characters.Individual
 
         public override void EnterThrow(string anim, string opponentAnim, int oppNextState, float rate)
         {
-            if (this.CurrentState == BHMatch.STATE_THROW_GROUND || this.CurrentState == BHMatch.STATE_THROW_AIR)
+            if (this.CurrentState == STATE_THROW_FORWARD || this.CurrentState == STATE_THROW_BACK)
             {
                 PlaySFX(@"VO\Jiro_Throw", true);
             }
@@ -214,15 +215,15 @@ namespace CydeVex.Characters.Individual
 
             switch (this.opponent.ExtraParameters.CharIndex)
             {
-                case (int)CharacterIndex.Shinji:
+                case BHCharSelect.SHINJI_INDEX:
                     taunts.Add(@"VO\Jiro_Win_Versus_Shinji");
                     taunts.Add(@"VO\Jiro_Win_Versus_Brother");
                     break;
-                case (int)CharacterIndex.Kazuo:
+                case BHCharSelect.KAZUO_INDEX:
                     taunts.Add(@"VO\Jiro_Win_Versus_Kazuo");
                     taunts.Add(@"VO\Jiro_Win_Versus_Brother");
                     break;
-                case (int)CharacterIndex.Klein:
+                case BHCharSelect.KLEIN_INDEX:
                     taunts.Add(@"VO\Jiro_Win_Versus_Klein");
                     break;
             }
@@ -238,7 +239,7 @@ namespace CydeVex.Characters.Individual
         }
         public override bool CheckForParry()
         {
-            fsm.ChangeState(BHMatch.STATE_COUNTER);
+            fsm.ChangeState(STATE_COUNTER_ENTER);
             return true;
         }
 
@@ -405,8 +406,8 @@ namespace CydeVex.Characters.Individual
 
             if (animCurrentFrame >= 8 && attackState > 1)
             {
-                if (input.testBtnQueue((int)(BHMatchInput.Inputs.WP), 0)
-                    || input.testBtnQueue((int)(BHMatchInput.Inputs.SP), 0))
+                if (input.testBtnQueue((int)(BHInputButtons.LPunch), 0)
+                    || input.testBtnQueue((int)(BHInputButtons.HPunch), 0))
                 {
                     fsm.ChangeState(STATE_FORWARD_SMASH_FOLLOW_UP);
                     input.cleanBtnQueue();
@@ -424,7 +425,7 @@ namespace CydeVex.Characters.Individual
             this.smashCount = 0;
             if (juggleCount < 2)
             {
-                if (opponent.fsm.State == BHMatch.STATE_DAMAGE_AIRIOR
+                if (opponent.fsm.State == STATE_FALLING
                     || opponent.fsm.State == 122)
                 {
                     opponent.canBeHit = true;
@@ -495,7 +496,7 @@ namespace CydeVex.Characters.Individual
             if (SuperToken)
             {
                 if (Input.testDirQueue(SUPER_MOVE_INPUT, true) &&
-                    Input.testBtnQueue((int)BHMatchInput.Inputs.RP, 0))
+                    Input.testBtnQueue((int)BHInputButtons.Throw, 0))
                 {
                     PlaySFX(@"VO\Jiro_Status_Up", true);
                     Match.activateSuper = (byte)this.FighterIndex;
@@ -506,11 +507,11 @@ namespace CydeVex.Characters.Individual
                     return true;
                 }
                 else if (Input.testDirQueue(BHMatchInput.Downx3,false) &&
-                     Input.testBtnQueue((int)BHMatchInput.Inputs.RK, 0))
+                     Input.testBtnQueue((int)BHInputButtons.JAttack, 0))
                 {
 
                     Match.activateSuper = (byte)this.FighterIndex;
-                    fsm.ChangeState(BHMatch.STATE_STATUS_UP);
+                    fsm.ChangeState(STATE_STATUS_UP);
                     Input.cleanBtnQueue();
                     Input.cleanDirQueue();
                     SuperToken = false;
@@ -522,14 +523,14 @@ namespace CydeVex.Characters.Individual
 
             if (!this.projectileSpike.Active && input.testDirQueue(BHMatchInput.Z_BACK[0], false))
             {
-                if (Input.testBtnQueue((int)BHMatchInput.Inputs.WK, 0))
+                if (Input.testBtnQueue((int)BHInputButtons.LKick, 0))
                 {
                     fsm.ChangeState(STATE_ANTI_AIR_SPIKE_LIGHT);
                     Input.cleanBtnQueue();
                     Input.cleanDirQueue();
                     return true;
                 }
-                else if (Input.testBtnQueue((int)BHMatchInput.Inputs.SK, 0))
+                else if (Input.testBtnQueue((int)BHInputButtons.HKick, 0))
                 {
                     fsm.ChangeState(STATE_ANTI_AIR_SPIKE_HEAVY);
                     Input.cleanBtnQueue();
@@ -543,14 +544,14 @@ namespace CydeVex.Characters.Individual
                     && fsm.State != STATE_FORWARD_SMASH_FOLLOW_UP
                     && smashCount < 2 && Input.testDirQueue(BHMatchInput.QCF, true))
             {
-                if (Input.testBtnQueue((int)BHMatchInput.Inputs.WP, 0))
+                if (Input.testBtnQueue((int)BHInputButtons.LPunch, 0))
                 {
                     fsm.ChangeState(STATE_FORWARD_SMASH_LIGHT);
                     Input.cleanBtnQueue();
                     Input.cleanDirQueue();
                     return true;
                 }
-                else if (Input.testBtnQueue((int)BHMatchInput.Inputs.SP, 0))
+                else if (Input.testBtnQueue((int)BHInputButtons.HPunch, 0))
                 {
                     fsm.ChangeState(STATE_FORWARD_SMASH_HEAVY);
                     Input.cleanBtnQueue();
@@ -563,14 +564,14 @@ namespace CydeVex.Characters.Individual
 
             if (!this.projectileRock.Active && Input.testDirQueue(BHMatchInput.QCB,true))
             {
-                if (Input.testBtnQueue((int)BHMatchInput.Inputs.WP, 0))
+                if (Input.testBtnQueue((int)BHInputButtons.LPunch, 0))
                 {
                     fsm.ChangeState(STATE_START_PROJECTILE_LIGHT);
                     Input.cleanBtnQueue();
                     Input.cleanDirQueue();
                     return true;
                 }
-                else if (Input.testBtnQueue((int)BHMatchInput.Inputs.SP, 0))
+                else if (Input.testBtnQueue((int)BHInputButtons.HPunch, 0))
                 {
                     fsm.ChangeState(STATE_START_PROJECTILE_HEAVY);
                     Input.cleanBtnQueue();
@@ -624,11 +625,11 @@ namespace CydeVex.Characters.Individual
                     }
                     else inState = BHAIOpponentState.Attacking;
                     break;
-                case BHMatch.STATE_WALK_RUSH_FADE:
-                case BHMatch.STATE_WALK_RUSH_BLINK:
-                case BHMatch.STATE_AIR_ATTACK_FALLING_J:
-                case BHMatch.STATE_AIR_SMASH_FORWARD:
-                case BHMatch.STATE_AIR_ATTACK_FALLING_J_2:
+                case STATE_ATK_STAND_LP:
+                case STATE_ATK_STAND_HP:
+                case STATE_ATK_STAND_HK:
+                case STATE_ATK_CROUCH_LP:
+                case STATE_ATK_CROUCH_HP:
                 case STATE_FORWARD_SMASH_LIGHT:
                 case STATE_FORWARD_SMASH_HEAVY:
                 case STATE_FORWARD_SMASH_FOLLOW_UP:
@@ -647,9 +648,9 @@ namespace CydeVex.Characters.Individual
                 case STATE_SUPER_SUCCESS:
                     inState = BHAIOpponentState.Throw;
                     break;
-                case BHMatch.STATE_ATTACK_STANDING_K:
-                case BHMatch.STATE_AIR_ATTACK_F_K:
-                case BHMatch.STATE_AIR_ATTACK_F_S:
+                case STATE_ATK_STAND_LK:
+                case STATE_ATK_CROUCH_LK:
+                case STATE_ATK_CROUCH_HK:
                     if (this.attackState == 1)
                     {
                         inState = BHAIOpponentState.AttackLow;

@@ -542,9 +542,9 @@ namespace CydeVex.Characters.Individual
                 if (elbowCount > 0)
                 {
                     if (Side == 1)
-                        Input.cleanHold(BHInputButtons.DIR_RIGHT);
+                        Input.cleanHold(BHInputButtons.Right);
                     else
-                        Input.cleanHold(BHInputButtons.DIR_LEFT);
+                        Input.cleanHold(BHInputButtons.Left);
                 }
             //clean up elbow
             elbowCount = 0;
@@ -659,7 +659,7 @@ namespace CydeVex.Characters.Individual
             }
             if (Side == 1)
             {
-                if (input.testButtonHold(BHInputButtons.DIR_RIGHT, 1f))// holding forward for shinji
+                if (input.testButtonHold(BHInputButtons.Right, 1f))// holding forward for shinji
                 {
                     //Super
                     if (SuperToken)
@@ -699,7 +699,7 @@ namespace CydeVex.Characters.Individual
                 }
                 //Pressing Forward	
             }
-            else if (input.testButtonHold(BHInputButtons.DIR_LEFT, 1f))// holding forward for shinji
+            else if (input.testButtonHold(BHInputButtons.Left, 1f))// holding forward for shinji
             {
                 //Super
                 if (SuperToken)
@@ -775,7 +775,7 @@ namespace CydeVex.Characters.Individual
                     return true;
                 }
             }
-            if (input.testButtonHold(BHInputButtons.DIR_UP, 1f) && input.testDirQueue(BHMatchInput.CHARGE_UP, false))
+            if (input.testButtonHold(BHInputButtons.Up, 1f) && input.testDirQueue(BHMatchInput.CHARGE_UP, false))
             {
                 //Bullet attack
                 if (input.testBtnQueue(64, 0))

@@ -4,6 +4,7 @@ namespace CydeVex.Characters
     using BattleHighLibrary.Animation;
     using BattleHighLibrary.Characters;
     using BattleHighLibraryTwo;
+    using BattleHighLibraryTwo.Input;
     using CydeVex.Characters.Individual;
     using CydeVex.Menu;
     using Microsoft.Xna.Framework;
@@ -96,20 +97,20 @@ namespace CydeVex.Characters
         #endregion
         #region Input Queues
         protected int[] SUPER_DOWN_INPUT = {
-                                               BHMatchInput.Down,
-                                               BHMatchInput.Down,
-                                               BHMatchInput.Down,
+                                               (int)BHInputButtons.Down,
+                                               (int)BHInputButtons.Down,
+                                               (int)BHInputButtons.Down,
                                            };
         #endregion
         #region Data
         public static readonly Dictionary<BHFighterElement, Color> ElementColorDict = new Dictionary<BHFighterElement, Color>()
         {
-            {BHFighterElement.AIR,     Color.Gold},
-            {BHFighterElement.FIRE ,   Color.Red},
-            {BHFighterElement.EARTH ,  Color.Blue},
-            {BHFighterElement.WATER ,  Color.Cyan},
-            {BHFighterElement.LIFE ,   Color.Green},
-            {BHFighterElement.METAL ,  Color.Magenta},
+            {BHFighterElement.Air,     Color.Gold},
+            {BHFighterElement.Fire ,   Color.Red},
+            {BHFighterElement.Rock ,  Color.Blue},
+            {BHFighterElement.Water ,  Color.Cyan},
+            {BHFighterElement.Life ,   Color.Green},
+            {BHFighterElement.Metal ,  Color.Magenta},
 
         };
         public static BHMatch Match = null;
@@ -588,7 +589,7 @@ namespace CydeVex.Characters
             }
         }
 
-        protected void PlayRandomSFX(List<string> sfxs, bool isVO)
+        protected void PlayRandomSFX(List<string> sfxs, bool isVO = true)
         {
             BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, 
                                      BHRoot.GlobalSFXList.Attacks[sfxs[BHRoot.random.RandInt(0, sfxs.Count - 1)]], 
@@ -684,12 +685,12 @@ namespace CydeVex.Characters
             {
                 return false;
             }
-            if (input.testDirQueue(BHMatchInput.Right, 0) && input.testDirQueue(BHMatchInput.Right, 1))
+            if (input.testDirQueue((int)BHInputButtons.Right, 0) && input.testDirQueue((int)BHInputButtons.Right, 1))
             {
                 fsm.ChangeState(BHFighterBase.STATE_INT_DASH_ADVANCE);
                 return true;
             }
-            if (input.testDirQueue(BHMatchInput.Left, 0) && input.testDirQueue(BHMatchInput.Left, 1))
+            if (input.testDirQueue((int)BHInputButtons.Left, 0) && input.testDirQueue((int)BHInputButtons.Left, 1))
             {
                 fsm.ChangeState(BHFighterBase.STATE_INT_DASH_RETREAT);
                 return true;
@@ -900,22 +901,22 @@ namespace CydeVex.Characters
 
         virtual protected Boolean JumpingAttackCheck()
         {
-            if (input.testBtnQueue(BHMatchInput.LP, 0))
+            if (input.testBtnQueue((int)BHInputButtons.LPunch, 0))
             {
                 fsm.ChangeState(BHFighterBase.STATE_ATK_JUMP_LP);
                 return true;
             }
-            else if (input.testBtnQueue(BHMatchInput.HP, 0))
+            else if (input.testBtnQueue((int)BHInputButtons.HPunch, 0))
             {
                 fsm.ChangeState(BHFighterBase.STATE_ATK_JUMP_HP);
                 return true;
             }
-            else if (input.testBtnQueue(BHMatchInput.LK, 0))
+            else if (input.testBtnQueue((int)BHInputButtons.LKick, 0))
             {
                 fsm.ChangeState(BHFighterBase.STATE_ATK_JUMP_LK);
                 return true;
             }
-            else if (input.testBtnQueue(BHMatchInput.HK, 0))
+            else if (input.testBtnQueue((int)BHInputButtons.HKick, 0))
             {
                 fsm.ChangeState(BHFighterBase.STATE_ATK_JUMP_HK);
                 return true;
@@ -964,42 +965,42 @@ namespace CydeVex.Characters
                 fsm.ChangeState(BHFighterBase.STATE_CROUCH_ENTER);
                 return true;
             }
-            else if (input.testDirQueue(BHMatchInput.Right, 0) && input.testDirQueue(BHMatchInput.Right, 1))
+            else if (input.testDirQueue((int)BHInputButtons.Right, 0) && input.testDirQueue((int)BHInputButtons.Right, 1))
             {
                 fsm.ChangeState(BHFighterBase.STATE_DASH_ADVANCE);
                 return true;
             }
-            else if (input.testDirQueue(BHMatchInput.Left, 0) && input.testDirQueue(BHMatchInput.Left, 1))
+            else if (input.testDirQueue((int)BHInputButtons.Left, 0) && input.testDirQueue((int)BHInputButtons.Left, 1))
             {
                 fsm.ChangeState(BHFighterBase.STATE_DASH_RETREAT);
                 return true;
             }
-            if (input.testBtnQueue(BHMatchInput.LP, 0))
+            if (input.testBtnQueue((int)BHInputButtons.LPunch, 0))
             {
                 fsm.ChangeState(BHFighterBase.STATE_ATK_STAND_LP);
                 return true;
             }
-            else if (input.testBtnQueue(BHMatchInput.HP, 0))
+            else if (input.testBtnQueue((int)BHInputButtons.HPunch, 0))
             {
                 fsm.ChangeState(BHFighterBase.STATE_ATK_STAND_HP);
                 return true;
             }
-            else if (input.testBtnQueue(BHMatchInput.LK, 0))
+            else if (input.testBtnQueue((int)BHInputButtons.LKick, 0))
             {
                 fsm.ChangeState(BHFighterBase.STATE_ATK_STAND_LK);
                 return true;
             }
-            else if (input.testBtnQueue(BHMatchInput.HK, 0))
+            else if (input.testBtnQueue((int)BHInputButtons.HKick, 0))
             {
                 fsm.ChangeState(BHFighterBase.STATE_ATK_STAND_HK);
                 return true;
             }
-            else if (input.testBtnQueue(BHMatchInput.Super, 0))
+            else if (input.testBtnQueue((int)BHInputButtons.JAttack, 0))
             {
                 fsm.ChangeState(BHFighterBase.STATE_OVERHEAD);
                 return true;
             }
-            else if (input.testBtnQueue(BHMatchInput.Throw, 0))
+            else if (input.testBtnQueue((int)BHInputButtons.Throw, 0))
             {
                 fsm.ChangeState(BHFighterBase.STATE_ATK_THROW_ATTEMPT);
                 return true;
@@ -1008,7 +1009,7 @@ namespace CydeVex.Characters
         }
         virtual protected Boolean StandingSpecialCheck()
         {
-            if (SuperToken && Input.testDirQueue(BHMatchInput.Downx3, false) && Input.testBtnQueue(BHMatchInput.Super, 0))
+            if (SuperToken && Input.testDirQueue(BHMatchInput.Downx3, false) && Input.testBtnQueue((int)BHInputButtons.JAttack, 0))
             {
                 BHFighterBase.Match.activateSuper = (Byte)FighterIndex;
                 fsm.ChangeState(BHFighterBase.STATE_STATUS_UP);
@@ -1054,22 +1055,22 @@ namespace CydeVex.Characters
         virtual protected Boolean CrouchingAttackCheck()
         {
             SideCheck();
-            if (input.testBtnQueue(BHMatchInput.LP, 0))
+            if (input.testBtnQueue((int)BHInputButtons.LPunch, 0))
             {
                 fsm.ChangeState(BHFighterBase.STATE_ATK_CROUCH_LP);
                 return true;
             }
-            else if (input.testBtnQueue(BHMatchInput.HP, 0))
+            else if (input.testBtnQueue((int)BHInputButtons.HPunch, 0))
             {
                 fsm.ChangeState(BHFighterBase.STATE_ATK_CROUCH_HP);
                 return true;
             }
-            else if (input.testBtnQueue(BHMatchInput.LK, 0))
+            else if (input.testBtnQueue((int)BHInputButtons.LKick, 0))
             {
                 fsm.ChangeState(BHFighterBase.STATE_ATK_CROUCH_LK);
                 return true;
             }
-            else if (input.testBtnQueue(BHMatchInput.HK, 0))
+            else if (input.testBtnQueue((int)BHInputButtons.HKick, 0))
             {
                 fsm.ChangeState(BHFighterBase.STATE_ATK_CROUCH_HK);
                 return true;
@@ -1456,7 +1457,7 @@ namespace CydeVex.Characters
             animRate = rate;
             friction = 0.00f;
             nextState = STATE_FREEZE;
-            if (currentHitAttack.Strength != BHAttackStrength.RISING)
+            if (currentHitAttack.Strength != BHAttackStrength.Launch)
             {
                 speed.Y = speed.Y - 3.0f;
                 gravity = 0.5f;
@@ -1638,7 +1639,7 @@ namespace CydeVex.Characters
         {
             modifers.pullStrength = -Math.Abs(modifers.pullStrength);
             freeze = DEF_FREEZE;
-            if (currentHitAttack.Strength != BHAttackStrength.HOMING)
+            if (currentHitAttack.Strength != BHAttackStrength.Projectile)
             {
                 opponent.freeze = DEF_FREEZE;
             }
@@ -1687,14 +1688,14 @@ namespace CydeVex.Characters
         {
             modifers.pullStrength = -Math.Abs(modifers.pullStrength);
             freeze = DEF_FREEZE;
-            if (currentHitAttack.Strength != BHAttackStrength.HOMING)
+            if (currentHitAttack.Strength != BHAttackStrength.Projectile)
             {
                 opponent.freeze = DEF_FREEZE;
             }
             opponent.freeze = DEF_FREEZE;
             blockState = 0;
             Int32 test = 0;
-            if (currentHitAttack.Target == BHAttackTargets.HIGH)
+            if (currentHitAttack.Target == BHAttackTargets.High)
             {
                 test = spriteSheet.Animations[highAnim].Length - 6;
                 PlayAnimation(highAnim, test);
@@ -1715,11 +1716,11 @@ namespace CydeVex.Characters
                 Int32 pos;
                 switch (bHAttackStrength)
                 {
-                    case BHAttackStrength.LIGHT:
+                    case BHAttackStrength.Light:
                         pos = 0;
                         break;
 
-                    case BHAttackStrength.THROW:
+                    case BHAttackStrength.Throw:
                         return;
 
                     default:
@@ -1831,7 +1832,7 @@ namespace CydeVex.Characters
         {
             PlaySFX(index, 0.0f, isVO);
         }
-        public void PlaySFX(string key, bool isVO)
+        public void PlaySFX(string key, bool isVO = true)
         {
             PlaySFX(key, 0.0f, isVO);
         }
@@ -1839,7 +1840,7 @@ namespace CydeVex.Characters
         {
             PlaySFX(sfxList[index], pitch, isVO);
         }
-        public void PlaySFX(string key, float pitch, bool isVO)
+        public void PlaySFX(string key, float pitch, bool isVO = false)
         {
             BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.Attacks[key], ((isVO) ? BHSaveLoad.GameData.VOVol : BHSaveLoad.GameData.SFXVol) * 0.01f, pitch, BHFighterBase.Match.DeterminePanning(ref Position));
         }
@@ -2199,7 +2200,7 @@ namespace CydeVex.Characters
         }
         public virtual void UpdateAttack(BHAttackParameters atk)
         {
-            if ((atk.Strength != BHAttackStrength.OVERHEAD) && (atk.Strength != BHAttackStrength.SUPER))
+            if ((atk.Strength != BHAttackStrength.Special) && (atk.Strength != BHAttackStrength.Super))
             {
                 if (CheckForIntDash()) { return; }
                 if (attackState == 3)
@@ -2312,7 +2313,7 @@ namespace CydeVex.Characters
                 return;
             }
             opponent.currentHitAttack = atk;
-            if (atk.Strength == BHAttackStrength.THROW)
+            if (atk.Strength == BHAttackStrength.Throw)
             {
                 if (opponent.modifers.superArmorOn)
                 {
@@ -2348,16 +2349,16 @@ namespace CydeVex.Characters
                 bool flag;
                 switch (atk.Target)
                 {
-                    case BHAttackTargets.LOW:
+                    case BHAttackTargets.Low:
                         flag = opponent.blockState % 2 == 0 || !opponent.modifers.canBlock;
                         break;
-                    case BHAttackTargets.OVERHEAD:
+                    case BHAttackTargets.Overhead:
                         flag = opponent.blockState < 2 || !opponent.modifers.canBlock;
                         break;
-                    case BHAttackTargets.UNBLOCKABLE:
+                    case BHAttackTargets.Unblockable:
                         flag = false;
                         break;
-                    case BHAttackTargets.AIR:
+                    case BHAttackTargets.Air:
                         flag = true;
                         break;
                     default:
@@ -2372,7 +2373,7 @@ namespace CydeVex.Characters
                 {
                     opponent.BlockAttack(atk);
                 }
-                if (atk.Strength != BHAttackStrength.HOMING)
+                if (atk.Strength != BHAttackStrength.Projectile)
                 {
                     attackState = 3;
                 }
@@ -2393,38 +2394,38 @@ namespace CydeVex.Characters
                 effectVect = new Vector2(Single.MinValue);
                 switch (atk.Target)
                 {
-                    case BHAttackTargets.LOW:
+                    case BHAttackTargets.Low:
                         effectVect = this.Position;
                         break;
 
-                    case BHAttackTargets.OVERHEAD:
-                    case BHAttackTargets.HIGH:
+                    case BHAttackTargets.Overhead:
+                    case BHAttackTargets.High:
                         effectVect = new Vector2(BoundingBox.Center.X, BoundingBox.Top);
                         break;
 
-                    case BHAttackTargets.MID:
-                    case BHAttackTargets.AIR:
+                    case BHAttackTargets.Middle:
+                    case BHAttackTargets.Air:
                         effectVect = new Vector2(BoundingBox.Center.X, BoundingBox.Center.Y);
                         break;
                 }
                 switch (atk.Strength)
                 {
-                    case BHAttackStrength.LIGHT:
+                    case BHAttackStrength.Light:
                         effectKey = "Light";
                         BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.Attacks["ATK3"], BHSaveLoad.GameData.SFXVol * 0.01f, 0.5f, Match.DeterminePanning(ref Position));
                         break;
-                    case BHAttackStrength.MEDIUM:
-                    case BHAttackStrength.RISING:
-                    case BHAttackStrength.TAKEDOWN:
+                    case BHAttackStrength.Heavy:
+                    case BHAttackStrength.Launch:
+                    case BHAttackStrength.Trip:
                         effectKey = "Med";
                         BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.Attacks["ATK3"], BHSaveLoad.GameData.SFXVol * 0.01f, -0.5f, Match.DeterminePanning(ref Position));
                         break;
-                    case BHAttackStrength.OVERHEAD:
+                    case BHAttackStrength.Special:
                         effectKey = "Heavy";
                         BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.Attacks["ATK3"], BHSaveLoad.GameData.SFXVol * 0.01f, 0f, Match.DeterminePanning(ref Position));
                         break;
-                    case BHAttackStrength.SUPER:
-                    case BHAttackStrength.HOMING:
+                    case BHAttackStrength.Super:
+                    case BHAttackStrength.Projectile:
                         effectKey = "Heavy";
                         BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.Attacks["ATK3"], BHSaveLoad.GameData.SFXVol * 0.01f, -1f, Match.DeterminePanning(ref Position));
                         break;
@@ -2439,11 +2440,11 @@ namespace CydeVex.Characters
                 Energy += 10;
                 BHComboCounter.ChallengeComboList[1 - this.fighterIndex].Add(atk.ID);
                 this.animRate = atk.DamItems.DelayT;
-                if (atk.Strength == BHAttackStrength.TAKEDOWN)
+                if (atk.Strength == BHAttackStrength.Trip)
                 {
                     fsm.ChangeState(BHFighterBase.STATE_TRIPPED);
                 }
-                else if (atk.Strength == BHAttackStrength.RISING)
+                else if (atk.Strength == BHAttackStrength.Launch)
                 {
                     canBeHit = !(fsm.State == BHFighterBase.STATE_FALLING || fsm.State == BHFighterBase.STATE_HIT_LAUNCHED);
                     fsm.ChangeState(BHFighterBase.STATE_HIT_LAUNCHED);
@@ -2478,36 +2479,36 @@ namespace CydeVex.Characters
                 effectVect = new Vector2(Single.MinValue);
                 switch (atk.Target)
                 {
-                    case BHAttackTargets.LOW:
+                    case BHAttackTargets.Low:
                         effectVect = this.Position;
                         break;
 
-                    case BHAttackTargets.OVERHEAD:
-                    case BHAttackTargets.HIGH:
+                    case BHAttackTargets.Overhead:
+                    case BHAttackTargets.High:
                         effectVect = new Vector2(BoundingBox.Center.X, BoundingBox.Top);
                         break;
 
-                    case BHAttackTargets.MID:
-                    case BHAttackTargets.AIR:
+                    case BHAttackTargets.Middle:
+                    case BHAttackTargets.Air:
                         effectVect = new Vector2(BoundingBox.Center.X, BoundingBox.Center.Y);
                         break;
                 }
                 switch (atk.Strength)
                 {
-                    case BHAttackStrength.LIGHT:
+                    case BHAttackStrength.Light:
                         effectKey = "Light";
                         break;
-                    case BHAttackStrength.MEDIUM:
-                    case BHAttackStrength.RISING:
-                    case BHAttackStrength.TAKEDOWN:
+                    case BHAttackStrength.Heavy:
+                    case BHAttackStrength.Launch:
+                    case BHAttackStrength.Trip:
                         effectKey = "Med";
                         break;
 
-                    case BHAttackStrength.OVERHEAD:
+                    case BHAttackStrength.Special:
                         effectKey = "Heavy";
                         break;
-                    case BHAttackStrength.SUPER:
-                    case BHAttackStrength.HOMING:
+                    case BHAttackStrength.Super:
+                    case BHAttackStrength.Projectile:
                         effectKey = "Heavy";
                         break;
                 }
@@ -2529,10 +2530,10 @@ namespace CydeVex.Characters
             BHDamageParameters values = block ? atk.BlkItems : atk.DamItems;
             if (Position.X == BHMatch.CHARACTER_BOUNDS.Left || Position.X == BHMatch.CHARACTER_BOUNDS.Right || cornered)
             {
-                if (atk.Strength != BHAttackStrength.TAKEDOWN && atk.Strength != BHAttackStrength.HOMING && opponent.grounded > 0 && opponent.oppCanCornerPushBack)
+                if (atk.Strength != BHAttackStrength.Trip && atk.Strength != BHAttackStrength.Projectile && opponent.grounded > 0 && opponent.oppCanCornerPushBack)
                 {
                     opponent.speed.X = values.PshBck * -opponent.side;
-                    if (grounded > 0 || atk.Strength == BHAttackStrength.TAKEDOWN)
+                    if (grounded > 0 || atk.Strength == BHAttackStrength.Trip)
                     {
                         opponent.friction = values.PFrict;
                     }
@@ -2556,22 +2557,22 @@ namespace CydeVex.Characters
             Color effectColor = new Color(10, 7, 0, 192);
             switch (atk.Target)
             {
-                case BHAttackTargets.LOW:
+                case BHAttackTargets.Low:
                     effectVect = this.Position;
                     break;
 
-                case BHAttackTargets.OVERHEAD:
-                case BHAttackTargets.HIGH:
+                case BHAttackTargets.Overhead:
+                case BHAttackTargets.High:
                     effectVect = new Vector2(BoundingBox.Center.X, BoundingBox.Top);
                     break;
 
-                case BHAttackTargets.MID:
-                case BHAttackTargets.AIR:
+                case BHAttackTargets.Middle:
+                case BHAttackTargets.Air:
                     effectVect = new Vector2(BoundingBox.Center.X, BoundingBox.Center.Y);
                     break;
             }
             BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.Attacks["ATK2"], BHSaveLoad.GameData.SFXVol * 0.01f, -0.5f, BHFighterBase.Match.DeterminePanning(ref this.Position));
-            if (atk.Target != BHAttackTargets.UNBLOCKABLE)
+            if (atk.Target != BHAttackTargets.Unblockable)
             {
                 Match.TriggerParticleInCam("Block", effectVect);
             }

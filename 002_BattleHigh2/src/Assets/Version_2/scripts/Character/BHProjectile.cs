@@ -114,6 +114,8 @@ namespace CydeVex.Characters
             
         }
 
+        public void Destroy() { Destroy(true); }
+
         public virtual void TriggerDestroyParticle()
         {
         }

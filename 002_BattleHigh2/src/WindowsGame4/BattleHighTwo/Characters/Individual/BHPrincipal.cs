@@ -583,7 +583,7 @@ namespace CydeVex.Characters.Individual
 
             if (Side == 1)
             {
-                if (input.testButtonHold(BHInputButtons.left, 1.5f) &&
+                if (input.testButtonHold(BHInputButtons.Left, 1.5f) &&
                     Input.testDirQueue(BHMatchInput.CHARGE_FORWARD, false))
                 {
                     if (rushCount <= 1)
@@ -593,7 +593,7 @@ namespace CydeVex.Characters.Individual
                             fsm.ChangeState(STATE_CHARGE_LP);
                             input.cleanBtnQueue();
                             input.cleanDirQueue();
-                            input.cleanHold(BHInputButtons.left);
+                            input.cleanHold(BHInputButtons.Left);
                             rushCount++;
                             return true;
                         }
@@ -602,7 +602,7 @@ namespace CydeVex.Characters.Individual
                             fsm.ChangeState(STATE_CHARGE_HP);
                             input.cleanBtnQueue();
                             input.cleanDirQueue();
-                            input.cleanHold(BHInputButtons.left);
+                            input.cleanHold(BHInputButtons.Left);
                             rushCount++;
                             return true;
                         }
@@ -613,7 +613,7 @@ namespace CydeVex.Characters.Individual
                         fsm.ChangeState(STATE_LASER_LP);
                         input.cleanBtnQueue();
                         input.cleanDirQueue();
-                        input.cleanHold(BHInputButtons.left);
+                        input.cleanHold(BHInputButtons.Left);
                         return true;
                     }
                     else if (input.testBtnQueue(128))
@@ -621,14 +621,14 @@ namespace CydeVex.Characters.Individual
                         fsm.ChangeState(STATE_LASER_HP);
                         input.cleanBtnQueue();
                         input.cleanDirQueue();
-                        input.cleanHold(BHInputButtons.left);
+                        input.cleanHold(BHInputButtons.Left);
                         return true;
                     }
                 }
             }
             else
             {
-                if (input.testButtonHold(BHInputButtons.right, 1.5f) &&
+                if (input.testButtonHold(BHInputButtons.Right, 1.5f) &&
                     Input.testDirQueue(BHMatchInput.CHARGE_FORWARD, false))
                 {
                     if (rushCount <= 1)
@@ -638,7 +638,7 @@ namespace CydeVex.Characters.Individual
                             fsm.ChangeState(STATE_CHARGE_LP);
                             input.cleanBtnQueue();
                             input.cleanDirQueue();
-                            input.cleanHold(BHInputButtons.right);
+                            input.cleanHold(BHInputButtons.Right);
                             rushCount++;
                             return true;
                         }
@@ -647,7 +647,7 @@ namespace CydeVex.Characters.Individual
                             fsm.ChangeState(STATE_CHARGE_HP);
                             input.cleanBtnQueue();
                             input.cleanDirQueue();
-                            input.cleanHold(BHInputButtons.right);
+                            input.cleanHold(BHInputButtons.Right);
                             rushCount++;
                             return true;
                         }
@@ -658,7 +658,7 @@ namespace CydeVex.Characters.Individual
                         fsm.ChangeState(STATE_LASER_LP);
                         input.cleanBtnQueue();
                         input.cleanDirQueue();
-                        input.cleanHold(BHInputButtons.right);
+                        input.cleanHold(BHInputButtons.Right);
                         return true;
                     }
                     else if (input.testBtnQueue(128))
@@ -666,7 +666,7 @@ namespace CydeVex.Characters.Individual
                         fsm.ChangeState(STATE_LASER_HP);
                         input.cleanBtnQueue();
                         input.cleanDirQueue();
-                        input.cleanHold(BHInputButtons.right);
+                        input.cleanHold(BHInputButtons.Right);
                         return true;
                     }
                 }

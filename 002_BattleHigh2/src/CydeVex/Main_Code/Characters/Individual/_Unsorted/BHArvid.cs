@@ -543,7 +543,7 @@ namespace CydeVex.Characters.Individual
             {
                 if (input.testDirQueue(BHMatchInput.QCFx2, true))
                 {
-                    if (input.testBtnQueue((ushort)BHInputButtons.P2, 0) || input.testBtnQueue((ushort)BHInputButtons.P4, 0))
+                    if (input.testBtnQueue((ushort)BHInputButtons.LPunch, 0) || input.testBtnQueue((ushort)BHInputButtons.HPunch, 0))
                     {
                         Match.activateSuper = (byte)this.FighterIndex;
                         this.fsm.ChangeState(STATE_SUPER_INTRO);
@@ -556,7 +556,7 @@ namespace CydeVex.Characters.Individual
                 }
                 else if (Input.testDirQueue(BHMatchInput.Downx3, false))
                 {
-                    if (Input.testBtnQueue((ushort)BHInputButtons.P6, 0))
+                    if (Input.testBtnQueue((ushort)BHInputButtons.JAttack, 0))
                     {
                         Match.activateSuper = (byte)this.FighterIndex;
                         this.fsm.ChangeState(190);
@@ -569,14 +569,14 @@ namespace CydeVex.Characters.Individual
             }
             if (this.input.testDirQueue(BHMatchInput.Z_BACK[0], false))
             {
-                if (this.input.testBtnQueue((ushort)BHInputButtons.P2, 0))
+                if (this.input.testBtnQueue((ushort)BHInputButtons.LPunch, 0))
                 {
                     this.fsm.ChangeState(STATE_BELLY_BUMP_LIGHT);
                     this.input.cleanBtnQueue();
                     this.input.cleanDirQueue();
                     return true;
                 }
-                else if (this.input.testBtnQueue((ushort)BHInputButtons.P4, 0))
+                else if (this.input.testBtnQueue((ushort)BHInputButtons.HPunch, 0))
                 {
                     this.fsm.ChangeState(STATE_BELLY_BUMP_HEAVY);
                     this.input.cleanBtnQueue();
@@ -584,18 +584,18 @@ namespace CydeVex.Characters.Individual
                     return true;
                 }
             }
-            if (this.input.testButtonHold(BHInputButtons.P3, 1f))
+            if (this.input.testButtonHold(BHInputButtons.Down, 1f))
             {
                 if (this.input.testDirQueue(BHMatchInput.CHARGE_UP, false))
                 {
-                    if (this.input.testBtnQueue((ushort)BHInputButtons.LK, 0))
+                    if (this.input.testBtnQueue((ushort)BHInputButtons.LKick, 0))
                     {
                         this.fsm.ChangeState(STATE_LEAP_LIGHT);
                         this.input.cleanBtnQueue();
                         this.input.cleanDirQueue();
                         return true;
                     }
-                    else if (this.input.testBtnQueue((ushort)BHInputButtons.HK, 0))
+                    else if (this.input.testBtnQueue((ushort)BHInputButtons.HKick, 0))
                     {
                         this.fsm.ChangeState(STATE_LEAP_HEAVY);
                         this.input.cleanBtnQueue();
@@ -604,8 +604,8 @@ namespace CydeVex.Characters.Individual
                     }
                 }
             }
-            if ((this.input.testButtonHold(BHInputButtons.P5, 1.5f) && this.Side == 1)
-                || (this.input.testButtonHold(BHInputButtons.P7, 1.5f) && this.Side == -1))
+            if ((this.input.testButtonHold(BHInputButtons.Left, 1.5f) && this.Side == 1)
+                || (this.input.testButtonHold(BHInputButtons.Right, 1.5f) && this.Side == -1))
             {
                 if (this.input.testDirQueue(BHMatchInput.CHARGE_FORWARD, false))
                 {
@@ -614,20 +614,20 @@ namespace CydeVex.Characters.Individual
                         if (P.Active)
                             return false;
                     }
-                    if (this.input.testBtnQueue((ushort)BHInputButtons.P2, 0))
+                    if (this.input.testBtnQueue((ushort)BHInputButtons.LPunch, 0))
                     {
                         this.fsm.ChangeState(STATE_CARD_LIGHT);
                         this.input.cleanBtnQueue();
                         this.input.cleanDirQueue();
-                        this.input.cleanHold(Side == 1 ? BHInputButtons.P5 : BHInputButtons.P7);
+                        this.input.cleanHold(Side == 1 ? BHInputButtons.Left : BHInputButtons.Right);
                         return true;
                     }
-                    else if (this.input.testBtnQueue((ushort)BHInputButtons.P4, 0))
+                    else if (this.input.testBtnQueue((ushort)BHInputButtons.HPunch, 0))
                     {
                         this.fsm.ChangeState(STATE_CARD_HEAVY);
                         this.input.cleanBtnQueue();
                         this.input.cleanDirQueue();
-                        this.input.cleanHold(Side == 1 ? BHInputButtons.P5 : BHInputButtons.P7);
+                        this.input.cleanHold(Side == 1 ? BHInputButtons.Left : BHInputButtons.Right);
                         return true;
                     }
                 }

@@ -67,15 +67,20 @@ namespace CydeVex.Characters
             {BHInputButtons.Down, new float[3]},
             {BHInputButtons.Right, new float[3]},
             {BHInputButtons.Up, new float[3]},
-            {BHInputButtons.LightPunch, new float[3]},
-            {BHInputButtons.MediumPunch, new float[3]},
-            {BHInputButtons.HeavyPunch, new float[3]},
-            {BHInputButtons.LightKick, new float[3]},
-            {BHInputButtons.MediumKick, new float[3]},
-            {BHInputButtons.HeavyKick, new float[3]},
+            {BHInputButtons.LPunch, new float[3]},
+            {BHInputButtons.Throw, new float[3]},
+            {BHInputButtons.HPunch, new float[3]},
+            {BHInputButtons.LKick, new float[3]},
+            {BHInputButtons.JAttack, new float[3]},
+            {BHInputButtons.HKick, new float[3]},
         };
 
         public BHInput Base {get{return input;}}
+
+        //XNA's GameComponent raised Disposed; MonoGame's does not.
+        public event EventHandler<EventArgs> Disposed;
+        protected override void Dispose(bool disposing)
+        { if (Disposed != null) Disposed(this, EventArgs.Empty); base.Dispose(disposing); }
 
         public BHMatchInput(Game game, BHInput input, int side, int fighterIndex):
             base(game)
@@ -107,7 +112,7 @@ namespace CydeVex.Characters
         /// <summary>
         /// Tests a sequence of direction input history.
         /// </summary>
-        public bool testDirQueue(int[] values, bool checkFirstHold)
+        public bool testDirQueue(int[] values, bool checkFirstHold = true)
         {
             int valueLength = values.Length, totalReverseIndex = valueLength, n = 0;
 
@@ -154,7 +159,7 @@ namespace CydeVex.Characters
         public void cleanFinQueue()
         { for (int i = 0; i < queFin.Count; i++) { queFin[i] = 0; } }
 
-        public bool testBtnQueue(int value, int reverseIndex)
+        public bool testBtnQueue(int value, int reverseIndex = 0)
         { return queBtn[queDir.Count - 1 - reverseIndex] == value; }
 
         public bool testFinQueue(int value, int reverseIndex)

@@ -43,7 +43,7 @@ namespace CydeVex.Characters.Individual
 				UpdatePosition();
 				if (!inBB)
 				{
-					List<BHProjectile>.Enumerator enumerator = target.Projectiles.GetEnumerator();
+					IEnumerator<BHProjectile> enumerator = ((IEnumerable<BHProjectile>)target.Projectiles).GetEnumerator();
 					while (enumerator.MoveNext())
 					{
 						BHProjectile current = enumerator.Current;

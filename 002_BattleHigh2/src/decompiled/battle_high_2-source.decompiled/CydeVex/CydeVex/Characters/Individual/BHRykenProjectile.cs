@@ -39,7 +39,7 @@ namespace CydeVex.Characters.Individual
 			{
 				curFrame = BHRoot.random.RandInt(0, 5);
 				UpdatePosition();
-				List<BHProjectile>.Enumerator enumerator = target.Projectiles.GetEnumerator();
+				IEnumerator<BHProjectile> enumerator = ((IEnumerable<BHProjectile>)target.Projectiles).GetEnumerator();
 				while (enumerator.MoveNext())
 				{
 					BHProjectile current = enumerator.Current;
