@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework.Graphics;
 using BattleHighLibrary.Characters;
 using BattleHighLibrary.Animation;
 using BattleHighLibraryTwo;
+using BattleHighLibraryTwo.Input;
 using CydeVex.Menu;
 
 namespace CydeVex.Characters.Individual
@@ -181,7 +182,7 @@ namespace CydeVex.Characters.Individual
 			fsm.AddState(STATE_IDLE,                    "EnterIdle",               new object[]{"mic_stance",                   1.0f},
 						                                "ExitIdle",                null,
 						                                "UpdateIdle",              null);
-			fsm.AddState(STATE_IDLE_LOCK_ANIM,          "EnterIdle",               new object[]{"mic_stance",                   1.0f},
+			fsm.AddState(STATE_IDLE_FREEZE,          "EnterIdle",               new object[]{"mic_stance",                   1.0f},
 				                                        "",                        null,
 				                                        "UpdateIdleFreeze",        null);
 			fsm.AddState(STATE_ADVANCE,                 "EnterAdvance",            new object[]{"mic_walk_forward",             1.0f},
@@ -191,13 +192,13 @@ namespace CydeVex.Characters.Individual
 						                                "ExitWalk",                null,
 						                                "UpdateWalk",              null);
 
-			fsm.AddState(STATE_JUMP_VERTICAL,           "EnterVerticalJump",       new object[]{"mic_jump_up",                  1.5f},
+			fsm.AddState(STATE_JMP,           "EnterVerticalJump",       new object[]{"mic_jump_up",                  1.5f},
 				                                        "",                        null,
 						                                "UpdateJump",              new object[]{"mic_jump_down"});
-			fsm.AddState(STATE_JUMP_ADVANCE,            "EnterAdvanceJump",        new object[]{"mic_jump_forward",             1.5f},
+			fsm.AddState(STATE_JMP_ADVANCE,            "EnterAdvanceJump",        new object[]{"mic_jump_forward",             1.5f},
 				                                        "",                        null,
 						                                "UpdateJump",              new object[]{"mic_jump_down"});
-			fsm.AddState(STATE_JUMP_RETREAT,            "EnterRetreatJump",        new object[]{"mic_jump_backward",            1.5f},
+			fsm.AddState(STATE_JMP_RETREAT,            "EnterRetreatJump",        new object[]{"mic_jump_backward",            1.5f},
 				                                        "",                        null,
 						                                "UpdateJump",              new object[]{"mic_jump_down"});
 
@@ -217,64 +218,64 @@ namespace CydeVex.Characters.Individual
 			fsm.AddState(STATE_CROUCH,                  "EnterCrouch",             new object[]{"mic_crouch",                   1.0f},
 				                                        "",                        null,
 						                                "UpdateCrouch",            null);
-			fsm.AddState(STATE_CROUCH_DOWN,             "EnterCrouchDown",         new object[]{"mic_crouch_dn",                2.0f},
+			fsm.AddState(STATE_CROUCH_ENTER,             "EnterCrouchDown",         new object[]{"mic_crouch_dn",                2.0f},
 						                                "ExitCrouchTransition",    null,
 						                                "UpdateCrouch",            null);
-			fsm.AddState(STATE_CROUCH_UP,               "EnterCrouchUp",           new object[]{"mic_crouch_up",                2.0f},
+			fsm.AddState(STATE_CROUCH_EXIT,               "EnterCrouchUp",           new object[]{"mic_crouch_up",                2.0f},
 						                                "ExitCrouchTransition",    null,
 				                                        "StandingAttackCheck",     null);
 
-			fsm.AddState(STATE_ATTACK_L,                "EnterAttack",             new object[]{"mic_stand_LP",         2.75f,  STATE_IDLE},
+			fsm.AddState(STATE_ATK_STAND_LP,                "EnterAttack",             new object[]{"mic_stand_LP",         2.75f,  STATE_IDLE},
 						                                "ExitAttack",              null,
-						                                "UpdateAttack",            new object[]{ Parameters.GetAttackIndex(STATE_ATTACK_L)           });
-			fsm.AddState(STATE_ATTACK_H,                "EnterAttack",             new object[]{"mic_stand_HP",         2.08f,  STATE_IDLE},
+						                                "UpdateAttack",            new object[]{ Parameters.GetAttackIndex(STATE_ATK_STAND_LP)           });
+			fsm.AddState(STATE_ATK_STAND_HP,                "EnterAttack",             new object[]{"mic_stand_HP",         2.08f,  STATE_IDLE},
 						                                "ExitAttack",              null,
-						                                "UpdateAttack",            new object[]{ Parameters.GetAttackIndex(STATE_ATTACK_H)           });
-			fsm.AddState(STATE_ATTACK_KL,               "EnterAttack",             new object[]{"mic_stand_LK",         2.0f,  STATE_IDLE},
+						                                "UpdateAttack",            new object[]{ Parameters.GetAttackIndex(STATE_ATK_STAND_HP)           });
+			fsm.AddState(STATE_ATK_STAND_LK,               "EnterAttack",             new object[]{"mic_stand_LK",         2.0f,  STATE_IDLE},
 						                                "ExitAttack",              null,
-						                                "UpdateAttack",            new object[]{ Parameters.GetAttackIndex(STATE_ATTACK_KL)          });
-			fsm.AddState(STATE_ATTACK_KH,               "EnterAttack",             new object[]{"mic_stand_HK",         2.1982f,  STATE_IDLE},
+						                                "UpdateAttack",            new object[]{ Parameters.GetAttackIndex(STATE_ATK_STAND_LK)          });
+			fsm.AddState(STATE_ATK_STAND_HK,               "EnterAttack",             new object[]{"mic_stand_HK",         2.1982f,  STATE_IDLE},
 						                                "ExitAttack",              null,
-						                                "UpdateAttack",            new object[]{ Parameters.GetAttackIndex(STATE_ATTACK_KH)          });
+						                                "UpdateAttack",            new object[]{ Parameters.GetAttackIndex(STATE_ATK_STAND_HK)          });
 			
-			fsm.AddState(STATE_ATTACK_CHL,              "EnterAttack",             new object[]{"mic_crouch_LP",      2.853f,  STATE_CROUCH},
+			fsm.AddState(STATE_ATK_CROUCH_LP,              "EnterAttack",             new object[]{"mic_crouch_LP",      2.853f,  STATE_CROUCH},
 						                                "ExitAttack",              null,
-						                                "UpdateAttack",            new object[]{ Parameters.GetAttackIndex(STATE_ATTACK_CHL)         });
-			fsm.AddState(STATE_ATTACK_CKL,              "EnterAttack",             new object[]{"mic_crouch_LK",      2.753f,  STATE_CROUCH},
+						                                "UpdateAttack",            new object[]{ Parameters.GetAttackIndex(STATE_ATK_CROUCH_LP)         });
+			fsm.AddState(STATE_ATK_CROUCH_LK,              "EnterAttack",             new object[]{"mic_crouch_LK",      2.753f,  STATE_CROUCH},
 						                                "ExitAttack",              null,
-						                                "UpdateAttack",            new object[]{ Parameters.GetAttackIndex(STATE_ATTACK_CKL)         });
-			fsm.AddState(STATE_ATTACK_CH,               "EnterAttack",             new object[]{"mic_crouch_HP",      1.925f,  STATE_CROUCH},
+						                                "UpdateAttack",            new object[]{ Parameters.GetAttackIndex(STATE_ATK_CROUCH_LK)         });
+			fsm.AddState(STATE_ATK_CROUCH_HP,               "EnterAttack",             new object[]{"mic_crouch_HP",      1.925f,  STATE_CROUCH},
 						                                "ExitAttack",              null,
-						                                "UpdateAttack",            new object[]{ Parameters.GetAttackIndex(STATE_ATTACK_CH)          });
-			fsm.AddState(STATE_ATTACK_CKH,              "EnterCHKAttack",          new object[]{"mic_crouch_HK",      2.7f,  STATE_CROUCH},
+						                                "UpdateAttack",            new object[]{ Parameters.GetAttackIndex(STATE_ATK_CROUCH_HP)          });
+			fsm.AddState(STATE_ATK_CROUCH_HK,              "EnterCHKAttack",          new object[]{"mic_crouch_HK",      2.7f,  STATE_CROUCH},
 						                                "ExitAttack",              null,
-						                                "UpdateAttack",            new object[]{ Parameters.GetAttackIndex(STATE_ATTACK_CKH)         });
+						                                "UpdateAttack",            new object[]{ Parameters.GetAttackIndex(STATE_ATK_CROUCH_HK)         });
 
-			fsm.AddState(STATE_ATTACK_AKH,              "EnterAttack",             new object[]{"mic_jump_HK",       1.84f,     -2},
+			fsm.AddState(STATE_ATK_JUMP_HK,              "EnterAttack",             new object[]{"mic_jump_HK",       1.84f,     -2},
 						                                "ExitAttack",              null,
-						                                "UpdateJumpAttack",        new object[]{ Parameters.GetAttackIndex(STATE_ATTACK_AKH)         });
-			fsm.AddState(STATE_ATTACK_AKL,              "EnterAttack",             new object[]{"mic_jump_LK",       2.0f,      -2},
+						                                "UpdateJumpAttack",        new object[]{ Parameters.GetAttackIndex(STATE_ATK_JUMP_HK)         });
+			fsm.AddState(STATE_ATK_JUMP_LK,              "EnterAttack",             new object[]{"mic_jump_LK",       2.0f,      -2},
 						                                "ExitAttack",              null,
-						                                "UpdateJumpAttack",        new object[]{ Parameters.GetAttackIndex(STATE_ATTACK_AKL)         });
-			fsm.AddState(STATE_ATTACK_AL,               "EnterAttack",             new object[]{"mic_jump_LP",       1.5f,      -2},
+						                                "UpdateJumpAttack",        new object[]{ Parameters.GetAttackIndex(STATE_ATK_JUMP_LK)         });
+			fsm.AddState(STATE_ATK_JUMP_LP,               "EnterAttack",             new object[]{"mic_jump_LP",       1.5f,      -2},
 						                                "ExitAttack",              null,
-						                                "UpdateJumpAttack",        new object[]{ Parameters.GetAttackIndex(STATE_ATTACK_AL)          });
-			fsm.AddState(STATE_ATTACK_AH,               "EnterAttack",             new object[]{"mic_jump_HP",       1.5f,      -2},
+						                                "UpdateJumpAttack",        new object[]{ Parameters.GetAttackIndex(STATE_ATK_JUMP_LP)          });
+			fsm.AddState(STATE_ATK_JUMP_HP,               "EnterAttack",             new object[]{"mic_jump_HP",       1.5f,      -2},
 						                                "ExitAttack",              null,
-						                                "UpdateJumpAttack",        new object[]{ Parameters.GetAttackIndex(STATE_ATTACK_AH)          });
+						                                "UpdateJumpAttack",        new object[]{ Parameters.GetAttackIndex(STATE_ATK_JUMP_HP)          });
 
 			fsm.AddState(151,                           "EnterOverhead",           new object[]{"mic_overhead",      2.0f,     STATE_IDLE},
 						                                "ExitAttack",              null,
 						                                "UpdateOverhead",          new object[]{ Parameters.GetAttackIndex(150)                      });
 
-			fsm.AddState(STATE_BLOCK_STAND,             "EnterBlock",              new object[]{"mic_stand_guard_hit",          STATE_IDLE},
+			fsm.AddState(STATE_BLOCK_MID,             "EnterBlock",              new object[]{"mic_stand_guard_hit",          STATE_IDLE},
 						                                "ExitBlock",               null,
 						                                "UpdateBlock",             new object[]{"mic_stand_guard_hit", "mic_crouch_guard_hit"});
-			fsm.AddState(STATE_BLOCK_CROUCH,            "EnterBlock",              new object[]{"mic_crouch_guard_hit",         STATE_CROUCH},
+			fsm.AddState(STATE_BLOCK_LOW,            "EnterBlock",              new object[]{"mic_crouch_guard_hit",         STATE_CROUCH},
 						                                "ExitBlock",               null,
 						                                "UpdateBlock",             new object[]{"mic_stand_guard_hit", "mic_crouch_guard_hit"});
 
-			fsm.AddState(STATE_HIT_AERIAL,              "EnterHitAir",             new object[]{"mic_hit_jump_down"},
+			fsm.AddState(STATE_HIT_AIR_RECOVER,              "EnterHitAir",             new object[]{"mic_hit_jump_down"},
 						                                "",                        null,
 						                                "",                        null);
 			fsm.AddState(STATE_HIT_CROUCH,              "EnterHitGround",          new object[]{"mic_hit_crouch", "mic_hit_crouch", STATE_CROUCH},
@@ -284,29 +285,29 @@ namespace CydeVex.Characters.Individual
 						                                "ExitHit",                 null,
 						                                "",                        null);
 
-			fsm.AddState(STATE_GROUND_RECOVER,          "EnterRecover",            new object[]{STATE_IDLE},
+			fsm.AddState(STATE_RECOVER_STAND,          "EnterRecover",            new object[]{STATE_IDLE},
 						                                "",                        null,
 						                                "",                        null);
-			fsm.AddState(STATE_CROUCH_RECOVER,          "EnterRecover",            new object[]{STATE_CROUCH},
+			fsm.AddState(STATE_RECOVER_CROUCH,          "EnterRecover",            new object[]{STATE_CROUCH},
 						                                "",                        null,
 						                                "",                        null);
-			fsm.AddState(STATE_AIR_RECOVER,             "EnterAirRecover",         new object[]{"mic_jump_down"},
+			fsm.AddState(STATE_RECOVER_AIR,             "EnterAirRecover",         new object[]{"mic_jump_down"},
 				                                        "",                        null,
 						                                "UpdateJump",              new object[]{"mic_jump_down"});
 
-			fsm.AddState(STATE_HIT_TRIP,                "EnterTrip",               new object[]{"mic_fall_sweep",         3.0f},
+			fsm.AddState(STATE_TRIPPED,                "EnterTrip",               new object[]{"mic_fall_sweep",         3.0f},
 						                                "",                        null,
 						                                "",                        null);
-			fsm.AddState(STATE_FALL_LANDING,            "EnterFallLand",           new object[]{"mic_slam",               2.5f},
+			fsm.AddState(STATE_FALL_LAND,            "EnterFallLand",           new object[]{"mic_slam",               2.5f},
 						                                "",                        null,
 						                                "",                        null);
-			fsm.AddState(STATE_FALL_FORWARD,            "EnterFall",               new object[]{"mic_fall_jump",          2.0f},
+			fsm.AddState(STATE_FALLING,            "EnterFall",               new object[]{"mic_fall_jump",          2.0f},
 						                                "",                        null,
 						                                "UpdateFall",              null);
-			fsm.AddState(STATE_GETTING_UP,              "EnterGetUp",              new object[]{"mic_getup",              2.0f},
+			fsm.AddState(STATE_GETUP,              "EnterGetUp",              new object[]{"mic_getup",              2.0f},
 						                                "ExitGetUp",               null,
 						                                "UpdateGetUp",             null);
-			fsm.AddState(STATE_HIT_LAUNCH,              "EnterLaunch",             new object[]{"mic_hit_launch",         2.5f},
+			fsm.AddState(STATE_HIT_LAUNCHED,              "EnterLaunch",             new object[]{"mic_hit_launch",         2.5f},
 						                                "",                        null,
 						                                "UpdateFall",              null);
 
@@ -316,33 +317,33 @@ namespace CydeVex.Characters.Individual
 														},
 						                                "ExitAttack",              null,
 						                                "UpdateAttack",            new object[]{ Parameters.GetAttackIndex(148)                      });
-			fsm.AddState(STATE_GRAB,                    "EnterThrow",              new object[]
+			fsm.AddState(STATE_THROW_FORWARD,                    "EnterThrow",              new object[]
 														{
 															"mic_throw_back",  
 															"jiro_throw_back_fall",
-															STATE_FALL_LANDING,
+															STATE_FALL_LAND,
 															2.0f
 														},
-						                                "ExitThrow",               new object[]{ 50.0f, STATE_FALL_LANDING },
-						                                "UpdateThrow",             new object[]{ STATE_GRAB,        });
-			fsm.AddState(STATE_GRABBED,                 "EnterThrow",              new object[]
+						                                "ExitThrow",               new object[]{ 50.0f, STATE_FALL_LAND },
+						                                "UpdateThrow",             new object[]{ STATE_THROW_FORWARD,        });
+			fsm.AddState(STATE_THROW_BACK,                 "EnterThrow",              new object[]
 														{
 															"mic_throw_back",  
 															"jiro_throw_back_fall",
-															STATE_FALL_LANDING,
+															STATE_FALL_LAND,
 															2.0f
 														},
-						                                "ExitThrow",               new object[]{ 50.0f, STATE_FALL_LANDING },
-						                                "UpdateThrow",             new object[]{ STATE_GRABBED,     });
+						                                "ExitThrow",               new object[]{ 50.0f, STATE_FALL_LAND },
+						                                "UpdateThrow",             new object[]{ STATE_THROW_BACK,     });
 
 			fsm.AddState(STATE_BEING_THROWN,            "EnterBeingThrown",        null,
 				                            "ExitBeingThrown",         null,
 						                                "",                        null);
 
-			fsm.AddState(STATE_HIT_DOWN,                "EnterLieDown",            new object[]{"mic_knock_out"},
+			fsm.AddState(STATE_LIE_DOWN,                "EnterLieDown",            new object[]{"mic_knock_out"},
 						                                "ExitLieDown",             null,
 						                                "UpdateLieDown",           null);
-			fsm.AddState(STATE_FALL_BACK,               "EnterFallBack",           new object[]{"mic_fall_stand",         1.0f},
+			fsm.AddState(STATE_HIT_FALL,               "EnterFallBack",           new object[]{"mic_fall_stand",         1.0f},
 						                                "",                        null,
 						                                "UpdateFallBack",          null);
 
@@ -350,7 +351,7 @@ namespace CydeVex.Characters.Individual
 																													"mic_jump_down"},
 						                                "",                        null,
 						                                "UpdateWin",               new object[]{"mic_win_pose"});
-			fsm.AddState(STATE_POWER_UP,                "EnterStatusUp",           new object[]{"mic_win_pose2", 0.751f,      10.0f},
+			fsm.AddState(STATE_STATUS_UP,                "EnterStatusUp",           new object[]{"mic_win_pose2", 0.751f,      10.0f},
 				                                        "ExitStatusUp",            null,
 						                                "UpdateStatusUp",          null);
 
@@ -416,7 +417,7 @@ namespace CydeVex.Characters.Individual
 								
 			
 			
-			fsm.ChangeState(STATE_IDLE_LOCK_ANIM);
+			fsm.ChangeState(STATE_IDLE_FREEZE);
 
 			attackBoxes = new Rectangle[]
 			{
@@ -529,28 +530,28 @@ namespace CydeVex.Characters.Individual
 				{
 					if(animCurrentFrame >= 8 && modifers.chargeLevel > 0)
 					{
-						if (input.testBtnQueue(BHMatchInput.LP_P))
+						if (input.testBtnQueue((int)BHInputButtons.LPunch))
 						{
 							fsm.ChangeState(STATE_SLASH_1A_L);
 							input.cleanBtnQueue();
 							input.cleanDirQueue();
 							return;
 						}
-						else if(input.testBtnQueue(BHMatchInput.HP_P))
+						else if(input.testBtnQueue((int)BHInputButtons.HPunch))
 						{
 							fsm.ChangeState(STATE_SLASH_1A_H);
 							input.cleanBtnQueue();
 							input.cleanDirQueue();
 							return;
 						}
-						else if(input.testBtnQueue(BHMatchInput.LK_P))
+						else if(input.testBtnQueue((int)BHInputButtons.LKick))
 						{
 							fsm.ChangeState(STATE_SLASH_1B_L);
 							input.cleanBtnQueue();
 							input.cleanDirQueue();
 							return;
 						}
-						else if(input.testBtnQueue(BHMatchInput.HK_P))
+						else if(input.testBtnQueue((int)BHInputButtons.HKick))
 						{
 							fsm.ChangeState(STATE_SLASH_1B_H);
 							input.cleanBtnQueue();
@@ -591,28 +592,28 @@ namespace CydeVex.Characters.Individual
 			{
 				if(animCurrentFrame >= 8 && modifers.chargeLevel > 0)
 				{
-					if(input.testBtnQueue(BHMatchInput.LP_P))
+					if(input.testBtnQueue((int)BHInputButtons.LPunch))
 					{
 						fsm.ChangeState(STATE_SLASH_1A_L);
 						input.cleanBtnQueue();
 						input.cleanDirQueue();
 						return;
 					}
-					else if(input.testBtnQueue(BHMatchInput.HP_P))
+					else if(input.testBtnQueue((int)BHInputButtons.HPunch))
 					{
 						fsm.ChangeState(STATE_SLASH_1A_H);
 						input.cleanBtnQueue();
 						input.cleanDirQueue();
 						return;
 					}
-					else if(input.testBtnQueue(BHMatchInput.LK_P))
+					else if(input.testBtnQueue((int)BHInputButtons.LKick))
 					{
 						fsm.ChangeState(STATE_SLASH_1B_L);
 						input.cleanBtnQueue();
 						input.cleanDirQueue();
 						return;
 					}
-					else if(input.testBtnQueue(BHMatchInput.HK_P))
+					else if(input.testBtnQueue((int)BHInputButtons.HKick))
 					{
 						fsm.ChangeState(STATE_SLASH_1B_H);
 						input.cleanBtnQueue();
@@ -679,14 +680,14 @@ namespace CydeVex.Characters.Individual
 				{
 					if (animCurrentFrame >= 6 && modifers.chargeLevel > 0)
 					{
-						if (input.testBtnQueue(BHMatchInput.LP_P))
+						if (input.testBtnQueue((int)BHInputButtons.LPunch))
 						{
 							fsm.ChangeState(STATE_AIR_SLASH_1_L);
 							input.cleanBtnQueue();
 							input.cleanDirQueue();
 							return;
 						}
-						else if (input.testBtnQueue(BHMatchInput.HP_P))
+						else if (input.testBtnQueue((int)BHInputButtons.HPunch))
 						{
 							fsm.ChangeState(STATE_AIR_SLASH_1_H);
 							input.cleanBtnQueue();
@@ -832,7 +833,7 @@ namespace CydeVex.Characters.Individual
 				{
 					superAttackIndex = 1;
 					attackState = 0;
-					if (opponent.fsm.State == STATE_FALL_FORWARD || opponent.fsm.State == STATE_HIT_LAUNCH)
+					if (opponent.fsm.State == STATE_FALLING || opponent.fsm.State == STATE_HIT_LAUNCHED)
 						opponent.canBeHit = true;
 				}
 			}
@@ -842,7 +843,7 @@ namespace CydeVex.Characters.Individual
 				{
 					superAttackIndex = 2;
 					attackState = 0;
-					if (opponent.fsm.State == STATE_FALL_FORWARD || opponent.fsm.State == STATE_HIT_LAUNCH)
+					if (opponent.fsm.State == STATE_FALLING || opponent.fsm.State == STATE_HIT_LAUNCHED)
 						opponent.canBeHit = true;
 				}
 			}
@@ -851,7 +852,7 @@ namespace CydeVex.Characters.Individual
 				if (attackState >= 2)
 				{
 					attackState = 0;
-					if (opponent.fsm.State == STATE_FALL_FORWARD || opponent.fsm.State == STATE_HIT_LAUNCH)
+					if (opponent.fsm.State == STATE_FALLING || opponent.fsm.State == STATE_HIT_LAUNCHED)
 						opponent.canBeHit = true;
 				}
 			}
@@ -1018,7 +1019,7 @@ namespace CydeVex.Characters.Individual
 			CheckComboCounter(15, 8);
 			base.ResetComboCounter();
 			if (modifers.chargeLevel > 0)
-				BHComboCounter.ChallengeComboList[FighterIndex].Add(STATE_POWER_UP);
+				BHComboCounter.ChallengeComboList[FighterIndex].Add(STATE_STATUS_UP);
 		}
 
 		protected override bool JumpingSpecialCheck()
@@ -1027,14 +1028,14 @@ namespace CydeVex.Characters.Individual
 				fsm.State != STATE_AIR_SLASH_1_H && fsm.State != STATE_AIR_SLASH_1_L &&
 				airLink < 1 && input.testDirQueue(BHMatchInput.QCF, false))
 			{
-				if (input.testBtnQueue(BHMatchInput.LP_P))
+				if (input.testBtnQueue((int)BHInputButtons.LPunch))
 				{
 					fsm.ChangeState(STATE_AIR_SLASH_0_L);
 					input.cleanBtnQueue();
 					input.cleanDirQueue();
 					return true;
 				}
-				else if (input.testBtnQueue(BHMatchInput.HP_P))
+				else if (input.testBtnQueue((int)BHInputButtons.HPunch))
 				{
 					fsm.ChangeState(STATE_AIR_SLASH_0_H);
 					input.cleanBtnQueue();
@@ -1045,14 +1046,14 @@ namespace CydeVex.Characters.Individual
 
 			if (input.testDirQueue(BHMatchInput.HCB, false))
 			{
-				if (input.testBtnQueue(BHMatchInput.LP_P))
+				if (input.testBtnQueue((int)BHInputButtons.LPunch))
 				{
 					fsm.ChangeState(STATE_FIRE_PROJECTILE_L);
 					input.cleanBtnQueue();
 					input.cleanDirQueue();
 					return true;
 				}
-				else if (input.testBtnQueue(BHMatchInput.HP_P))
+				else if (input.testBtnQueue((int)BHInputButtons.HPunch))
 				{
 					fsm.ChangeState(STATE_FIRE_PROJECTILE_H);
 					input.cleanBtnQueue();
@@ -1133,7 +1134,7 @@ namespace CydeVex.Characters.Individual
 			//check for QCF+HCB + Weak/Strong + K
 			if (SuperToken && Input.testDirQueue(BHMatchInput.QCF_HCB, true))
 			{
-				if (Input.testBtnQueue(BHMatchInput.HK_P) || Input.testBtnQueue(BHMatchInput.LK_P))
+				if (Input.testBtnQueue((int)BHInputButtons.HKick) || Input.testBtnQueue((int)BHInputButtons.LKick))
 				{
 					Match.activateSuper = (byte)FighterIndex;
 					fsm.ChangeState(STATE_SUPER_FIRE_COMBO_A);
@@ -1144,11 +1145,11 @@ namespace CydeVex.Characters.Individual
 				}
 			}
 
-			if (modifers.chargeLevel == 0 && Energy >= 100 && input.testDirQueue(BHMatchInput.Downx3, false) && input.testBtnQueue(BHMatchInput.Start_P))
+			if (modifers.chargeLevel == 0 && Energy >= 100 && input.testDirQueue(BHMatchInput.Downx3, false) && input.testBtnQueue((int)BHInputButtons.JAttack))
 			{
 				float nrg = Energy;
 				Match.activateSuper = (byte)FighterIndex;
-				fsm.ChangeState(STATE_POWER_UP);
+				fsm.ChangeState(STATE_STATUS_UP);
 				input.cleanBtnQueue();
 				input.cleanDirQueue();
 				Energy = nrg - 100;
@@ -1159,28 +1160,28 @@ namespace CydeVex.Characters.Individual
 				fsm.State != STATE_SLASH_1A_H && fsm.State != STATE_SLASH_1A_L && fsm.State != STATE_SLASH_1B_H && fsm.State != STATE_SLASH_1B_L &&
 				input.testDirQueue(BHMatchInput.QCF, true))
 			{
-				if (input.testBtnQueue(BHMatchInput.LP_P))
+				if (input.testBtnQueue((int)BHInputButtons.LPunch))
 				{
 					fsm.ChangeState(STATE_SLASH_0A_L);
 					input.cleanBtnQueue();
 					input.cleanDirQueue();
 					return true;
 				}
-				else if (input.testBtnQueue(BHMatchInput.HP_P))
+				else if (input.testBtnQueue((int)BHInputButtons.HPunch))
 				{
 					fsm.ChangeState(STATE_SLASH_0A_H);
 					input.cleanBtnQueue();
 					input.cleanDirQueue();
 					return true;
 				}
-				else if (input.testBtnQueue(BHMatchInput.LK_P))
+				else if (input.testBtnQueue((int)BHInputButtons.LKick))
 				{
 					fsm.ChangeState(STATE_SLASH_0B_L);
 					input.cleanBtnQueue();
 					input.cleanDirQueue();
 					return true;
 				}
-				else if (input.testBtnQueue(BHMatchInput.HK_P))
+				else if (input.testBtnQueue((int)BHInputButtons.HKick))
 				{
 					fsm.ChangeState(STATE_SLASH_0B_H);
 					input.cleanBtnQueue();
@@ -1191,14 +1192,14 @@ namespace CydeVex.Characters.Individual
 
 			if (!projectile.Active && input.testDirQueue(BHMatchInput.HCB, true))
 			{
-				if (input.testBtnQueue(BHMatchInput.LP_P))
+				if (input.testBtnQueue((int)BHInputButtons.LPunch))
 				{
 					fsm.ChangeState(STATE_FIRE_PROJECTILE_L);
 					input.cleanBtnQueue();
 					input.cleanDirQueue();
 					return true;
 				}
-				else if (input.testBtnQueue(BHMatchInput.HP_P))
+				else if (input.testBtnQueue((int)BHInputButtons.HPunch))
 				{
 					fsm.ChangeState(STATE_FIRE_PROJECTILE_H);
 					input.cleanBtnQueue();
@@ -1232,10 +1233,10 @@ namespace CydeVex.Characters.Individual
 
 			switch (fsm.State)
 			{
-				case STATE_ATTACK_L:
-				case STATE_ATTACK_H:
-				case STATE_ATTACK_KL:
-				case STATE_ATTACK_KH:
+				case STATE_ATK_STAND_LP:
+				case STATE_ATK_STAND_HP:
+				case STATE_ATK_STAND_LK:
+				case STATE_ATK_STAND_HK:
 				case STATE_AIR_SLASH_0_L:
 				case STATE_AIR_SLASH_0_H:
 				case STATE_AIR_SLASH_1_L:
@@ -1248,15 +1249,15 @@ namespace CydeVex.Characters.Individual
 				case STATE_SLASH_0B_H:
 				case STATE_SLASH_1B_L:
 				case STATE_SLASH_1B_H:
-				case STATE_ATTACK_CHL:
-				case STATE_ATTACK_CH:
+				case STATE_ATK_CROUCH_LP:
+				case STATE_ATK_CROUCH_HP:
 					if (attackState == 1)
 						inState = BHAIOpponentState.AttackHigh;
 					else
 						inState = BHAIOpponentState.Attacking;
 					break;
-				case STATE_ATTACK_CKL:
-				case STATE_ATTACK_CKH:
+				case STATE_ATK_CROUCH_LK:
+				case STATE_ATK_CROUCH_HK:
 					if (attackState == 1)
 						inState = BHAIOpponentState.AttackLow;
 					else

@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 using BattleHighLibrary;
 using BattleHighLibrary.Characters;
 using BattleHighLibraryTwo;
+using BattleHighLibraryTwo.Input;
 using BattleHighLibrary.Animation;
 using CydeVex.Menu;
 
@@ -104,8 +105,8 @@ namespace CydeVex.Characters.Individual
             #region NEUTRAL
             fsm.AddState(100, "EnterIdle", new object[] { "ryken_stance", 1f }, "ExitIdle", null, "UpdateIdle", null);
             fsm.AddState(99, "EnterIdle", new object[] { "ryken_stance", 1f }, "", null, "UpdateIdleFreeze", null);
-            fsm.AddState((int)EnumFightingStates.Advance, "EnterAdvance", new object[] { "ryken_walk_forward", 1f }, "ExitWalk", null, "UpdateWalk", null);
-            fsm.AddState((int)EnumFightingStates.Retreat, "EnterRetreat", new object[] { "ryken_walk_backward", 1f }, "ExitWalk", null, "UpdateWalk", null);
+            fsm.AddState(STATE_ADVANCE, "EnterAdvance", new object[] { "ryken_walk_forward", 1f }, "ExitWalk", null, "UpdateWalk", null);
+            fsm.AddState(STATE_RETREAT, "EnterRetreat", new object[] { "ryken_walk_backward", 1f }, "ExitWalk", null, "UpdateWalk", null);
 
             fsm.AddState(105, "EnterVerticalJump", new object[] { "ryken_jump_up", 1.5f }, "", null, "UpdateJump", new object[] { "ryken_jump_down" });
             fsm.AddState(106, "EnterAdvanceJump", new object[] { "ryken_jump_forward", 1.5f }, "", null, "UpdateJump", new object[] { "ryken_jump_down" });
@@ -113,8 +114,8 @@ namespace CydeVex.Characters.Individual
 
             fsm.AddState(-103, "EnterIntAdvanceDash", new object[] { "ryken_dash_forward", 2f }, "ExitIntDash", null, "UpdateIntDash", new object[] { "ryken_jump_down" });
             fsm.AddState(-104, "EnterIntRetreatDash", new object[] { "ryken_dash_backward", 2f }, "ExitIntDash", null, "UpdateIntDash", new object[] { "ryken_jump_down" });
-            fsm.AddState((int)EnumFightingStates.AdvanceDash, "EnterAdvanceDash", new object[] { "ryken_dash_forward", 2f }, "ExitIntDash", null, "UpdateDash", null);
-            fsm.AddState((int)EnumFightingStates.RetreatDash, "EnterRetreatDash", new object[] { "ryken_dash_backward", 2f }, "ExitIntDash", null, "UpdateDash", null);
+            fsm.AddState(STATE_DASH_ADVANCE, "EnterAdvanceDash", new object[] { "ryken_dash_forward", 2f }, "ExitIntDash", null, "UpdateDash", null);
+            fsm.AddState(STATE_DASH_RETREAT, "EnterRetreatDash", new object[] { "ryken_dash_backward", 2f }, "ExitIntDash", null, "UpdateDash", null);
 
             fsm.AddState(109, "EnterCrouch", new object[] { "ryken_crouch", 1f }, "", null, "UpdateCrouch", null);
             fsm.AddState(108, "EnterCrouchDown", new object[] { "ryken_crouch_down", 2f }, "ExitCrouchTransition", null, "UpdateCrouch", null);
@@ -159,40 +160,40 @@ namespace CydeVex.Characters.Individual
             fsm.AddState(STATE_SUPER_THROW_ATTEMPT, "EnterAttack", new object[] { "ryken_super_throw_whiff", 2f, 100 }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex(STATE_SUPER_THROW_ATTEMPT) });
             #endregion
             #region HIT
-            fsm.AddState((int)EnumFightingStates.HitHigh, "EnterBlock", new object[] { "ryken_stand_guard_hit", 100 }, "ExitBlock", null, "UpdateBlock", new object[] { "ryken_stand_guard_hit", "ryken_crouch_guard_hit" });
-            fsm.AddState((int)EnumFightingStates.HitLow, "EnterBlock", new object[] { "ryken_crouch_guard_hit", 109 }, "ExitBlock", null, "UpdateBlock", new object[] { "ryken_stand_guard_hit", "ryken_crouch_guard_hit" });
-            fsm.AddState((int)EnumFightingStates.AirHit, "EnterHitAir", new object[] { "ryken_hit_jump_down" }, "", null, "", null);
-            fsm.AddState((int)EnumFightingStates.KnockBackFallLow, "EnterHitGround", new object[] { "ryken_hit_crouch", "ryken_hit_crouch", 109 }, "ExitHit", null, "", null);
-            fsm.AddState((int)EnumFightingStates.KnockBackLow, "EnterHitGround", new object[] { "ryken_hit_high", "ryken_hit_low", 100 }, "ExitHit", null, "", null);
+            fsm.AddState(STATE_BLOCK_MID, "EnterBlock", new object[] { "ryken_stand_guard_hit", 100 }, "ExitBlock", null, "UpdateBlock", new object[] { "ryken_stand_guard_hit", "ryken_crouch_guard_hit" });
+            fsm.AddState(STATE_BLOCK_LOW, "EnterBlock", new object[] { "ryken_crouch_guard_hit", 109 }, "ExitBlock", null, "UpdateBlock", new object[] { "ryken_stand_guard_hit", "ryken_crouch_guard_hit" });
+            fsm.AddState(STATE_HIT_AIR_RECOVER, "EnterHitAir", new object[] { "ryken_hit_jump_down" }, "", null, "", null);
+            fsm.AddState(STATE_HIT_CROUCH, "EnterHitGround", new object[] { "ryken_hit_crouch", "ryken_hit_crouch", 109 }, "ExitHit", null, "", null);
+            fsm.AddState(STATE_HIT_STAND, "EnterHitGround", new object[] { "ryken_hit_high", "ryken_hit_low", 100 }, "ExitHit", null, "", null);
             #endregion
             #region RECOVER (Get Up, Landing...)
-            fsm.AddState((int)EnumFightingStates.StandingRecover, "EnterRecover", new object[] { 100 }, "", null, "", null);
-            fsm.AddState((int)EnumFightingStates.CrouchRecover, "EnterRecover", new object[] { 109 }, "", null, "", null);
-            fsm.AddState((int)EnumFightingStates.AirRecover, "EnterAirRecover", new object[] { "ryken_jump_down" }, "", null, "UpdateJump", new object[] { "ryken_jump_down" });
+            fsm.AddState(STATE_RECOVER_STAND, "EnterRecover", new object[] { 100 }, "", null, "", null);
+            fsm.AddState(STATE_RECOVER_CROUCH, "EnterRecover", new object[] { 109 }, "", null, "", null);
+            fsm.AddState(STATE_RECOVER_AIR, "EnterAirRecover", new object[] { "ryken_jump_down" }, "", null, "UpdateJump", new object[] { "ryken_jump_down" });
             #endregion
             #region KNOCKED DOWN (Any  - Leaving Ground)
-            fsm.AddState((int)EnumFightingStates.Trip, "EnterTrip", new object[] { "ryken_fall_sweep", 3f }, "", null, "", null);
-            fsm.AddState((int)EnumFightingStates.FallLand, "EnterFallLand", new object[] { "ryken_slam", 2.5f }, "", null, "", null);
-            fsm.AddState((int)EnumFightingStates.Fall, "EnterFall", new object[] { "ryken_fall_jump", 2f }, "", null, "UpdateFall", null);
-            fsm.AddState((int)EnumFightingStates.GetUp, "EnterGetUp", new object[] { "ryken_getup", 2f }, "ExitGetUp", null, "UpdateGetUp", null);
-            fsm.AddState((int)EnumFightingStates.KnockBackHighLaunch, "EnterLaunch", new object[] { "ryken_hit_launch", 2.5f }, "", null, "UpdateFall", null);
+            fsm.AddState(STATE_TRIPPED, "EnterTrip", new object[] { "ryken_fall_sweep", 3f }, "", null, "", null);
+            fsm.AddState(STATE_FALL_LAND, "EnterFallLand", new object[] { "ryken_slam", 2.5f }, "", null, "", null);
+            fsm.AddState(STATE_FALLING, "EnterFall", new object[] { "ryken_fall_jump", 2f }, "", null, "UpdateFall", null);
+            fsm.AddState(STATE_GETUP, "EnterGetUp", new object[] { "ryken_getup", 2f }, "ExitGetUp", null, "UpdateGetUp", null);
+            fsm.AddState(STATE_HIT_LAUNCHED, "EnterLaunch", new object[] { "ryken_hit_launch", 2.5f }, "", null, "UpdateFall", null);
             #endregion
             #region THROW
-            fsm.AddState((int)EnumFightingStates.ThrowTry, "EnterAttack", new object[] { "ryken_throw_whiff",2.25f,100}, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex(148) });
-            fsm.AddState((int)EnumFightingStates.ThrowFront, "EnterThrow", new object[] { "ryken_throw_front", "ryken_throw_front_fall", 146, 2f }, "ExitThrow", new object[] { 50f, 146 }, "UpdateThrow", new object[] { (int)EnumFightingStates.ThrowFront });
-            fsm.AddState((int)EnumFightingStates.ThrowBack, "EnterThrow", new object[] { "ryken_throw_back", "ryken_throw_back_fall", 123, 2f }, "ExitThrow", new object[] { 50f, 146 }, "UpdateThrow", new object[] { (int)EnumFightingStates.ThrowBack });
+            fsm.AddState(STATE_ATK_THROW_ATTEMPT, "EnterAttack", new object[] { "ryken_throw_whiff",2.25f,100}, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex(148) });
+            fsm.AddState(STATE_THROW_FORWARD, "EnterThrow", new object[] { "ryken_throw_front", "ryken_throw_front_fall", 146, 2f }, "ExitThrow", new object[] { 50f, 146 }, "UpdateThrow", new object[] { STATE_THROW_FORWARD });
+            fsm.AddState(STATE_THROW_BACK, "EnterThrow", new object[] { "ryken_throw_back", "ryken_throw_back_fall", 123, 2f }, "ExitThrow", new object[] { 50f, 146 }, "UpdateThrow", new object[] { STATE_THROW_BACK });
             fsm.AddState(STATE_SUPER_THROW_SUCCESS, "EnterThrow", new object[] { "ryken_super_zap", "ryken_super_zap_fall", 123, 2f }, "ExitThrow", new object[] { 0f, 146 },
                 "UpdateSuperThrow", new object[] { STATE_SUPER_THROW_SUCCESS });
-            fsm.AddState((int)EnumFightingStates.ThrowGrabbed, "EnterBeingThrown", null, "ExitBeingThrown", null, "", null);
+            fsm.AddState(STATE_BEING_THROWN, "EnterBeingThrown", null, "ExitBeingThrown", null, "", null);
             #endregion
             #region OTHER
-            fsm.AddState((int)EnumFightingStates.DeadLieDown, "EnterLieDown", new object[] { "ryken_knock_out" }, "ExitLieDown", null, "UpdateLieDown", null);
-            fsm.AddState((int)EnumFightingStates.FallBack, "EnterFallBack", new object[] { "ryken_fall_stand", 1f }, "", null, "UpdateFallBack", null);
-            fsm.AddState((int)EnumFightingStates.Win, "EnterWin", new object[] { "ryken_win_pose", 1f, "ryken_jump_down" }, "", null, "UpdateWin", new object[] { "ryken_win_pose" });
-            fsm.AddState((int)EnumFightingStates.OverheadCombo, "EnterOverhead", new object[] { "ryken_overhead", 2f,109 }, "ExitAttack", null, "UpdateOverhead", new object[] { Parameters.GetAttackIndex(150) });
+            fsm.AddState(STATE_LIE_DOWN, "EnterLieDown", new object[] { "ryken_knock_out" }, "ExitLieDown", null, "UpdateLieDown", null);
+            fsm.AddState(STATE_HIT_FALL, "EnterFallBack", new object[] { "ryken_fall_stand", 1f }, "", null, "UpdateFallBack", null);
+            fsm.AddState(STATE_WIN, "EnterWin", new object[] { "ryken_win_pose", 1f, "ryken_jump_down" }, "", null, "UpdateWin", new object[] { "ryken_win_pose" });
+            fsm.AddState(STATE_OVERHEAD, "EnterOverhead", new object[] { "ryken_overhead", 2f,109 }, "ExitAttack", null, "UpdateOverhead", new object[] { Parameters.GetAttackIndex(150) });
             #endregion
             #region STATUS
-            fsm.AddState((int)EnumFightingStates.StatusUp, "EnterStatusUp", new object[] { "ryken_win_pose", 1f,10f }, "ExitStatusUp", null, "UpdateStatusUp", null);
+            fsm.AddState(STATE_STATUS_UP, "EnterStatusUp", new object[] { "ryken_win_pose", 1f,10f }, "ExitStatusUp", null, "UpdateStatusUp", null);
             #endregion
             fsm.ChangeState(99);
 
@@ -213,7 +214,7 @@ namespace CydeVex.Characters.Individual
         #endregion
         public void UpdateBackThrow()
         {
-            base.UpdateThrow((int)EnumFightingStates.ThrowBack);
+            base.UpdateThrow(STATE_THROW_BACK);
         }
 
         #region OVERRIDE
@@ -350,7 +351,7 @@ namespace CydeVex.Characters.Individual
 
                 opponent.Health -= this.DetermineDamage(41.25f, false);
                 if (opponent.Health <= 0)
-                    TestAchievement((int)BHRecord.Record.AirSuple);
+                    TestAchievement(7);
                 ComboCounter += 1;
 
                 freeze = (12 - superThrowState) * DEF_FREEZE;
@@ -364,7 +365,7 @@ namespace CydeVex.Characters.Individual
             base.SpecifyKOType(out index, out element);
 
             if (CurrentState == STATE_SUPER_THROW_SUCCESS )
-                index = (int)EnumFighterType.Smash;
+                index = 2;
         }
 
         public void ExitSuperIntro()
@@ -423,8 +424,8 @@ namespace CydeVex.Characters.Individual
             {
                 if(animCurrentFrame >= 4)
                 {
-                    if(opponent.fsm.State == (int)EnumFightingStates.Fall || 
-                        opponent.fsm.State == (int)EnumFightingStates.KnockBackHighLaunch)
+                    if(opponent.fsm.State == STATE_FALLING || 
+                        opponent.fsm.State == STATE_HIT_LAUNCHED)
                     {
                         if (teslaJuggle < 1)
                         {
@@ -474,7 +475,7 @@ namespace CydeVex.Characters.Individual
         {
             UpdateAttack(atk);
 
-            if(opponent.fsm.State == (int)EnumFightingStates.KnockBackHighLaunch || opponent.fsm.State == (int)EnumFightingStates.Fall)
+            if(opponent.fsm.State == STATE_HIT_LAUNCHED || opponent.fsm.State == STATE_FALLING)
                 opponent.canBeHit = true;
 
             if (rushState == 0)
@@ -579,7 +580,7 @@ namespace CydeVex.Characters.Individual
             {
                 if (input.testDirQueue(BHMatchInput.HCBx2, true))
                 {
-                    if (input.testBtnQueue((int)EnumFightingInput.AttackSuper, 0))
+                    if (input.testBtnQueue((int)BHInputButtons.Throw, 0))
                     {
                         PlaySFX("VO\\Ryken_StatusUp", true);
                         Match.activateSuper = (byte)FighterIndex;
@@ -592,10 +593,10 @@ namespace CydeVex.Characters.Individual
                 }
                 else if(input.testDirQueue(BHMatchInput.Downx3,false))
                 {
-                    if(input.testBtnQueue((int)EnumFightingInput.FullPower,0))
+                    if(input.testBtnQueue((int)BHInputButtons.JAttack,0))
                     {
                         Match.activateSuper = (byte)FighterIndex;
-                        fsm.ChangeState((int)EnumFightingStates.StatusUp);
+                        fsm.ChangeState(STATE_STATUS_UP);
                         input.cleanBtnQueue();
                         input.cleanDirQueue();
                         SuperToken = false;
@@ -606,14 +607,14 @@ namespace CydeVex.Characters.Individual
 
             if (input.testDirQueue(BHMatchInput.Z_FORWARD[0], false))
             {
-                if(input.testBtnQueue((int)EnumFightingInput.AttackLow, 0))
+                if(input.testBtnQueue((int)BHInputButtons.LPunch, 0))
                 {
                     fsm.ChangeState(STATE_ANTI_AIR_LIGHT);
                     input.cleanBtnQueue();
                     input.cleanDirQueue();
                     return true;
                 }
-                if(input.testBtnQueue((int)EnumFightingInput.AttackHigh,0))
+                if(input.testBtnQueue((int)BHInputButtons.HPunch,0))
                 {
                     fsm.ChangeState(STATE_ANTI_AIR_HEAVY);
                     input.cleanBtnQueue();
@@ -623,7 +624,7 @@ namespace CydeVex.Characters.Individual
             }
             if (input.testDirQueue(BHMatchInput.QCB, false))
             {
-                if (input.testBtnQueue((int)EnumFightingInput.AttackLowKick, 0))
+                if (input.testBtnQueue((int)BHInputButtons.LKick, 0))
                 {
                     if (fsm.State != STATE_EXTEND_LIGHT)
                     {
@@ -634,7 +635,7 @@ namespace CydeVex.Characters.Individual
                     }
                 }
 
-                if (input.testBtnQueue((int)EnumFightingInput.AttackHighKick, 0))
+                if (input.testBtnQueue((int)BHInputButtons.HKick, 0))
                 {
                     if(fsm.State != STATE_RUSH_LIGHT)
                         if (!_usedDrill)
@@ -648,14 +649,14 @@ namespace CydeVex.Characters.Individual
 
                 if (!mainProjectile.Active)
                 {
-                    if(input.testBtnQueue((int)EnumFightingInput.AttackLow, 0))
+                    if(input.testBtnQueue((int)BHInputButtons.LPunch, 0))
                     {
                         fsm.ChangeState(STATE_ABSORB);
                         input.cleanBtnQueue();
                         input.cleanDirQueue();
                         return true;
                     }
-                    if (input.testBtnQueue((int)EnumFightingInput.AttackHigh, 0))
+                    if (input.testBtnQueue((int)BHInputButtons.HPunch, 0))
                     {
                         fsm.ChangeState(STATE_DEFLECT);
                         input.cleanBtnQueue();
@@ -752,11 +753,10 @@ namespace CydeVex.Characters.Individual
         internal void AddAchAbsorption()
         {
             if (++achAbsorbDeflect >= 10)
-                TestAchievement((int)BHRecord.Record.AirFireAir);
+                TestAchievement(8);
         }
         #endregion
 
-        int[] ANTI_AIR_INPUT = new int[] { BHMatchInput.AnyDir, BHMatchInput.Down, BHMatchInput.AnyDir };
         public byte achAbsorbDeflect;
         #region STATIC VARIABLES
         BHRykenAntiAir antiAirProjectile;

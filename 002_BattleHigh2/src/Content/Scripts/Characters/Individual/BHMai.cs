@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 using BattleHighLibrary.Animation;
 using BattleHighLibrary.Characters;
 using BattleHighLibraryTwo;
+using BattleHighLibraryTwo.Input;
 using BattleHighLibrary;
 using ProjectMercury;
 using CydeVex.Menu;
@@ -163,7 +164,7 @@ namespace CydeVex.Characters.Individual
 
             fsm.AddState(160, "EnterThrow", new object[] { "crys_throw_front", "jiro_throw_front_fall", 146, 2f }, "ExitThrow", new object[] { 50f, 146 }, "UpdateThrow", 160);
             fsm.AddState(161, "EnterThrow", new object[] { "crys_throw_back", "jiro_throw_back_fall", 146, 2f }, "ExitThrow", new object[] { 50f, 146 }, "UpdateThrow", 161);
-            fsm.AddState(170, "EnterBeingThrown", null, "ExitBeingThrown");
+            fsm.AddState(170, "EnterBeingThrown", (object[])null, "ExitBeingThrown");
 
             fsm.AddState(142, "EnterLieDown", new object[] { "crys_knock_out" }, "ExitLieDown", null, "UpdateLieDown");
             fsm.AddState(123, "EnterFallBack", new object[] { "crys_fall_stand", 1f }, "", null, "UpdateFallBack");
@@ -223,9 +224,9 @@ namespace CydeVex.Characters.Individual
 
             switch (opponent.ExtraParameters.CharIndex)
             {
-                case (byte)CharacterIndex.Wiesenviel:
-                case (byte)CharacterIndex.Irvine:
-                case (byte)CharacterIndex.Jiro:
+                case BHCharSelect.ARVID_INDEX:
+                case BHCharSelect.MICHELLE_INDEX:
+                case BHCharSelect.JIRO_INDEX:
                     voiceChoices.RemoveAt(voiceChoices.Count - 1);
                     break;
             }
@@ -246,7 +247,7 @@ namespace CydeVex.Characters.Individual
                 canBeHit = false;
             }
             Console.WriteLine(opponent.CurrentState);
-            if (attackState == (int)SpriteEvents.CommandAccepted)
+            if (attackState == 3)
             {
                 if (opponent.CurrentState == 147 || opponent.CurrentState == 122 || opponent.CurrentState == 123)
                 {
@@ -272,7 +273,7 @@ namespace CydeVex.Characters.Individual
 
             if (CurrentState == STATE_SUPER_ARMOR || CurrentState == STATE_SUPER_SPIKES)
             {
-                index = (int)KnockOutInfo.Special;
+                index = 2;
             }
         }
         protected override bool StandingSpecialCheck()
@@ -281,7 +282,7 @@ namespace CydeVex.Characters.Individual
             {
                 if (input.testDirQueue(BHMatchInput.QCB_HCF, true))
                 {
-                    if (input.testBtnQueue(SEND_LK, 0) || input.testBtnQueue(SEND_HK, 0))
+                    if (input.testBtnQueue((int)BHInputButtons.LKick, 0) || input.testBtnQueue((int)BHInputButtons.HKick, 0))
                     {
                         BHFighterBase.Match.activateSuper = (byte)FighterIndex;
                         fsm.ChangeState(STATE_SUPER_ARMOR);
@@ -291,7 +292,7 @@ namespace CydeVex.Characters.Individual
                         return true;
                     }
                 }
-                else if (input.testDirQueue(BHMatchInput.Downx3, false) && input.testBtnQueue(SEND_T, 0))
+                else if (input.testDirQueue(BHMatchInput.Downx3, false) && input.testBtnQueue((int)BHInputButtons.JAttack, 0))
                 {
                     BHFighterBase.Match.activateSuper = (byte)FighterIndex;
                     fsm.ChangeState(190);
@@ -303,14 +304,14 @@ namespace CydeVex.Characters.Individual
             }
             if (fsm.State != STATE_ANTI_AIR_LIGHT && fsm.State != STATE_ANTI_AIR_HEAVY && input.testDirQueue(BHMatchInput.Z_FORWARD[0], false))
             {
-                if (input.testBtnQueue(SEND_LP, 0))
+                if (input.testBtnQueue((int)BHInputButtons.LPunch, 0))
                 {
                     fsm.ChangeState(STATE_ANTI_AIR_LIGHT);
                     input.cleanBtnQueue();
                     input.cleanDirQueue();
                     return true;
                 }
-                else if (input.testBtnQueue(SEND_HP, 0))
+                else if (input.testBtnQueue((int)BHInputButtons.HPunch, 0))
                 {
                     fsm.ChangeState(STATE_ANTI_AIR_HEAVY);
                     input.cleanBtnQueue();
@@ -320,28 +321,28 @@ namespace CydeVex.Characters.Individual
             }
             if (input.testDirQueue(BHMatchInput.QCB, true))
             {
-                if (input.testBtnQueue(SEND_LP, 0) && !proj.Active && fsm.State != STATE_ANTI_AIR_LIGHT && fsm.State != STATE_ANTI_AIR_HEAVY)
+                if (input.testBtnQueue((int)BHInputButtons.LPunch, 0) && !proj.Active && fsm.State != STATE_ANTI_AIR_LIGHT && fsm.State != STATE_ANTI_AIR_HEAVY)
                 {
                     fsm.ChangeState(STATE_PROJ_LIGHT);
                     input.cleanBtnQueue();
                     input.cleanDirQueue();
                     return true;
                 }
-                else if (input.testBtnQueue(SEND_HP, 0) && !proj.Active && fsm.State != STATE_ANTI_AIR_LIGHT && fsm.State != STATE_ANTI_AIR_HEAVY)
+                else if (input.testBtnQueue((int)BHInputButtons.HPunch, 0) && !proj.Active && fsm.State != STATE_ANTI_AIR_LIGHT && fsm.State != STATE_ANTI_AIR_HEAVY)
                 {
                     fsm.ChangeState(STATE_PROJ_HEAVY);
                     input.cleanBtnQueue();
                     input.cleanDirQueue();
                     return true;
                 }
-                else if (input.testBtnQueue(SEND_LK, 0) && fsm.State != STATE_EXTEND_LIGHT && fsm.State != STATE_EXTEND_HEAVY)
+                else if (input.testBtnQueue((int)BHInputButtons.LKick, 0) && fsm.State != STATE_EXTEND_LIGHT && fsm.State != STATE_EXTEND_HEAVY)
                 {
                     fsm.ChangeState(STATE_EXTEND_LIGHT);
                     input.cleanBtnQueue();
                     input.cleanDirQueue();
                     return true;
                 }
-                else if (input.testBtnQueue(SEND_HK, 0) && fsm.State != STATE_EXTEND_LIGHT && fsm.State != STATE_EXTEND_HEAVY)
+                else if (input.testBtnQueue((int)BHInputButtons.HKick, 0) && fsm.State != STATE_EXTEND_LIGHT && fsm.State != STATE_EXTEND_HEAVY)
                 {
                     fsm.ChangeState(STATE_EXTEND_HEAVY);
                     input.cleanBtnQueue();
@@ -395,11 +396,11 @@ namespace CydeVex.Characters.Individual
 
             switch (opponent.ExtraParameters.CharIndex)
             {
-                case (byte)CharacterIndex.Shinji:
+                case BHCharSelect.SHINJI_INDEX:
                     choices.Add(sfxList[26]);
                     choices.Add(sfxList[27]);
                     break;
-                case (byte)CharacterIndex.Khai:
+                case BHCharSelect.KHAI_INDEX:
                     choices.Add(sfxList[28]);
                     break;
             }
@@ -412,18 +413,18 @@ namespace CydeVex.Characters.Individual
         {
             if (statusComponent.active)
             {
-                TestAchievement(BH2AchievementsInfo.CombatSport_7);
+                TestAchievement(7);
             }
             if (!threwProjectile)
             {
-                TestAchievement(BH2AchievementsInfo.One_Dimensional);
+                TestAchievement(8);
             }
             base.EnterWin(anim, rate, animJump);
         }
         public void UpdateSuperSpikes(BHAttackParameters atk)
         {
             UpdateAttack(atk);
-            if (attackState == (int)SpriteEvents.CommandAccepted)
+            if (attackState == 3)
             {
                 freeze = 0.152f;
                 opponent.freeze = 0.152f;

@@ -120,187 +120,187 @@ namespace CydeVex.Characters.Individual
         protected override void BuildFSM()
         {
             // Idle State
-            fsm.AddState( BH.STANDING, "EnterIdle", new Object[] { "kle_stance", 1.0f },
+            fsm.AddState( STATE_IDLE, "EnterIdle", new Object[] { "kle_stance", 1.0f },
                 "ExitIdle", null, "UpdateIdle", null );
 
-            fsm.AddState( BH.NO_EXIT_STANDING, "EnterIdle", new Object[] { "kle_stance", 1.0f },
+            fsm.AddState( STATE_IDLE_FREEZE, "EnterIdle", new Object[] { "kle_stance", 1.0f },
                 "", null, "UpdateIdleFreeze", null );
 
             // Movement States
-            fsm.AddState( BH.ADVANCING, "EnterAdvance", new object[] { "kle_walk_forward", 1.0f }, "ExitWalk", null, "UpdateWalk", null );
-            fsm.AddState( BH.RETREATING, "EnterRetreat", new object[] { "kle_walk_backward", 1.0f }, "ExitWalk", null, "UpdateWalk", null );
+            fsm.AddState( STATE_ADVANCE, "EnterAdvance", new object[] { "kle_walk_forward", 1.0f }, "ExitWalk", null, "UpdateWalk", null );
+            fsm.AddState( STATE_RETREAT, "EnterRetreat", new object[] { "kle_walk_backward", 1.0f }, "ExitWalk", null, "UpdateWalk", null );
 
-            fsm.AddState( BH.STATE_JUMP_UP, "EnterVerticalJump",
+            fsm.AddState( STATE_JMP, "EnterVerticalJump",
                 new Object[] { "kle_jump_up", 1.5f },
                 "", null, "UpdateJump",
                 new Object[] { "kle_jump_down" } );
 
-            fsm.AddState( BH.STATE_JUMP_TOWARD, "EnterAdvanceJump",
+            fsm.AddState( STATE_JMP_ADVANCE, "EnterAdvanceJump",
                 new Object[] { "kle_jump_forward", 1.5f },
                 "", null, "UpdateJump",
                 new Object[] { "kle_jump_down" } );
 
-            fsm.AddState( BH.STATE_JUMP_BACK, "EnterRetreatJump",
+            fsm.AddState( STATE_JMP_RETREAT, "EnterRetreatJump",
                 new Object[] { "kle_jump_backward", 1.5f },
                 "", null, "UpdateJump",
                 new Object[] { "kle_jump_down" } );
 
-            fsm.AddState( BH.STATE_DASH_TOWARD, "EnterAdvanceDash",
+            fsm.AddState( STATE_DASH_ADVANCE, "EnterAdvanceDash",
                     new Object[] { "kle_dash_forward", 2.0f },
                     "", null, "UpdateDash", null );
 
-            fsm.AddState( BH.STATE_DASH_BACK, "EnterRetreatDash",
+            fsm.AddState( STATE_DASH_RETREAT, "EnterRetreatDash",
                     new Object[] { "kle_dash_backward", 2.0f },
                     "", null, "UpdateDash", null );
 
-            fsm.AddState( BH.STATE_INTER_DASH_TOWARD, "EnterIntAdvanceDash",
+            fsm.AddState( STATE_INT_DASH_ADVANCE, "EnterIntAdvanceDash",
                 new Object[] { "kle_dash_forward", 2.0f },
                 "ExitIntDash", null, "UpdateIntDash",
                 new Object[] { "kle_jump_down" } );
 
-            fsm.AddState( BH.STATE_INTER_DASH_BACK, "EnterIntRetreatDash",
+            fsm.AddState( STATE_INT_DASH_RETREAT, "EnterIntRetreatDash",
                 new Object[] { "kle_dash_backward", 2.0f },
                 "ExitIntDash", null, "UpdateIntDash",
                 new Object[] { "kle_jump_down" } );
 
             // Crouching
-            fsm.AddState( BH.CROUCHING, "EnterCrouch",
+            fsm.AddState( STATE_CROUCH, "EnterCrouch",
                 new Object[] { "kle_crouch", 1.0f },
                 "", null, "UpdateCrouch", null );
 
-            fsm.AddState( BH.CROUCH_DOWN_TRANSITION, "EnterCrouchDown",
+            fsm.AddState( STATE_CROUCH_ENTER, "EnterCrouchDown",
                 new Object[] { "kle_crouch_down", 2.0f },
                 "ExitCrouchTransition", null, "UpdateCrouch", null );
 
-            fsm.AddState( BH.CROUCH_UP_TRANSITION, "EnterCrouchUp",
+            fsm.AddState( STATE_CROUCH_EXIT, "EnterCrouchUp",
                 new Object[] { "kle_crouch_up", 2.0f },
                 "ExitCrouchTransition", null, "StandingAttackCheck", null );
 
             // Attacks - Standing
-            fsm.AddState( BH.STATE_ATTACK_STAND_LP, "EnterAttack", new Object[] { "kle_stand_LP", 2.75f, BH.IDLE_STANCE_STANDING },
-                                            "ExitAttack", null, "UpdateAttack", new Object[] { Parameters.GetAttackIndex( BH.STATE_ATTACK_STAND_LP ) } );
+            fsm.AddState( STATE_ATK_STAND_LP, "EnterAttack", new Object[] { "kle_stand_LP", 2.75f, STATE_IDLE },
+                                            "ExitAttack", null, "UpdateAttack", new Object[] { Parameters.GetAttackIndex( STATE_ATK_STAND_LP ) } );
 
-            fsm.AddState( BH.STATE_ATTACK_STAND_HP, "EnterAttack", new Object[] { "kle_stand_HP", 2.3f, BH.IDLE_STANCE_STANDING },
-                                            "ExitAttack", null, "UpdateAttack", new Object[] { Parameters.GetAttackIndex( BH.STATE_ATTACK_STAND_HP ) } );
+            fsm.AddState( STATE_ATK_STAND_HP, "EnterAttack", new Object[] { "kle_stand_HP", 2.3f, STATE_IDLE },
+                                            "ExitAttack", null, "UpdateAttack", new Object[] { Parameters.GetAttackIndex( STATE_ATK_STAND_HP ) } );
 
-            fsm.AddState( BH.STATE_ATTACK_STAND_LK, "EnterAttack", new Object[] { "kle_stand_LK", 2.30f, BH.IDLE_STANCE_STANDING },
-                                            "ExitAttack", null, "UpdateAttack", new Object[] { Parameters.GetAttackIndex( BH.STATE_ATTACK_STAND_LK ) } );
+            fsm.AddState( STATE_ATK_STAND_LK, "EnterAttack", new Object[] { "kle_stand_LK", 2.30f, STATE_IDLE },
+                                            "ExitAttack", null, "UpdateAttack", new Object[] { Parameters.GetAttackIndex( STATE_ATK_STAND_LK ) } );
 
-            fsm.AddState( BH.STATE_ATTACK_STAND_HK, "EnterAttack", new Object[] { "kle_stand_HK", 2.0f, BH.IDLE_STANCE_STANDING },
-                                            "ExitAttack", null, "UpdateAttack", new Object[] { Parameters.GetAttackIndex( BH.STATE_ATTACK_STAND_HK ) } );
+            fsm.AddState( STATE_ATK_STAND_HK, "EnterAttack", new Object[] { "kle_stand_HK", 2.0f, STATE_IDLE },
+                                            "ExitAttack", null, "UpdateAttack", new Object[] { Parameters.GetAttackIndex( STATE_ATK_STAND_HK ) } );
 
             // Attacks - Crouching
-            fsm.AddState( BH.STATE_ATTACK_CROUCH_LP, "EnterAttack", new Object[] { "kle_crouch_LP", 2.853f, BH.IDLE_STANCE_CROUCH },
-                                            "ExitAttack", null, "UpdateAttack", new Object[] { Parameters.GetAttackIndex( BH.STATE_ATTACK_CROUCH_LP ) } );
+            fsm.AddState( STATE_ATK_CROUCH_LP, "EnterAttack", new Object[] { "kle_crouch_LP", 2.853f, STATE_CROUCH },
+                                            "ExitAttack", null, "UpdateAttack", new Object[] { Parameters.GetAttackIndex( STATE_ATK_CROUCH_LP ) } );
 
-            fsm.AddState( BH.STATE_ATTACK_CROUCH_HK, "EnterAttack", new Object[] { "kle_crouch_HK", 3.2f, BH.IDLE_STANCE_CROUCH },
-                                            "ExitAttack", null, "UpdateAttack", new Object[] { Parameters.GetAttackIndex( BH.STATE_ATTACK_CROUCH_HK ) } );
+            fsm.AddState( STATE_ATK_CROUCH_HK, "EnterAttack", new Object[] { "kle_crouch_HK", 3.2f, STATE_CROUCH },
+                                            "ExitAttack", null, "UpdateAttack", new Object[] { Parameters.GetAttackIndex( STATE_ATK_CROUCH_HK ) } );
 
-            fsm.AddState( BH.STATE_ATTACK_CROUCH_MK, "EnterAttack", new Object[] { "kle_crouch_HP", 1.25f, BH.IDLE_STANCE_CROUCH },
-                                            "ExitAttack", null, "UpdateAttack", new Object[] { Parameters.GetAttackIndex( BH.STATE_ATTACK_CROUCH_MK ) } );
+            fsm.AddState( STATE_ATK_CROUCH_HP, "EnterAttack", new Object[] { "kle_crouch_HP", 1.25f, STATE_CROUCH },
+                                            "ExitAttack", null, "UpdateAttack", new Object[] { Parameters.GetAttackIndex( STATE_ATK_CROUCH_HP ) } );
 
-            fsm.AddState( BH.STATE_ATTACK_CROUCH_LK, "EnterAttack", new Object[] { "kle_crouch_LK", 2.5f, BH.IDLE_STANCE_CROUCH },
-                                            "ExitAttack", null, "UpdateAttack", new Object[] { Parameters.GetAttackIndex( BH.STATE_ATTACK_CROUCH_LK ) } );
+            fsm.AddState( STATE_ATK_CROUCH_LK, "EnterAttack", new Object[] { "kle_crouch_LK", 2.5f, STATE_CROUCH },
+                                            "ExitAttack", null, "UpdateAttack", new Object[] { Parameters.GetAttackIndex( STATE_ATK_CROUCH_LK ) } );
 
             // Attacks - Jumping
-            fsm.AddState( BH.STATE_ATTACK_JUMP_HK, "EnterAttack", new Object[] { "kle_jump_HK", 1.40f, BH.CONTINUOUS_STATE_STANCE_STANDING },
-                                            "ExitAttack", null, "UpdateJumpAttack", new Object[] { Parameters.GetAttackIndex( BH.STATE_ATTACK_JUMP_HK ) } );
+            fsm.AddState( STATE_ATK_JUMP_HK, "EnterAttack", new Object[] { "kle_jump_HK", 1.40f, STATE_FREEZE },
+                                            "ExitAttack", null, "UpdateJumpAttack", new Object[] { Parameters.GetAttackIndex( STATE_ATK_JUMP_HK ) } );
 
-            fsm.AddState( BH.STATE_ATTACK_JUMP_LK, "EnterAttack", new Object[] { "kle_jump_LK", 2.00f, BH.CONTINUOUS_STATE_STANCE_STANDING },
-                                            "ExitAttack", null, "UpdateJumpAttack", new Object[] { Parameters.GetAttackIndex( BH.STATE_ATTACK_JUMP_LK ) } );
+            fsm.AddState( STATE_ATK_JUMP_LK, "EnterAttack", new Object[] { "kle_jump_LK", 2.00f, STATE_FREEZE },
+                                            "ExitAttack", null, "UpdateJumpAttack", new Object[] { Parameters.GetAttackIndex( STATE_ATK_JUMP_LK ) } );
 
-            fsm.AddState( BH.STATE_ATTACK_JUMP_LP, "EnterAttack", new Object[] { "kle_jump_LP", 1.5f, BH.CONTINUOUS_STATE_STANCE_STANDING },
-                                            "ExitAttack", null, "UpdateJumpAttack", new Object[] { Parameters.GetAttackIndex( BH.STATE_ATTACK_JUMP_LP ) } );
+            fsm.AddState( STATE_ATK_JUMP_LP, "EnterAttack", new Object[] { "kle_jump_LP", 1.5f, STATE_FREEZE },
+                                            "ExitAttack", null, "UpdateJumpAttack", new Object[] { Parameters.GetAttackIndex( STATE_ATK_JUMP_LP ) } );
 
-            fsm.AddState( BH.STATE_ATTACK_JUMP_HP, "EnterAttack", new Object[] { "kle_jump_HP", 1.5f, BH.CONTINUOUS_STATE_STANCE_STANDING },
-                                            "ExitAttack", null, "UpdateJumpAttack", new Object[] { Parameters.GetAttackIndex( BH.STATE_ATTACK_JUMP_HP ) } );
+            fsm.AddState( STATE_ATK_JUMP_HP, "EnterAttack", new Object[] { "kle_jump_HP", 1.5f, STATE_FREEZE },
+                                            "ExitAttack", null, "UpdateJumpAttack", new Object[] { Parameters.GetAttackIndex( STATE_ATK_JUMP_HP ) } );
 
             // Overhead
-            fsm.AddState( BH.STATE_ATTACK_OVERHEAD, "EnterAttack", new Object[] { "kle_overhead", 1.52f, BH.IDLE_STANCE_STANDING },
+            fsm.AddState( STATE_OVERHEAD, "EnterAttack", new Object[] { "kle_overhead", 1.52f, STATE_IDLE },
                                             "ExitAttack", null, "UpdateAttack", new Object[] { Parameters.GetAttackIndex( 150 ) } );
 
             // Standard Blocking States
-            fsm.AddState( BH.STATE_BLOCK_STAND, "EnterBlock", new Object[] { "kle_stand_guard_hit", BH.IDLE_STANCE_STANDING },
+            fsm.AddState( STATE_BLOCK_MID, "EnterBlock", new Object[] { "kle_stand_guard_hit", STATE_IDLE },
                 "ExitBlock", null, "UpdateBlock", new Object[] { "kle_stand_guard_hit", "kle_crouch_guard_hit" } );
 
-            fsm.AddState( BH.STATE_BLOCK_CROUCH, "EnterBlock", new Object[] { "kle_crouch_guard_hit", BH.IDLE_STANCE_CROUCH },
+            fsm.AddState( STATE_BLOCK_LOW, "EnterBlock", new Object[] { "kle_crouch_guard_hit", STATE_CROUCH },
                 "ExitBlock", null, "UpdateBlock", new Object[] { "kle_stand_guard_hit", "kle_crouch_guard_hit" } );
 
-            fsm.AddState( BH.STATE_HIT_AIR, "EnterHitAir",
+            fsm.AddState( STATE_HIT_AIR_RECOVER, "EnterHitAir",
                 new Object[] { "kle_hit_jump_down" }, "", null, "", null );
 
-            fsm.AddState( BH.HIT_GROUND, "EnterHitGround",
-                new Object[] { "kle_hit_crouch", "kle_hit_crouch", BH.IDLE_STANCE_CROUCH }, "ExitHit", null, "", null );
+            fsm.AddState( STATE_HIT_CROUCH, "EnterHitGround",
+                new Object[] { "kle_hit_crouch", "kle_hit_crouch", STATE_CROUCH }, "ExitHit", null, "", null );
 
-            fsm.AddState( BH.STATE_HIT_STAND, "EnterHitGround",
-                new Object[] { "kle_hit_high", "kle_hit_low", BH.IDLE_STANCE_STANDING }, "ExitHit", null, "", null );
+            fsm.AddState( STATE_HIT_STAND, "EnterHitGround",
+                new Object[] { "kle_hit_high", "kle_hit_low", STATE_IDLE }, "ExitHit", null, "", null );
 
-            fsm.AddState( BH.RECOVER_STAND, "EnterRecover",
-                new Object[] { BH.IDLE_STANCE_STANDING }, "", null, "", null );
+            fsm.AddState( STATE_RECOVER_STAND, "EnterRecover",
+                new Object[] { STATE_IDLE }, "", null, "", null );
 
-            fsm.AddState( BH.RECOVER_CROUCH, "EnterRecover",
-                new Object[] { BH.IDLE_STANCE_CROUCH }, "", null, "", null );
+            fsm.AddState( STATE_RECOVER_CROUCH, "EnterRecover",
+                new Object[] { STATE_CROUCH }, "", null, "", null );
 
-            fsm.AddState( BH.RECOVER_AIR, "EnterAirRecover",
+            fsm.AddState( STATE_RECOVER_AIR, "EnterAirRecover",
                 new Object[] { "kle_jump_down" }, "", null, "UpdateJump", new Object[] { "kle_jump_down" } );
 
             // Trip state
-            fsm.AddState( BH.TRIP_FALL, "EnterTrip",
+            fsm.AddState( STATE_TRIPPED, "EnterTrip",
                     new Object[] { "kle_fall_sweep", 3f },
                     "", null, "", null );
 
             // Land state
-            fsm.AddState( BH.STATE_FALL_LAND, "EnterFallLand",
+            fsm.AddState( STATE_FALL_LAND, "EnterFallLand",
                     new Object[] { "kle_slam", 2.5f },
                     "", null, "", null );
 
             // Fall state
-            fsm.AddState( BH.STATE_FALL_FORWARD, "EnterFall",
+            fsm.AddState( STATE_FALLING, "EnterFall",
                 new Object[] { "kle_fall_jump", 2f },
                 "", null, "UpdateFall", null );
 
             // Get up state
-            fsm.AddState( BH.STATE_GET_UP, "EnterGetUp",
+            fsm.AddState( STATE_GETUP, "EnterGetUp",
                 new Object[] { "kle_getup", 2.0f },
                 "ExitGetUp", null, "UpdateGetUp", null );
 
             // Launch state
-            fsm.AddState( BH.STATE_LAUNCH, "EnterLaunch",
+            fsm.AddState( STATE_HIT_LAUNCHED, "EnterLaunch",
                 new Object[] { "kle_hit_launch", 2.5f },
                 "", null, "UpdateFall", null );
 
             // Throw State
-            fsm.AddState( BH.STATE_THROW, "EnterAttack",
-                new Object[] { "kle_throw_whiff", 2.25f, BH.IDLE_STANCE_STANDING },
+            fsm.AddState( STATE_ATK_THROW_ATTEMPT, "EnterAttack",
+                new Object[] { "kle_throw_whiff", 2.25f, STATE_IDLE },
                 "ExitAttack", null, "UpdateAttack", new Object[] { Parameters.GetAttackIndex( 148 ) } );
 
-            fsm.AddState( BH.STATE_THROW_BEING_OPP, "EnterThrow",
-                new Object[] { "kle_throw_front", "khai_throw_front_fall", BH.STATE_FALL_LAND, 2f },
-                "ExitThrow", new Object[] { 50f, BH.STATE_LAUNCH }, "UpdateThrow",
-                new Object[] { BH.STATE_THROW_BEING_OPP } );
+            fsm.AddState( STATE_THROW_FORWARD, "EnterThrow",
+                new Object[] { "kle_throw_front", "khai_throw_front_fall", STATE_FALL_LAND, 2f },
+                "ExitThrow", new Object[] { 50f, STATE_HIT_LAUNCHED }, "UpdateThrow",
+                new Object[] { STATE_THROW_FORWARD } );
 
-            fsm.AddState( BH.STATE_THROW_BEING_THROWN, "EnterThrow",
-                new Object[] { "kle_throw_front", "khai_throw_front_fall", BH.STATE_FALL_LAND, 2f },
-                "ExitThrow", new Object[] { 50f, BH.STATE_LAUNCH }, "UpdateThrow",
-                new Object[] { BH.STATE_THROW_BEING_THROWN } );
+            fsm.AddState( STATE_THROW_BACK, "EnterThrow",
+                new Object[] { "kle_throw_front", "khai_throw_front_fall", STATE_FALL_LAND, 2f },
+                "ExitThrow", new Object[] { 50f, STATE_HIT_LAUNCHED }, "UpdateThrow",
+                new Object[] { STATE_THROW_BACK } );
 
-            fsm.AddState( BH.THROW_BEING_THROWN, "EnterBeingThrown", null,
+            fsm.AddState( STATE_BEING_THROWN, "EnterBeingThrown", null,
             "ExitBeingThrown", null, "", null );
 
             // KO State
-            fsm.AddState( BH.STATE_LIE, "EnterLieDown", new Object[] { "kle_knock_out" },
+            fsm.AddState( STATE_LIE_DOWN, "EnterLieDown", new Object[] { "kle_knock_out" },
                 "ExitLieDown", null, "UpdateLieDown", null );
 
-            fsm.AddState( BH.STATE_LIE_FALL_BACK, "EnterFallBack",
+            fsm.AddState( STATE_HIT_FALL, "EnterFallBack",
                 new object[] { "kle_fall_stand", 1f }, "", null, "UpdateFallBack", null );
 
             // Win State
-            fsm.AddState( BH.STATE_WIN, "EnterWin",
+            fsm.AddState( STATE_WIN, "EnterWin",
                 new object[] { "kle_win_pose", 1.0f, "kle_jump_down" }, "", null, "UpdateWin",
                 new object[] { "kle_win_pose" } );
 
             // Status Activation
-            fsm.AddState( BH.STATE_STATUS_UP, "EnterStatusUp",
+            fsm.AddState( STATE_STATUS_UP, "EnterStatusUp",
                 new object[] { "kle_win_pose", 0.751f, 20f }, "ExitStatusUp", null, "UpdateStatusUp", null );
 
 
@@ -319,38 +319,38 @@ namespace CydeVex.Characters.Individual
 
             // Magic states
             fsm.AddState( STATE_MAGIC, "EnterMagicAttack",
-                    new object[] { "kle_projectile_hat_trick", 1f, BH.IDLE_STANCE_STANDING },
+                    new object[] { "kle_projectile_hat_trick", 1f, STATE_IDLE },
                     "ExitMagicAttack", null, "UpdateMagicAttack", null );
 
             fsm.AddState( STATE_HAND_ATTACK_L, "EnterHandAttack", 
-                    new object[] { "kle_special_sleight_of_hand", 1f, BH.IDLE_STANCE_STANDING },
+                    new object[] { "kle_special_sleight_of_hand", 1f, STATE_IDLE },
                     "ExitAttack", null, "UpdateHandAttack",
                     new object[] {
                     Parameters.GetAttackIndex( STATE_HAND_ATTACK_L ),
                     new Vector2(8, 0.08f), 32 });
 
             fsm.AddState( STATE_HAND_ATTACK_H, "EnterHandAttack",
-                    new object[] { "kle_special_sleight_of_hand", 1f, BH.IDLE_STANCE_STANDING },
+                    new object[] { "kle_special_sleight_of_hand", 1f, STATE_IDLE },
                     "ExitAttack", null, "UpdateHandAttack",
                     new object[] {
                     Parameters.GetAttackIndex( STATE_HAND_ATTACK_H ),
                     new Vector2(10, ANIM_MAX), 128 });
 
             fsm.AddState( STATE_WHIRLWIND_L, "EnterWhirlwind",
-                    new object[] { "kle_jump_whirlwind_punch", 1f, BH.RECOVER_AIR },
+                    new object[] { "kle_jump_whirlwind_punch", 1f, STATE_RECOVER_AIR },
                     "ExitWhirlwind", null, "UpdateWhirlwind",
                     new object[] { Parameters.GetAttackIndex( STATE_WHIRLWIND_L ) } );
 
             fsm.AddState( STATE_WHIRLWIND_H, "EnterWhirlwind",
-                    new object[] { "kle_jump_whirlwind_punch", 1f, BH.RECOVER_AIR },
+                    new object[] { "kle_jump_whirlwind_punch", 1f, STATE_RECOVER_AIR },
                     "ExitWhirlwind", null, "UpdateWhirlwind",
                     new object[] { Parameters.GetAttackIndex( STATE_WHIRLWIND_H ) } );
 
             fsm.AddState( STATE_MAGIC_SUPER, "EnterMagicSuper",
-                    new object[] { "kle_super_rising_dragon", 1f, BH.IDLE_STANCE_STANDING },
+                    new object[] { "kle_super_rising_dragon", 1f, STATE_IDLE },
                     "ExitSuperAttack", null, "UpdateMagicSuper", null );
 
-            fsm.ChangeState( BH.NO_EXIT_STANDING );
+            fsm.ChangeState( STATE_IDLE_FREEZE );
 
 
             attackBoxes = new Rectangle[] {
@@ -401,11 +401,11 @@ namespace CydeVex.Characters.Individual
             sfxnames.Add( "VO\\Klein_WinC" );
             switch( opponent.ExtraParameters.CharIndex )
             {
-                case (int)BHID.Arvid:
+                case CydeVex.Menu.BHCharSelect.ARVID_INDEX:
                     sfxnames.Add( "VO\\Klein_Win_Versus_Arvid" );
                     sfxnames.Add( "VO\\Klein_Win_Versus_Arvid_B" );
                     break;
-                case (int)BHID.Ryken:
+                case CydeVex.Menu.BHCharSelect.RYKEN_INDEX:
                     sfxnames.Add( "VO\\Klein_Win_Versus_Ryken" );
                     break;
                 default:
@@ -436,7 +436,7 @@ namespace CydeVex.Characters.Individual
                 }
                 SFXToggle = !SFXToggle;
 
-                nextState = BH.IDLE_STANCE_STANDING;
+                nextState = STATE_IDLE;
                 animRate = rate;
                 PlayAnimation( anim );
                 _currentCard = cardType;
@@ -550,9 +550,9 @@ namespace CydeVex.Characters.Individual
             if( animCurrentFrame > 4 && animCurrentFrame < 14 )
             {
                 if( ( ( CurrentState == STATE_WHIRLWIND_L &&
-                    input.getReleaseTime( BHInputButtons.Button1 ) < 0.99f ) ||
+                    input.getReleaseTime( BHInputButtons.LPunch ) < 0.99f ) ||
                     ( CurrentState == STATE_WHIRLWIND_H &&
-                    input.getReleaseTime( BHInputButtons.Button3 ) < 0.99f ) ) )
+                    input.getReleaseTime( BHInputButtons.HPunch ) < 0.99f ) ) )
                 {
                     animCurrentFrame = 14;
                 }
@@ -571,7 +571,7 @@ namespace CydeVex.Characters.Individual
         {
             if( heavyParticleProg == 0 )
             {
-                if( CurrentState == BH.STATE_ATTACK_STAND_HP )
+                if( CurrentState == STATE_ATK_STAND_HP )
                 {
                     if( animCurrentFrame == 5 )
                     {
@@ -579,7 +579,7 @@ namespace CydeVex.Characters.Individual
                         heavyParticleProg = 1;
                     }
                 }
-                else if( CurrentState == BH.STATE_ATTACK_JUMP_HP )
+                else if( CurrentState == STATE_ATK_JUMP_HP )
                 {
                     if( animCurrentFrame == 4 )
                     {
@@ -587,7 +587,7 @@ namespace CydeVex.Characters.Individual
                         heavyParticleProg = 1;
                     }
                 }
-                else if( CurrentState == BH.STATE_ATTACK_CROUCH_MK )
+                else if( CurrentState == STATE_ATK_CROUCH_HP )
                 {
                     if( animCurrentFrame == 3 )
                     {
@@ -729,7 +729,7 @@ namespace CydeVex.Characters.Individual
             if( airWhirlwindCount < 3 &&
                 Input.testDirQueue( BHMatchInput.QCB, false ) )
             {
-                if( Input.testBtnQueue( (int)BHInputButtons.Button1, 0 ) )
+                if( Input.testBtnQueue( (int)BHInputButtons.LPunch, 0 ) )
                 {
                     this.airWhirlwindCount++;
 
@@ -738,7 +738,7 @@ namespace CydeVex.Characters.Individual
                     fsm.ChangeState( STATE_WHIRLWIND_L );
                     return true;
                 }
-                else if( Input.testBtnQueue( (int)BHInputButtons.Button3, 0 ) )
+                else if( Input.testBtnQueue( (int)BHInputButtons.HPunch, 0 ) )
                 {
                     this.airWhirlwindCount++;
 
@@ -753,12 +753,12 @@ namespace CydeVex.Characters.Individual
 
         public override void UpdateThrow( int index )
         {
-            if( opponent.fsm.State == BH.THROW_BEING_THROWN )
+            if( opponent.fsm.State == STATE_BEING_THROWN )
             {
                 opponent.UpdateBeingThrown( index );
                 if( animCurrentFrame >= 3 )
                 {
-                    opponent.fsm.ChangeState( BH.STATE_LAUNCH );
+                    opponent.fsm.ChangeState( STATE_HIT_LAUNCHED );
                     opponent.speed.Y = -11.50f;
                     opponent.gravity = DEF_GRAVITY;
                     opponent.speed.X = -2 * opponent.Side;
@@ -808,8 +808,8 @@ namespace CydeVex.Characters.Individual
         {
             if( _superToken && Input.testDirQueue( BHMatchInput.Downx3, false ) )
             {
-                if( Input.testBtnQueue( (int)BHInputButtons.Button1, 0 ) ||
-                    Input.testBtnQueue( (int)BHInputButtons.Button3, 0 ) )
+                if( Input.testBtnQueue( (int)BHInputButtons.LPunch, 0 ) ||
+                    Input.testBtnQueue( (int)BHInputButtons.HPunch, 0 ) )
                 {
                     Match.activateSuper = (byte)this.FighterIndex;
                     fsm.ChangeState( STATE_MAGIC_SUPER );
@@ -822,10 +822,10 @@ namespace CydeVex.Characters.Individual
                     return true;
                 }
 
-                if( Input.testBtnQueue( BH.STATUS_BEGIN_BUTTON_REQ, 0 ) )
+                if( Input.testBtnQueue( (int)BHInputButtons.JAttack, 0 ) )
                 {
                     Match.activateSuper = (byte)this.FighterIndex;
-                    fsm.ChangeState( BH.STATE_STATUS_UP );
+                    fsm.ChangeState( STATE_STATUS_UP );
 
                     Input.cleanBtnQueue();
                     Input.cleanDirQueue();
@@ -838,14 +838,14 @@ namespace CydeVex.Characters.Individual
                 fsm.State != STATE_HAND_ATTACK_L &&
                 fsm.State != STATE_HAND_ATTACK_H )
             {
-                if( Input.testBtnQueue( (int)BHInputButtons.Button2, 0 ) )
+                if( Input.testBtnQueue( (int)BHInputButtons.LKick, 0 ) )
                 {
                     Input.cleanBtnQueue();
                     Input.cleanDirQueue();
                     fsm.ChangeState( STATE_HAND_ATTACK_L );
                     return true;
                 }
-                if( Input.testBtnQueue( (int)BHInputButtons.Button4, 0 ) )
+                if( Input.testBtnQueue( (int)BHInputButtons.HKick, 0 ) )
                 {
                     Input.cleanBtnQueue();
                     Input.cleanDirQueue();
@@ -871,8 +871,8 @@ namespace CydeVex.Characters.Individual
 
                     if( prevCardCheck )
                     {
-                        if( Input.testBtnQueue( (int)BHInputButtons.Button1, 0 ) ||
-                            Input.testBtnQueue( (int)BHInputButtons.Button3, 0 ) )
+                        if( Input.testBtnQueue( (int)BHInputButtons.LPunch, 0 ) ||
+                            Input.testBtnQueue( (int)BHInputButtons.HPunch, 0 ) )
                         {
                             Input.cleanBtnQueue();
                             Input.cleanDirQueue();
@@ -885,28 +885,28 @@ namespace CydeVex.Characters.Individual
 
             if( Input.testDirQueue( BHMatchInput.QCF, true ) )
             {
-                if( Input.testBtnQueue( (int)BHInputButtons.Button1, 0 ) )
+                if( Input.testBtnQueue( (int)BHInputButtons.LPunch, 0 ) )
                 {
                     Input.cleanBtnQueue();
                     Input.cleanDirQueue();
                     fsm.ChangeState( STATE_MAGIC_CHANGE_CLUB );
                     return true;
                 }
-                else if( Input.testBtnQueue( (int)BHInputButtons.Button3, 0 ) )
+                else if( Input.testBtnQueue( (int)BHInputButtons.HPunch, 0 ) )
                 {
                     Input.cleanBtnQueue();
                     Input.cleanDirQueue();
                     fsm.ChangeState( STATE_MAGIC_CHANGE_SPADE );
                     return true;
                 }
-                else if( Input.testBtnQueue( (int)BHInputButtons.Button2, 0 ) )
+                else if( Input.testBtnQueue( (int)BHInputButtons.LKick, 0 ) )
                 {
                     Input.cleanBtnQueue();
                     Input.cleanDirQueue();
                     fsm.ChangeState( STATE_MAGIC_CHANGE_DIAMOND );
                     return true;
                 }
-                else if( Input.testBtnQueue( (int)BHInputButtons.Button4, 0 ) )
+                else if( Input.testBtnQueue( (int)BHInputButtons.HKick, 0 ) )
                 {
                     Input.cleanBtnQueue();
                     Input.cleanDirQueue();
@@ -938,11 +938,11 @@ namespace CydeVex.Characters.Individual
             {
                 default:
                     break;
-                case BH.STATE_ATTACK_STAND_LP:
-                case BH.STATE_ATTACK_STAND_HP:
-                case BH.STATE_ATTACK_STAND_HK:
-                case BH.STATE_ATTACK_CROUCH_LP:
-                case BH.STATE_ATTACK_CROUCH_MK:
+                case STATE_ATK_STAND_LP:
+                case STATE_ATK_STAND_HP:
+                case STATE_ATK_STAND_HK:
+                case STATE_ATK_CROUCH_LP:
+                case STATE_ATK_CROUCH_HP:
                     {
                         if( attackState == 1 )
                             inState = BHAIOpponentState.AttackHigh;
@@ -950,9 +950,9 @@ namespace CydeVex.Characters.Individual
                             inState = BHAIOpponentState.Attacking;
                     }
                     break;
-                case BH.STATE_ATTACK_STAND_LK:
-                case BH.STATE_ATTACK_CROUCH_HK:
-                case BH.STATE_ATTACK_CROUCH_LK:
+                case STATE_ATK_STAND_LK:
+                case STATE_ATK_CROUCH_HK:
+                case STATE_ATK_CROUCH_LK:
                     {
                         if( attackState == 1 )
                             inState = BHAIOpponentState.AttackLow;
