@@ -29,7 +29,7 @@ namespace CydeVex.Menu
 
             int[][] initial =
             {
-                new int[]{(int)BHModeType.ShopSmash, (int)BHModeType.TetherBarrel, (int)BHModeType.BashBall}
+                new int[]{(int)BHModeType.ExCar, (int)BHModeType.ExVolley, (int)BHModeType.ExBall}
             };
 
             int[][] menuL =
@@ -255,21 +255,21 @@ namespace CydeVex.Menu
 
             switch (modeType)
             {
-                case BHModeType.ShopSmash:
+                case BHModeType.ExCar:
                     mName = "Shop Smash";
 
                     desc += "Shop class just got a lot more brutal!\n";
                     desc += "Destroy the car in under 45 seconds!";
                     desc += "\n1 to 2 Players";
                     break;
-                case BHModeType.TetherBarrel:
+                case BHModeType.ExVolley:
                     mName = "Tether-Barrel";
 
                     desc += "Push the barrel back and forth with attacks!\n";
                     desc += "Whoever destroys the barrel wins!";
                     desc += "\n2 Players Only";
                     break;
-                case BHModeType.BashBall:
+                case BHModeType.ExBall:
                     mName = "Bash Ball";
 
                     desc += "Now is not the time to dodge!\n";

@@ -104,7 +104,7 @@ namespace CydeVex.Menu
 
             float backupY = position.Y;
 
-            spriteBatch.Draw(BHMainMenu.selections, position, BHMainMenu.ModesRects[ModeSelection.Credits], Color.White, 0f,
+            spriteBatch.Draw(BHMainMenu.selections, position, BHMainMenu.ModesRects[(int)BHModeType.HonorRoll], Color.White, 0f,
                 new Vector2(BHMainMenu.selections.Width * 0.5f, 0),1f,SpriteEffects.None,0);
 
             position.Y += 100;

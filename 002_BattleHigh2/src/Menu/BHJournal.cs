@@ -68,7 +68,7 @@ namespace CydeVex.Menu
 
             input.Update(gameTime);
 
-            if (ending != null) return;//ending should handle its own input
+            if (ending != null && Game.Components.Contains(ending)) return;//ending should handle its own input
 
             //exit when pressing attack or cancel
             if (input.CheckGamePadPress(Buttons.A) || input.CheckGamePadPress(Buttons.B))
@@ -182,7 +182,6 @@ namespace CydeVex.Menu
 
             if (ending != null)
             {
-                ending.Disposed += new EventHandler<EventArgs>(endingDisposed);
                 Game.Components.Add(ending);
             }
         }

@@ -14,6 +14,7 @@ using ProjectMercury;
 using ProjectMercury.Emitters;
 using ProjectMercury.Modifiers;
 using BattleHighLibrary.Characters;
+using static CydeVex.Menu.BHSaveLoad;
 
 
 namespace CydeVex
@@ -702,7 +703,7 @@ namespace CydeVex
                 var maxCombo = (long)(10000000 * winner.MaxCombo);
                 var padInput = winner.isAI ? winner.opponent.Input.Base : winner.Input.Base;
 
-                _scoreTallier.CountAndMathScore(realTime, maxHealth, (ulong)maxCombo, padInput, null);
+                _scoreTallier.Start(realTime, maxHealth, (ulong)maxCombo, padInput, null);
             }
         }
 
@@ -1322,22 +1323,22 @@ namespace CydeVex
                 Color color1, color2, color3 = color1 = color2 = Color.White;
                 switch (element)
                 {
-                    case BHFighterElement.Electric:
+                    case BHFighterElement.Lightning:
                         color1 = Color.Gold; color2 = Color.Goldenrod; color3 = Color.LightGoldenrodYellow;
                         break;
                     case BHFighterElement.Fire:
                         color1 = Color.Red; color2 = Color.Orange; color3 = Color.LightYellow;
                         break;
-                    case BHFighterElement.Ice:
+                    case BHFighterElement.Water:
                         color1 = Color.Cyan; color2 = Color.LightCyan; color3 = Color.Aquamarine;
                         break;
-                    case BHFighterElement.Light:
+                    case BHFighterElement.Air:
                         color1 = Color.Blue; color2 = Color.Aquamarine; color3 = Color.White;
                         break;
                     case BHFighterElement.Psychic:
                         color1 = Color.Magenta; color2 = Color.Red; color3 = Color.Crimson;
                         break;
-                    case BHFighterElement.Earth:
+                    case BHFighterElement.Rock:
                         color1 = Color.Green; color2 = Color.ForestGreen; color3 = Color.LimeGreen;
                         break;
                 }

@@ -104,7 +104,7 @@ namespace CydeVex.Menu
             BHAchievementSet.LoadAchievement(game.Content);
             foreach (BHAchievementSet.BHAchievement ach in BHAchievementSet.achievements)
             {
-                if (ach.charID >= 0 && ach.achievementID == BHAchievementSet.SandboxAchievements.BeatChallengeMode)
+                if (ach.charID >= 0 && ach.achievementID == 6 /* complete all challenges */)
                 {
                     if (ach.IsUnlocked() != null)
                     {

@@ -353,7 +353,7 @@ namespace CydeVex
 
         public override bool TestAttackInStage(int index, BHAttackParameters atk, ref Rectangle hitBox)
         {
-            if (atk.Strength == DamageAttribute.DontHit)
+            if (atk.Strength == BHAttackStrength.Throw)
             {
                 return false;
             }
@@ -367,9 +367,9 @@ namespace CydeVex
                 {
                     CarHit(ref atk, index, rectIndex, (carHealth[rectIndex] > 0));
 
-                    if (atk.Strength != DamageAttribute.NoAttribute)
+                    if (atk.Strength != BHAttackStrength.Projectile)
                     {
-                        fighters[index].attackState = AttackState.Frozen;
+                        fighters[index].attackState = 3;
                         fighters[index].freeze = atk.DamItems.Damage * 0.001f;
                         if (fighters[index].grounded > 0)
                         {

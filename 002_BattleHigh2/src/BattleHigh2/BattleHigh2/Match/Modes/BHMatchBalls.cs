@@ -188,7 +188,7 @@ namespace CydeVex
                     TriggerParticleInCam("Heavy", hitParticlePos);
                     _ballsHit++;
 
-                    if (atk.Strength == AtkStrength.StrongA)
+                    if (atk.Strength == BHAttackStrength.Heavy)
                         return true;
                 }
             }
@@ -271,7 +271,7 @@ namespace CydeVex
 
         public override void enterRoundEnd()
         {
-            fsm.ChangeState((int)FSM.ROUNDEND_ESTABLISH);
+            fsm.ChangeState(STATE_MATCH_END);
         }
 
         protected override void DetermineWinner()
@@ -315,7 +315,7 @@ namespace CydeVex
                 if (ball.textureName == FINAL)
                 {
                     ball.activityState = 3;
-                    fsm.ChangeState((int)FSM.NEXTLEVEL_ESTABLISH);
+                    fsm.ChangeState(STATE_ROUND_OUTRO);
                     fighters[0].ResetComboCounter(false);
                 }
             }
@@ -339,7 +339,7 @@ namespace CydeVex
                     ball.gravity.Y = 0.0f;
                     ball.speed.Y = 0.0f;
                 }
-                if (fsm.State == (int)BHMatch.FSM.ROUNDINTRO_ESTABLISH)
+                if (fsm.State == BHMatch.STATE_ROUND_INTRO)
                     PlayBounceSFX(ball);
             }
             ball.boundingBox.X = (int)ball.position.X;

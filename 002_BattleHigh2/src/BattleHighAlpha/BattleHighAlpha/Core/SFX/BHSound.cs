@@ -82,7 +82,7 @@ namespace CydeVex
         {
             AddSFXInstance(ref sfxList, sfx, 1f, 0f, 0f);
         }
-        public static void AddSFXInstance(ref List<SoundEffectInstance> sfxList, SoundEffect sfx, float vol, float pitch, float pan)
+        public static void AddSFXInstance(ref List<SoundEffectInstance> sfxList, SoundEffect sfx, float vol, float pitch, float pan = 0)
         {
             SoundEffectInstance instance;
             instance = sfx.CreateInstance();

@@ -88,8 +88,8 @@ namespace CydeVex
             atk = new BHAttackParameters();
 
             atk.ID = 3000;
-            atk.Strength = BHAttackStrength.MOUTH_STRONG;
-            atk.Target = BHAttackTargets.UP_LOW;
+            atk.Strength = BHAttackStrength.Heavy;
+            atk.Target = BHAttackTargets.Middle;
             atk.ID = 9999;
             atk.DamItems = new BHDamageParameters();
             atk.DamItems.Damage = 100f;
@@ -384,7 +384,7 @@ namespace CydeVex
 
         public override bool TestAttackInStage(int index, BHAttackParameters atk, ref Rectangle hitBox)
         {
-            if (atk.Strength == BHAttackStrength.NAN_CHARGED) return false;
+            if (atk.Strength == BHAttackStrength.Throw) return false;
             int rectInt = -1;
 
             if (hitBox.Intersects(rects[0]))

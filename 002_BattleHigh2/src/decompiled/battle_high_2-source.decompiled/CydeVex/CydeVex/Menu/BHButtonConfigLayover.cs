@@ -22,7 +22,7 @@ namespace CydeVex.Menu
 		private Dictionary<Microsoft.Xna.Framework.Input.Buttons, char> buttonToChar;
 		private BHMenuList list;
 		private Microsoft.Xna.Framework.Input.Buttons[] buttonList = new Microsoft.Xna.Framework.Input.Buttons[]{Microsoft.Xna.Framework.Input.Buttons.A, Microsoft.Xna.Framework.Input.Buttons.B, Microsoft.Xna.Framework.Input.Buttons.Y, Microsoft.Xna.Framework.Input.Buttons.X, Microsoft.Xna.Framework.Input.Buttons.LeftShoulder, Microsoft.Xna.Framework.Input.Buttons.LeftTrigger, Microsoft.Xna.Framework.Input.Buttons.RightShoulder, Microsoft.Xna.Framework.Input.Buttons.RightTrigger};
-		private BHInputButtons[] bhbList = new BHInputButtons[]{BHInputButtons.BUTTON_LIGHT_PUNCH, BHInputButtons.BUTTON_HEAVY_PUNCH, BHInputButtons.BUTTON_LIGHT_KICK, BHInputButtons.BUTTON_HEAVY_KICK, BHInputButtons.BUTTON_JUMP_ATTACK, BHInputButtons.BUTTON_THROW};
+		private BHInputButtons[] bhbList = new BHInputButtons[]{BHInputButtons.LPunch, BHInputButtons.HPunch, BHInputButtons.LKick, BHInputButtons.HKick, BHInputButtons.JAttack, BHInputButtons.Throw};
 		private string[] bhbNames = new string[]{"Light Punch:  ", "Heavy Punch:  ", "Light Kick:  ", "Heavy Kick:  ", "Jump Attack:  ", "Throw:  "};
 		public BHButtonConfigLayover(Game game, GameComponent parent, BHInput input) : base(game)
 		{
