@@ -67,6 +67,11 @@ namespace CydeVex.Menu
                     return;
                 }
             }
+            if (Keyboard.GetState().IsKeyDown(Keys.Enter))
+            {
+                PlayerAccepted(PlayerIndex.One, false, null);
+                return;
+            }
 
             if (_videoIsPlaying)
             {
@@ -133,7 +138,7 @@ namespace CydeVex.Menu
 
             this.Dispose();
             this.Game.Components.Remove(this);
-            BHRoot.usingAlternateKeyboard = null;
+            BHRoot.usingAlternateKeyboard = keyboard;
             BHRoot.extendedPlayerIndex = null;
 
             BHMainMenu MMenu = new BHMainMenu(this.Game);
