@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using CydeVex;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace BattleHigh2.Tests
+{
+    // Runs BHRoot as Program.Main does, frame by frame, with keys pressed through MonoGame's own keyboard state.
+    public sealed class GameRunner : IDisposable
+    {
+        static readonly FieldInfo KeysField = typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static);
+
+        public readonly BHRoot Game = new BHRoot();
+        public bool Exited;
+
+        public GameRunner()
+        {
+            // MonoGame shuts its sound system down with each game; open it again for this one.
+            FieldInfo soundState = typeof(SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
+            soundState.SetValue(null, Enum.ToObject(soundState.FieldType, 0));
+            SoundEffect.Initialize();
+            Game.Exiting += new EventHandler<EventArgs>((s, e) => Exited = true);
+            if (KeysField.GetValue(null) == null)
+                KeysField.SetValue(null, new List<Keys>());
+            Frames(5);
+        }
+
+        public void Frames(int count)
+        {
+            for (int i = 0; i < count && !Exited; i++)
+                Game.RunOneFrame();
+        }
+
+        public void Press(Keys key)
+        {
+            List<Keys> keys = (List<Keys>)KeysField.GetValue(null);
+            keys.Add(key);
+            Frames(2);
+            keys.Remove(key);
+            Frames(2);
+        }
+
+        public T Find<T>() where T : class
+        {
+            return Game.Components.OfType<T>().FirstOrDefault();
+        }
+
+        public static object Field(object owner, string name)
+        {
+            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        public void Dispose()
+        {
+            Game.Dispose();
+        }
+    }
+}
