@@ -1,0 +1,81 @@
+using System;
+using System.IO;
+using System.Threading;
+using CydeVex;
+using CydeVex.Menu;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Xunit;
+
+namespace BattleHigh2.Tests
+{
+    public class SaveLoadTests : IDisposable
+    {
+        readonly string dataHome = Path.Combine(Path.GetTempPath(), "bh2-save-" + Guid.NewGuid().ToString("N"));
+
+        public SaveLoadTests()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome);
+            BHRoot.ControllingPlayer = PlayerIndex.One;
+        }
+
+        public void Dispose()
+        {
+            Guide.SimulateTrialMode = true;
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
+            if (Directory.Exists(dataHome))
+                Directory.Delete(dataHome, true);
+        }
+
+        static void Run(BHSaveLoad saveLoad, bool save)
+        {
+            bool done = false;
+            saveLoad.LoadFinishAction = () => done = true;
+            Assert.True(saveLoad.RequestDevice(save));
+            for (int i = 0; i < 500 && !done; i++)
+                Thread.Sleep(10);
+            Assert.True(done);
+        }
+
+        string SaveFile
+        {
+            get { return Path.Combine(dataHome, "SavedGames", "BattleHigh2", "SaveData.xml"); }
+        }
+
+        [Fact]
+        public void SavedDataIsWrittenToAFileAndLoadedBackInTheFullGame()
+        {
+            Guide.SimulateTrialMode = false;
+            BHSaveLoad saveLoad = new BHSaveLoad();
+            Run(saveLoad, false);
+            BHSaveLoad.GameData.BGMVol = 37;
+            Run(saveLoad, true);
+            Assert.True(File.Exists(SaveFile), SaveFile);
+
+            BHSaveLoad.GameData.BGMVol = 0;
+            Run(saveLoad, false);
+            Assert.Equal(37, BHSaveLoad.GameData.BGMVol);
+        }
+
+        [Fact]
+        public void LoadingDataOfAnotherVersionOrInTrialStartsNewData()
+        {
+            Guide.SimulateTrialMode = false;
+            BHSaveLoad saveLoad = new BHSaveLoad();
+            Run(saveLoad, false);
+            BHSaveLoad.GameData.BGMVol = 37;
+            BHSaveLoad.GameData.Version = 0.5f;
+            Run(saveLoad, true);
+
+            Run(saveLoad, false);
+            Assert.Equal(BHSaveLoad.Version, BHSaveLoad.GameData.Version);
+            Assert.NotEqual(37, BHSaveLoad.GameData.BGMVol);
+
+            BHSaveLoad.GameData.BGMVol = 37;
+            Run(saveLoad, true);
+            Guide.SimulateTrialMode = true;
+            Run(saveLoad, false);
+            Assert.NotEqual(37, BHSaveLoad.GameData.BGMVol);
+        }
+    }
+}
