@@ -385,7 +385,7 @@ namespace CydeVex.Characters
         public override bool CheckGamePadPress(Buttons button)
         {
             bool returnBool = false;
-            if (preKeyState.IsKeyUp(buttonToKeyDict[button]) && curKeyState.IsKeyDown(buttonToKeyDict[button]))
+            if (buttonToKeyDict.ContainsKey(button) && preKeyState.IsKeyUp(buttonToKeyDict[button]) && curKeyState.IsKeyDown(buttonToKeyDict[button]))
             {
                 returnBool = true;
             }
