@@ -16,6 +16,9 @@ namespace BattleHigh2.Tests
     public sealed class GameRunner : IDisposable
     {
         static readonly FieldInfo KeysField = typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static);
+        static readonly FieldInfo Accumulated = typeof(Game).GetField("_accumulatedElapsedTime", BindingFlags.NonPublic | BindingFlags.Instance);
+        static readonly FieldInfo PreviousTicks = typeof(Game).GetField("_previousTicks", BindingFlags.NonPublic | BindingFlags.Instance);
+        static readonly FieldInfo Timer = typeof(Game).GetField("_gameTimer", BindingFlags.NonPublic | BindingFlags.Instance);
 
         public readonly BHRoot Game = new BHRoot();
         public bool Exited;
@@ -27,6 +30,7 @@ namespace BattleHigh2.Tests
             soundState.SetValue(null, Enum.ToObject(soundState.FieldType, 0));
             SoundEffect.Initialize();
             Game.Exiting += new EventHandler<EventArgs>((s, e) => Exited = true);
+            Game.InactiveSleepTime = TimeSpan.Zero;
             if (KeysField.GetValue(null) == null)
                 KeysField.SetValue(null, new List<Keys>());
             Frames(5);
@@ -35,7 +39,14 @@ namespace BattleHigh2.Tests
         public void Frames(int count)
         {
             for (int i = 0; i < count && !Exited; i++)
+            {
+                // Exactly one fixed 1/60 s update a frame, however fast or slow this machine runs it.
+                System.Diagnostics.Stopwatch timer = (System.Diagnostics.Stopwatch)Timer.GetValue(Game);
+                if (timer != null)
+                    PreviousTicks.SetValue(Game, timer.Elapsed.Ticks);
+                Accumulated.SetValue(Game, Game.TargetElapsedTime);
                 Game.RunOneFrame();
+            }
         }
 
         public void Press(Keys key)

@@ -278,6 +278,7 @@ namespace CydeVex.Menu
                         }
                     }
                     
+                    Game.Components.Remove(this); // MonoGame's Dispose, unlike XNA's, leaves the component in Game.Components
                     Dispose();
                 }
             }
