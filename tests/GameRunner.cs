@@ -18,6 +18,7 @@ namespace BattleHigh2.Tests
         static readonly FieldInfo KeysField = typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static);
         static readonly FieldInfo Accumulated = typeof(Game).GetField("_accumulatedElapsedTime", BindingFlags.NonPublic | BindingFlags.Instance);
         static readonly FieldInfo PreviousTicks = typeof(Game).GetField("_previousTicks", BindingFlags.NonPublic | BindingFlags.Instance);
+        static readonly MethodInfo RunQueuedGraphicsWork = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static);
         static readonly FieldInfo Timer = typeof(Game).GetField("_gameTimer", BindingFlags.NonPublic | BindingFlags.Instance);
 
         public readonly BHRoot Game = new BHRoot();
@@ -46,6 +47,8 @@ namespace BattleHigh2.Tests
                     PreviousTicks.SetValue(Game, timer.Elapsed.Ticks);
                 Accumulated.SetValue(Game, Game.TargetElapsedTime);
                 Game.RunOneFrame();
+                // What the platform's run loop does between frames: graphics work that loading threads queued.
+                RunQueuedGraphicsWork.Invoke(null, null);
             }
         }
 

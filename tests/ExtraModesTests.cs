@@ -1,0 +1,220 @@
+using System;
+using System.IO;
+using System.Reflection;
+using BattleHighLibrary.Stages;
+using BattleHighLibraryTwo;
+using CydeVex;
+using CydeVex.Characters;
+using CydeVex.Menu;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace BattleHigh2.Tests
+{
+    // Challenge and Extracurriculars: full game only, so each test's own call leaves the trial.
+    public class ExtraModesTests : IDisposable
+    {
+        readonly string dataHome = Path.Combine(Path.GetTempPath(), "bh2-extra-" + Guid.NewGuid().ToString("N"));
+
+        public ExtraModesTests()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome); // fresh game data, as on a first start
+            BHRoot.GlobalSaveLoad = null;
+            Guide.SimulateTrialMode = false;
+            BHMatch.observer = null; // a program starts without one; an earlier game of this process may have left one
+            BHMatchBalls.level = -1;
+        }
+
+        public void Dispose()
+        {
+            Guide.SimulateTrialMode = true;
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
+            if (Directory.Exists(dataHome))
+                Directory.Delete(dataHome, true);
+        }
+
+        static GameRunner FullGame(BHModeType mode)
+        {
+            GameRunner run = new GameRunner();
+            run.Press(Keys.Enter);
+            BHMenuList list = (BHMenuList)GameRunner.Field(run.Find<BHMainMenu>(), "modeList");
+            for (int i = 0; i < 20 && list.CurrentChoice != (int)mode; i++)
+                run.Press(Keys.S);
+            run.Press(Keys.Enter);
+            return run;
+        }
+
+        static T WaitFor<T>(GameRunner run, params Keys[] mash) where T : class
+        {
+            for (int i = 0; i < 800 && run.Find<T>() == null; i++)
+                if (mash.Length > 0) run.Press(mash[i % mash.Length]); else run.Frames(1);
+            Assert.NotNull(run.Find<T>());
+            return run.Find<T>();
+        }
+
+        // Character select (J: Jiro, palette A), stage select (J), then the loader builds the match.
+        static T PickJiroAndStage<T>(GameRunner run) where T : BHMatch
+        {
+            WaitFor<BHCharSelect>(run);
+            run.Press(Keys.J);
+            WaitFor<BHStageSelect>(run);
+            run.Press(Keys.J);
+            return WaitFor<T>(run);
+        }
+
+        static BHFighterBase[] Fighters(BHMatch match)
+        {
+            return (BHFighterBase[])GameRunner.Field(match, "fighters");
+        }
+
+        static void SetField(object owner, string name, object value)
+        {
+            owner.GetType().BaseType.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(owner, value);
+        }
+
+        [Fact]
+        public void ExtracurricularsMinigamesStartAndPlayToTheirScore()
+        {
+            using (GameRunner run = FullGame(BHModeType.Extracurriculars))
+            {
+                // Shop Smash: one player hits the car until the clock runs out; the tally's total is recorded as the high score.
+                BHSaveLoad.GameData.CarGameScores[BHCharSelect.JIRO_INDEX] = 0; // below any score (new data holds 100000000)
+                run.Press(Keys.J);
+                BHMatchCar car = PickJiroAndStage<BHMatchCar>(run);
+                BHFighterBase jiro = Fighters(car)[0];
+                for (int i = 0; i < 400 && jiro.Score == 0; i++)
+                    run.Press(i % 20 < 5 ? Keys.D : Keys.I);
+                Assert.True(jiro.Score > 0, "the car took no hit");
+                SetField(car, "timer", 0.5f);
+                WaitFor<BHCharSelect>(run);
+                Assert.Equal(jiro.Score, BHSaveLoad.GameData.CarGameScores[BHCharSelect.JIRO_INDEX]);
+
+                // Tether-Barrel: two players only; the second stands idle (the loader's fake input) while the first hits the barrel.
+                run.Press(Keys.Back);
+                WaitFor<BHMiniGameSelect>(run);
+                run.Press(Keys.D);
+                run.Press(Keys.J);
+                WaitFor<BHCharSelect>(run);
+                BHFighterData data0 = new BHFighterData(), data1 = new BHFighterData();
+                BHCharSelect.CreateData(ref data0, BHCharSelect.JIRO_INDEX, 0);
+                BHCharSelect.CreateData(ref data1, BHCharSelect.SHINJI_INDEX, 0);
+                BHStageSelect.chosenIndex = 0;
+                run.Game.Components.Clear();
+                run.Game.Components.Add(new BHPreMatchLoader(run.Game, BHModeType.ExVolley, data0, data1, false));
+                jiro = Fighters(WaitFor<BHMatchVolley>(run))[0];
+                for (int i = 0; i < 600 && jiro.Score == 0; i++)
+                    run.Press(i % 20 < 5 ? Keys.D : Keys.I);
+                Assert.True(jiro.Score > 0, "the barrel took no hit");
+
+                // Bash Ball, level 1: the player bats balls until the final one ends the level and records its score.
+                run.Game.Components.Clear();
+                run.Game.Components.Add(new BHMiniGameSelect(run.Game));
+                run.Press(Keys.D);
+                run.Press(Keys.D);
+                run.Press(Keys.J);
+                run.Press(Keys.S);
+                run.Press(Keys.J);
+                Assert.Equal(1, BHMatchBalls.level);
+                BHSaveLoad.GameData.BallGameScores[1] = 0;
+                jiro = Fighters(PickJiroAndStage<BHMatchBalls>(run))[0];
+                WaitFor<BHCharSelect>(run, Keys.I, Keys.U);
+                Assert.True(jiro.Score > 0, "no ball was hit");
+                Assert.Equal(jiro.Score, BHSaveLoad.GameData.BallGameScores[1]);
+            }
+        }
+
+        [Fact]
+        public void ChallengeComboIsCompletedAgainstTheDummyAndRecorded()
+        {
+            using (GameRunner run = FullGame(BHModeType.Challenge))
+            {
+                WaitFor<BHCharSelect>(run);
+                run.Press(Keys.J); // player 1: Jiro; the same pad then picks the dummy
+                PickJiroAndStage<BHMatch>(run);
+                Assert.Equal(BHModeType.Challenge, BHMatch.observer.ModeType);
+                bool[] done = BHSaveLoad.GameData.CharacterData[BHCharSelect.JIRO_INDEX].challengesCompleted;
+                for (int i = 0; i < 400 && !done[0]; i++)
+                    run.Press(i % 20 < 5 ? Keys.D : Keys.U); // challenge 1: Light Punch
+                Assert.True(done[0]);
+                Assert.False(done[1]);
+            }
+        }
+
+        [Fact]
+        public void AChallengeCountsOnlyItsMovesInOrder()
+        {
+            using (GameRunner run = new GameRunner())
+            {
+                run.Press(Keys.Enter);
+                BHFighterExtras jiro = run.Game.Content.Load<BHFighterExtras>(@"Characters\Jiro\PlayerData\JiroExtra");
+                GameObserver observer = new GameObserver(BHModeType.Challenge, run.Game, jiro);
+                bool[] done = BHSaveLoad.GameData.CharacterData[BHCharSelect.JIRO_INDEX].challengesCompleted;
+                for (int i = 0; i < 13; i++)
+                    observer.skipChallenge(true); // challenge 14: Light Punch, Projectile (Light)
+
+                BHComboCounter.ChallengeComboList[0].AddRange(new[] { 1030, 124 });
+                for (int i = 0; i < 120; i++)
+                    observer.Update(new GameTime());
+                Assert.False(done[13]);
+
+                BHComboCounter.ChallengeComboList[0].Add(1030);
+                for (int i = 0; i < 120; i++)
+                    observer.Update(new GameTime());
+                Assert.True(done[13]);
+                Assert.Empty(BHComboCounter.ChallengeComboList[0]);
+            }
+        }
+
+        [Fact]
+        public void ScoreTallyCountsUpEachBonusAndHandsOnTheTotal()
+        {
+            using (GameRunner run = new GameRunner())
+            {
+                run.Press(Keys.Enter);
+                BHScoreTallier tally = new BHScoreTallier(run.Game);
+                ulong handedOn = 0;
+                tally.finishAction = () => handedOn = tally.TotalScore;
+                run.Game.Components.Add(tally);
+                tally.Start(100, 20000, 3000000, new BHInput(run.Game, PlayerIndex.One), null);
+                for (int i = 0; i < 1000 && !tally.finished; i++)
+                    run.Frames(1);
+                Assert.True(tally.finished);
+                Assert.Equal(3020100ul, handedOn);
+                Assert.DoesNotContain(tally, run.Game.Components);
+            }
+        }
+
+        [Theory]
+        [InlineData(0)]
+        [InlineData(1)]
+        [InlineData(2)]
+        [InlineData(3)]
+        [InlineData(4)]
+        [InlineData(5)]
+        [InlineData(6)]
+        [InlineData(7)]
+        public void EachBallLevelLoadsAndSetsUpItsBalls(int level)
+        {
+            using (GameRunner run = new GameRunner())
+            {
+                run.Press(Keys.Enter);
+                BHMatchBalls.level = level;
+                BHFighterData data = new BHFighterData();
+                BHCharSelect.CreateData(ref data, BHCharSelect.JIRO_INDEX, 0);
+                BHStageSelect.chosenIndex = 0;
+                run.Game.Components.Clear();
+                run.Game.Components.Add(new BHPreMatchLoader(run.Game, BHModeType.ExBall, data, data, false));
+                BHMatchBalls match = WaitFor<BHMatchBalls>(run);
+                BHBallParameters[] balls = (BHBallParameters[])GameRunner.Field(match, "_ballOrder");
+                Assert.Equal(BHMatchBalls.FINAL, balls[balls.Length - 1].textureName);
+                for (int i = 0; i < balls.Length - 1; i++)
+                {
+                    Assert.True(balls[i].position.X > Fighters(match)[0].Position.X, "ball " + i + " starts behind the player");
+                    Assert.True(balls[i].boundingBox.Width > 0 && balls[i].entryTime > 0);
+                }
+            }
+        }
+    }
+}
