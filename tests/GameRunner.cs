@@ -23,6 +23,7 @@ namespace BattleHigh2.Tests
 
         public readonly BHRoot Game = new BHRoot();
         public bool Exited;
+        int frame;
 
         public GameRunner()
         {
@@ -46,6 +47,8 @@ namespace BattleHigh2.Tests
                 if (timer != null)
                     PreviousTicks.SetValue(Game, timer.Elapsed.Ticks);
                 Accumulated.SetValue(Game, Game.TargetElapsedTime);
+                if (++frame % 10 != 0)
+                    Game.SuppressDraw(); // software GL under Xvfb is slow: draw one frame in ten
                 Game.RunOneFrame();
                 // What the platform's run loop does between frames: graphics work that loading threads queued.
                 RunQueuedGraphicsWork.Invoke(null, null);
