@@ -76,6 +76,13 @@ namespace BattleHigh2.Tests
 
         public void Dispose()
         {
+            // A match the game removed without disposing is finalized by MonoGame's GameComponent, and its
+            // Dispose needs its game: let that happen while this game still stands, not after.
+            CydeVex.Characters.BHFighterBase.Match = null;
+            CydeVex.BHMatch.dialogue = null;
+            CydeVex.BHMatch.observer = null;
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             Game.Dispose();
         }
     }
