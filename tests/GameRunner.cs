@@ -52,6 +52,10 @@ namespace BattleHigh2.Tests
                 Game.RunOneFrame();
                 // What the platform's run loop does between frames: graphics work that loading threads queued.
                 RunQueuedGraphicsWork.Invoke(null, null);
+                // MonoGame finalizes a component the game left undisposed, and a match's Dispose needs its game,
+                // which is gone by then in a test process that runs many games: no match is finalized.
+                if (CydeVex.Characters.BHFighterBase.Match != null)
+                    GC.SuppressFinalize(CydeVex.Characters.BHFighterBase.Match);
             }
         }
 
@@ -76,13 +80,6 @@ namespace BattleHigh2.Tests
 
         public void Dispose()
         {
-            // A match the game removed without disposing is finalized by MonoGame's GameComponent, and its
-            // Dispose needs its game: let that happen while this game still stands, not after.
-            CydeVex.Characters.BHFighterBase.Match = null;
-            CydeVex.BHMatch.dialogue = null;
-            CydeVex.BHMatch.observer = null;
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
             Game.Dispose();
         }
     }
