@@ -68,6 +68,16 @@ namespace BattleHigh2.Tests
             Frames(2);
         }
 
+        // Moves the main menu's wheel down to the mode and chooses it with Start, as a player does.
+        public void ChooseMode(CydeVex.Menu.BHModeType mode)
+        {
+            CydeVex.Menu.BHMenuList modes = (CydeVex.Menu.BHMenuList)Field(Find<CydeVex.Menu.BHMainMenu>(), "modeList");
+            for (int i = 0; i < 20 && modes.CurrentChoice != (int)mode; i++)
+                Press(Keys.S);
+            Assert.Equal((int)mode, modes.CurrentChoice);
+            Press(Keys.Enter);
+        }
+
         public T Find<T>() where T : class
         {
             return Game.Components.OfType<T>().FirstOrDefault();

@@ -45,11 +45,6 @@ namespace BattleHigh2.Tests
             run.Press(key);
         }
 
-        static void ChooseMode(GameRunner run, BHModeType mode)
-        {
-            Choose(run, (BHMenuList)GameRunner.Field(run.Find<BHMainMenu>(), "modeList"), (int)mode, Keys.Enter);
-        }
-
         static void WaitForStorage()
         {
             for (int i = 0; i < 500 && (bool)GameRunner.Field(BHRoot.GlobalSaveLoad, "deviceRequest"); i++)
@@ -64,7 +59,7 @@ namespace BattleHigh2.Tests
             {
                 run.Press(Keys.Enter);
                 BHRoot.ControllingPlayer = PlayerIndex.One; // the signed-in profile, as a gamepad player; keyboard play (One + 10) may not save
-                ChooseMode(run, BHModeType.Options);
+                run.ChooseMode(BHModeType.Options);
                 BHMenuList list = (BHMenuList)GameRunner.Field(run.Find<BHOptionsMenu>(), "menuList");
                 Choose(run, list, 6, Keys.J); // Load: no file yet, new data
                 WaitForStorage();
@@ -107,7 +102,7 @@ namespace BattleHigh2.Tests
                 run.Press(Keys.Enter);
                 BHSaveLoad.GameData.CharacterData[0].usedOnce.unlocked = false; // Jiro played: his backstory
                 BHSaveLoad.GameData.CharacterData[0].completedArcade.unlocked = false; // his arcade done: his ending
-                ChooseMode(run, BHModeType.Journal);
+                run.ChooseMode(BHModeType.Journal);
                 Assert.NotNull(run.Find<BHJournal>());
 
                 run.Press(Keys.Enter); // entry 1, Welcome: an image
@@ -155,7 +150,7 @@ namespace BattleHigh2.Tests
                 run.Press(Keys.Enter);
                 foreach (BHModeType mode in new[] { BHModeType.Journal, BHModeType.Extracurriculars })
                 {
-                    ChooseMode(run, mode);
+                    run.ChooseMode(mode);
                     Assert.NotNull(run.Find<BHDemoReminder>());
                     Assert.NotNull(run.Find<BHMainMenu>());
                     for (int i = 0; i < 300 && run.Find<BHDemoReminder>() != null; i++)

@@ -7,15 +7,6 @@ namespace BattleHigh2.Tests
 {
     public class TitleAndMenuTests
     {
-        static void ChooseMode(GameRunner run, BHModeType mode)
-        {
-            BHMenuList modes = (BHMenuList)GameRunner.Field(run.Find<BHMainMenu>(), "modeList");
-            for (int i = 0; i < 20 && modes.CurrentChoice != (int)mode; i++)
-                run.Press(Keys.S);
-            Assert.Equal((int)mode, modes.CurrentChoice);
-            run.Press(Keys.Enter);
-        }
-
         [Fact]
         public void EnterAtTheTitleOpensTheMainMenuWithKeyboardPlay()
         {
@@ -36,11 +27,11 @@ namespace BattleHigh2.Tests
             using (GameRunner run = new GameRunner())
             {
                 run.Press(Keys.Enter);
-                ChooseMode(run, BHModeType.Challenge);
+                run.ChooseMode(BHModeType.Challenge);
                 Assert.NotNull(run.Find<BHDemoReminder>());
                 Assert.NotNull(run.Find<BHMainMenu>());
 
-                ChooseMode(run, BHModeType.Options);
+                run.ChooseMode(BHModeType.Options);
                 Assert.Null(run.Find<BHMainMenu>());
                 Assert.NotNull(run.Find<BHOptionsMenu>());
             }
@@ -52,7 +43,7 @@ namespace BattleHigh2.Tests
             using (GameRunner run = new GameRunner())
             {
                 run.Press(Keys.Enter);
-                ChooseMode(run, BHModeType.Exit);
+                run.ChooseMode(BHModeType.Exit);
                 Assert.True(run.Exited);
             }
         }
