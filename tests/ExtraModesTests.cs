@@ -39,34 +39,18 @@ namespace BattleHigh2.Tests
         {
             GameRunner run = new GameRunner();
             run.Press(Keys.Enter);
-            BHMenuList list = (BHMenuList)GameRunner.Field(run.Find<BHMainMenu>(), "modeList");
-            for (int i = 0; i < 20 && list.CurrentChoice != (int)mode; i++)
-                run.Press(Keys.S);
-            run.Press(Keys.Enter);
+            run.ChooseMode(mode);
             return run;
-        }
-
-        static T WaitFor<T>(GameRunner run, params Keys[] mash) where T : class
-        {
-            for (int i = 0; i < 800 && run.Find<T>() == null; i++)
-                if (mash.Length > 0) run.Press(mash[i % mash.Length]); else run.Frames(1);
-            Assert.NotNull(run.Find<T>());
-            return run.Find<T>();
         }
 
         // Character select (J: Jiro, palette A), stage select (J), then the loader builds the match.
         static T PickJiroAndStage<T>(GameRunner run) where T : BHMatch
         {
-            WaitFor<BHCharSelect>(run);
+            run.WaitFor<BHCharSelect>();
             run.Press(Keys.J);
-            WaitFor<BHStageSelect>(run);
+            run.WaitFor<BHStageSelect>();
             run.Press(Keys.J);
-            return WaitFor<T>(run);
-        }
-
-        static BHFighterBase[] Fighters(BHMatch match)
-        {
-            return (BHFighterBase[])GameRunner.Field(match, "fighters");
+            return run.WaitFor<T>();
         }
 
         static void SetField(object owner, string name, object value)
@@ -83,27 +67,27 @@ namespace BattleHigh2.Tests
                 BHSaveLoad.GameData.CarGameScores[BHCharSelect.JIRO_INDEX] = 0; // below any score (new data holds 100000000)
                 run.Press(Keys.J);
                 BHMatchCar car = PickJiroAndStage<BHMatchCar>(run);
-                BHFighterBase jiro = Fighters(car)[0];
+                BHFighterBase jiro = GameRunner.Fighters(car)[0];
                 for (int i = 0; i < 400 && jiro.Score == 0; i++)
                     run.Press(i % 20 < 5 ? Keys.D : Keys.I);
                 Assert.True(jiro.Score > 0, "the car took no hit");
                 SetField(car, "timer", 0.5f);
-                WaitFor<BHCharSelect>(run);
+                run.WaitFor<BHCharSelect>();
                 Assert.Equal(jiro.Score, BHSaveLoad.GameData.CarGameScores[BHCharSelect.JIRO_INDEX]);
 
                 // Tether-Barrel: two players only; the second stands idle (the loader's fake input) while the first hits the barrel.
                 run.Press(Keys.Back);
-                WaitFor<BHMiniGameSelect>(run);
+                run.WaitFor<BHMiniGameSelect>();
                 run.Press(Keys.D);
                 run.Press(Keys.J);
-                WaitFor<BHCharSelect>(run);
+                run.WaitFor<BHCharSelect>();
                 BHFighterData data0 = new BHFighterData(), data1 = new BHFighterData();
                 BHCharSelect.CreateData(ref data0, BHCharSelect.JIRO_INDEX, 0);
                 BHCharSelect.CreateData(ref data1, BHCharSelect.SHINJI_INDEX, 0);
                 BHStageSelect.chosenIndex = 0;
                 run.Game.Components.Clear();
                 run.Game.Components.Add(new BHPreMatchLoader(run.Game, BHModeType.ExVolley, data0, data1, false));
-                jiro = Fighters(WaitFor<BHMatchVolley>(run))[0];
+                jiro = GameRunner.Fighters(run.WaitFor<BHMatchVolley>())[0];
                 for (int i = 0; i < 600 && jiro.Score == 0; i++)
                     run.Press(i % 20 < 5 ? Keys.D : Keys.I);
                 Assert.True(jiro.Score > 0, "the barrel took no hit");
@@ -118,8 +102,8 @@ namespace BattleHigh2.Tests
                 run.Press(Keys.J);
                 Assert.Equal(1, BHMatchBalls.level);
                 BHSaveLoad.GameData.BallGameScores[1] = 0;
-                jiro = Fighters(PickJiroAndStage<BHMatchBalls>(run))[0];
-                WaitFor<BHCharSelect>(run, Keys.I, Keys.U);
+                jiro = GameRunner.Fighters(PickJiroAndStage<BHMatchBalls>(run))[0];
+                run.WaitFor<BHCharSelect>(Keys.I, Keys.U);
                 Assert.True(jiro.Score > 0, "no ball was hit");
                 Assert.Equal(jiro.Score, BHSaveLoad.GameData.BallGameScores[1]);
             }
@@ -130,7 +114,7 @@ namespace BattleHigh2.Tests
         {
             using (GameRunner run = FullGame(BHModeType.Challenge))
             {
-                WaitFor<BHCharSelect>(run);
+                run.WaitFor<BHCharSelect>();
                 run.Press(Keys.J); // player 1: Jiro; the same pad then picks the dummy
                 PickJiroAndStage<BHMatch>(run);
                 Assert.Equal(BHModeType.Challenge, BHMatch.observer.ModeType);
@@ -206,12 +190,12 @@ namespace BattleHigh2.Tests
                 BHStageSelect.chosenIndex = 0;
                 run.Game.Components.Clear();
                 run.Game.Components.Add(new BHPreMatchLoader(run.Game, BHModeType.ExBall, data, data, false));
-                BHMatchBalls match = WaitFor<BHMatchBalls>(run);
+                BHMatchBalls match = run.WaitFor<BHMatchBalls>();
                 BHBallParameters[] balls = (BHBallParameters[])GameRunner.Field(match, "_ballOrder");
                 Assert.Equal(BHMatchBalls.FINAL, balls[balls.Length - 1].textureName);
                 for (int i = 0; i < balls.Length - 1; i++)
                 {
-                    Assert.True(balls[i].position.X > Fighters(match)[0].Position.X, "ball " + i + " starts behind the player");
+                    Assert.True(balls[i].position.X > GameRunner.Fighters(match)[0].Position.X, "ball " + i + " starts behind the player");
                     Assert.True(balls[i].boundingBox.Width > 0 && balls[i].entryTime > 0);
                 }
             }

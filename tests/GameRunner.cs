@@ -78,6 +78,20 @@ namespace BattleHigh2.Tests
             Press(Keys.Enter);
         }
 
+        // Runs frames, pressing the given keys in turn if any, until a component of that type is there.
+        public T WaitFor<T>(params Keys[] mash) where T : class
+        {
+            for (int i = 0; i < 2000 && Find<T>() == null; i++)
+                if (mash.Length > 0) Press(mash[i % mash.Length]); else Frames(1);
+            Assert.NotNull(Find<T>());
+            return Find<T>();
+        }
+
+        public static CydeVex.Characters.BHFighterBase[] Fighters(BHMatch match)
+        {
+            return (CydeVex.Characters.BHFighterBase[])Field(match, "fighters");
+        }
+
         public T Find<T>() where T : class
         {
             return Game.Components.OfType<T>().FirstOrDefault();

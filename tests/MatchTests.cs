@@ -20,16 +20,7 @@ namespace BattleHigh2.Tests
             BHStageSelect.chosenIndex = 0;
             run.Game.Components.Clear();
             run.Game.Components.Add(new BHPreMatchLoader(run.Game, mode, data0, data1, false));
-            for (int i = 0; i < 2000 && run.Find<BHMatch>() == null; i++)
-                run.Frames(1);
-            BHMatch match = run.Find<BHMatch>();
-            Assert.NotNull(match);
-            return match;
-        }
-
-        static BHFighterBase[] Fighters(BHMatch match)
-        {
-            return (BHFighterBase[])GameRunner.Field(match, "fighters");
+            return run.WaitFor<BHMatch>();
         }
 
         [Fact]
@@ -38,7 +29,7 @@ namespace BattleHigh2.Tests
             using (GameRunner run = new GameRunner())
             {
                 BHMatch match = StartMatch(run, BHModeType.Arcade, BHCharSelect.JIRO_INDEX, BHCharSelect.SHINJI_INDEX);
-                BHFighterBase[] fighters = Fighters(match);
+                BHFighterBase[] fighters = GameRunner.Fighters(match);
                 for (int i = 0; i < 40000 && run.Find<BHWinScreen>() == null && run.Find<BHMatch>() != null; i++)
                     run.Frames(1);
 
@@ -57,7 +48,7 @@ namespace BattleHigh2.Tests
                 {
                     using (GameRunner run = new GameRunner())
                     {
-                        BHFighterBase[] fighters = Fighters(StartMatch(run, BHModeType.Arcade, BHCharSelect.JIRO_INDEX, c));
+                        BHFighterBase[] fighters = GameRunner.Fighters(StartMatch(run, BHModeType.Arcade, BHCharSelect.JIRO_INDEX, c));
                         for (int i = 0; i < 6000 && fighters[0].Health >= BHFighterBase.Max_Health; i++)
                             run.Frames(1);
                         Assert.True(fighters[0].Health < BHFighterBase.Max_Health, "fighter " + c + " landed no hit");

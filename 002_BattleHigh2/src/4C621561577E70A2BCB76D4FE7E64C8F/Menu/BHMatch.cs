@@ -925,6 +925,8 @@ namespace CydeVex
             
             if (modeType != BHModeType.Training && modeType != BHModeType.Challenge)
                 timer -= elapsedSeconds;            
+            else if (modeType == BHModeType.Training && Match.BHRecorder.instance == null)
+                Game.Components.Add(Match.BHRecorder.GetInstance(Game, fighters[0], gameTime));
 
 
             #region Updates for Fighters
