@@ -52,10 +52,10 @@ namespace BattleHigh2.Tests
                 Game.RunOneFrame();
                 // What the platform's run loop does between frames: graphics work that loading threads queued.
                 RunQueuedGraphicsWork.Invoke(null, null);
-                // MonoGame finalizes a component the game left undisposed, and a match's Dispose needs its game,
-                // which is gone by then in a test process that runs many games: no match is finalized.
-                if (CydeVex.Characters.BHFighterBase.Match != null)
-                    GC.SuppressFinalize(CydeVex.Characters.BHFighterBase.Match);
+                // MonoGame finalizes a component the game left undisposed, and the game's components' Dispose needs
+                // their game, which is gone by then in a test process that runs many games: none is finalized.
+                foreach (IGameComponent component in Game.Components)
+                    GC.SuppressFinalize(component);
             }
         }
 

@@ -1,9 +1,14 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using BattleHighLibraryTwo.Input;
 using CydeVex;
 using CydeVex.Characters;
 using CydeVex.Match;
 using CydeVex.Menu;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace BattleHigh2.Tests
@@ -21,6 +26,30 @@ namespace BattleHigh2.Tests
             run.Game.Components.Clear();
             run.Game.Components.Add(new BHPreMatchLoader(run.Game, mode, data0, data1, false));
             return run.WaitFor<BHMatch>();
+        }
+
+        static readonly FieldInfo Timer = typeof(BHMatch).GetField("timer", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        // Lets each round's clock run out as soon as play starts, with the given fighter a little healthier.
+        static void TimeOutRounds(GameRunner run, BHMatch match, int healthier)
+        {
+            BHFighterBase[] fighters = GameRunner.Fighters(match);
+            for (int i = 0; i < 20000 && run.Game.Components.Contains(match); i++)
+            {
+                if (match.IsInGamePlay && (float)Timer.GetValue(match) > 0.1f)
+                {
+                    fighters[1 - healthier].Health = fighters[healthier].Health - 10;
+                    Timer.SetValue(match, 0.05f);
+                }
+                run.Frames(1);
+            }
+        }
+
+        static void PassWinScreen(GameRunner run)
+        {
+            run.WaitFor<BHWinScreen>();
+            for (int i = 0; i < 20 && run.Find<BHWinScreen>() != null; i++)
+                run.Press(Keys.Enter);
         }
 
         [Fact]
@@ -58,6 +87,158 @@ namespace BattleHigh2.Tests
             finally
             {
                 Guide.SimulateTrialMode = true;
+            }
+        }
+
+        [Fact]
+        public void TrainingRecordsPlayerOnesPressesAndTheRecordPlaysThemBack()
+        {
+            using (GameRunner run = new GameRunner())
+            {
+                StartMatch(run, BHModeType.Training, BHCharSelect.JIRO_INDEX, BHCharSelect.SHINJI_INDEX);
+                run.Frames(2);
+                BHRecorder recorder = run.Find<BHRecorder>();
+                Assert.NotNull(recorder);
+                run.Press(Keys.U);
+
+                List<BHRecordMoment> moments = (List<BHRecordMoment>)GameRunner.Field(recorder, "_inputTimes");
+                Assert.Equal(new[] { true, false }, moments.Select(m => m.down));
+                Assert.True(moments[1].time > moments[0].time && moments[0].time > 0);
+
+                BHFakeInput fake = new BHFakeInput(run.Game);
+                BHRecordPlayer player = new BHRecordPlayer(fake, null);
+                player.AssignNewSet(new GameTime(), moments.ToArray());
+                player.Update(1, new GameTime(System.TimeSpan.FromMilliseconds(moments[0].time + 1), System.TimeSpan.Zero));
+                Assert.Equal(BHFakeInputState.WillPress, fake.GetBtnState(moments[0].button));
+            }
+        }
+
+        [Fact]
+        public void TimeOutGivesTheRoundToTheHealthierFighterAndATieToNeither()
+        {
+            using (GameRunner run = new GameRunner())
+            {
+                BHMatch match = StartMatch(run, BHModeType.Versus, BHCharSelect.JIRO_INDEX, BHCharSelect.SHINJI_INDEX);
+                BHFighterBase[] fighters = GameRunner.Fighters(match);
+                for (int round = 0; round < 2; round++)
+                {
+                    for (int i = 0; i < 3000 && !match.IsInGamePlay; i++)
+                        run.Frames(1);
+                    if (round == 0)
+                        fighters[1].Health = 900;
+                    Timer.SetValue(match, 0.05f);
+                    for (int i = 0; i < 3000 && match.IsInGamePlay; i++)
+                        run.Frames(1);
+                    for (int i = 0; i < 3000 && !match.IsInGamePlay; i++)
+                        run.Frames(1);
+                    Assert.Equal(1, fighters[0].Wins);
+                    Assert.Equal(0, fighters[1].Wins);
+                }
+            }
+        }
+
+        [Fact]
+        public void ABlockedAttackDoesNoDamageWhereTheSameAttackHits()
+        {
+            using (GameRunner run = new GameRunner())
+            {
+                BHFighterBase[] fighters = GameRunner.Fighters(StartMatch(run, BHModeType.Training, BHCharSelect.JIRO_INDEX, BHCharSelect.SHINJI_INDEX));
+                BHFakeInput dummy = (BHFakeInput)fighters[1].Input.Base;
+                dummy.SetButtonState(BHInputButtons.Right, BHFakeInputState.WillPress); // the dummy faces left: back is right
+                int blocking = (int)typeof(BHFighterBase).GetField("STATE_BLOCK_MID", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                for (int i = 0; i < 300 && fighters[1].CurrentState != blocking; i++)
+                    run.Press(i % 20 < 10 ? Keys.D : Keys.U);
+                Assert.Equal(blocking, fighters[1].CurrentState);
+                Assert.Equal(BHFighterBase.Max_Health, fighters[1].Health);
+
+                dummy.SetButtonState(BHInputButtons.Right, BHFakeInputState.WillRelease);
+                for (int i = 0; i < 300 && fighters[1].Health >= BHFighterBase.Max_Health; i++)
+                    run.Press(i % 20 < 10 ? Keys.D : Keys.U);
+                Assert.True(fighters[1].Health < BHFighterBase.Max_Health);
+            }
+        }
+
+        [Fact]
+        public void TrainingPauseMenuShowsTheCommandListTogglesCollisionsAndQuits()
+        {
+            using (GameRunner run = new GameRunner())
+            {
+                BHMatch match = StartMatch(run, BHModeType.Training, BHCharSelect.JIRO_INDEX, BHCharSelect.SHINJI_INDEX);
+                run.Press(Keys.Enter);
+                Assert.True(BHMatch.pause);
+                run.Press(Keys.S);
+                run.Press(Keys.J);
+                Assert.NotNull(run.Find<BHCommandListViewer>());
+                run.Press(Keys.K);
+                Assert.Null(run.Find<BHCommandListViewer>());
+
+                bool collisions = BHPauseMenu.ViewCollisions;
+                run.Press(Keys.S);
+                run.Press(Keys.S);
+                run.Press(Keys.J);
+                Assert.NotEqual(collisions, BHPauseMenu.ViewCollisions);
+                run.Press(Keys.S);
+                run.Press(Keys.J);
+                Assert.False(BHMatch.pause);
+                Assert.DoesNotContain(match, run.Game.Components);
+                Assert.NotNull(run.Find<BHMainMenu>());
+            }
+        }
+
+        [Fact]
+        public void ArcadeWinsBringTheNextOpponentUntilTheTrialStopsAfterThree()
+        {
+            BHMatch.observer = null;
+            using (GameRunner run = new GameRunner())
+            {
+                run.Press(Keys.Enter);
+                run.ChooseMode(BHModeType.Arcade);
+                run.WaitFor<BHCharSelect>();
+                run.Press(Keys.J);
+                List<int> opponents = new List<int>();
+                for (int win = 1; win <= 3; win++)
+                {
+                    BHMatch match = run.WaitFor<BHMatch>();
+                    opponents.Add(GameRunner.Fighters(match)[1].ExtraParameters.CharIndex);
+                    TimeOutRounds(run, match, 0);
+                    PassWinScreen(run);
+                    if (win < 3)
+                        Assert.Equal(win, BHMatch.observer.arcadeWins);
+                }
+                run.WaitFor<BHMainMenu>();
+                Assert.NotNull(run.Find<BHDemoReminder>());
+                Assert.Null(BHMatch.observer);
+                Assert.Equal(3, opponents.Distinct().Count());
+            }
+        }
+
+        [Fact]
+        public void ArcadeLossOffersAContinueAndNoEndsInGameOver()
+        {
+            BHMatch.observer = null;
+            using (GameRunner run = new GameRunner())
+            {
+                run.Press(Keys.Enter);
+                run.ChooseMode(BHModeType.Arcade);
+                run.WaitFor<BHCharSelect>();
+                run.Press(Keys.J);
+                for (int loss = 1; loss <= 2; loss++)
+                {
+                    TimeOutRounds(run, run.WaitFor<BHMatch>(), 1);
+                    run.WaitFor<BHWinScreen>();
+                    run.WaitFor<BHContinue>(Keys.Enter);
+                    if (loss == 1)
+                    {
+                        run.Press(Keys.Enter); // yes: choose again and fight the same opponent
+                        run.WaitFor<BHCharSelect>();
+                        run.Press(Keys.J);
+                        Assert.Equal(1, BHMatch.observer.continuesUsed);
+                    }
+                }
+                run.Press(Keys.S);
+                run.Press(Keys.Enter);
+                run.WaitFor<BHGameOver>();
+                run.WaitFor<BHMainMenu>(Keys.Enter);
             }
         }
     }
