@@ -31,7 +31,7 @@ namespace BattleHigh2.Tests
         static readonly FieldInfo Timer = typeof(BHMatch).GetField("timer", BindingFlags.NonPublic | BindingFlags.Instance);
 
         // Lets each round's clock run out as soon as play starts, with the given fighter a little healthier.
-        static void TimeOutRounds(GameRunner run, BHMatch match, int healthier)
+        internal static void TimeOutRounds(GameRunner run, BHMatch match, int healthier)
         {
             BHFighterBase[] fighters = GameRunner.Fighters(match);
             for (int i = 0; i < 20000 && run.Game.Components.Contains(match); i++)
@@ -45,7 +45,7 @@ namespace BattleHigh2.Tests
             }
         }
 
-        static void PassWinScreen(GameRunner run)
+        internal static void PassWinScreen(GameRunner run)
         {
             run.WaitFor<BHWinScreen>();
             for (int i = 0; i < 20 && run.Find<BHWinScreen>() != null; i++)

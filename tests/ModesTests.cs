@@ -161,5 +161,27 @@ namespace BattleHigh2.Tests
                 Assert.Null(run.Find<BHMiniGameSelect>());
             }
         }
+
+        [Fact]
+        public void ArcadeEndsWithTheFightersEndingAndCreditsAfterTheSeventhWinInTheFullGame()
+        {
+            Guide.SimulateTrialMode = false;
+            BHMatch.observer = null;
+            using (GameRunner run = new GameRunner())
+            {
+                run.Press(Keys.Enter);
+                run.ChooseMode(BHModeType.Arcade);
+                run.WaitFor<BHCharSelect>();
+                run.Press(Keys.J);
+                BHMatch match = run.WaitFor<BHMatch>();
+                ((int[])GameRunner.Field(BHMatch.observer, "_wins"))[2] = 6; // as if the first six opponents were beaten
+                MatchTests.TimeOutRounds(run, match, 0);
+                MatchTests.PassWinScreen(run);
+
+                run.WaitFor<BHEnding>();
+                Assert.True(BHSaveLoad.GameData.CharacterData[BHCharSelect.JIRO_INDEX].completedArcade.unlocked.HasValue);
+                run.WaitFor<BHCredits>(Keys.Enter);
+            }
+        }
     }
 }
