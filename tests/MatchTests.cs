@@ -45,6 +45,17 @@ namespace BattleHigh2.Tests
             }
         }
 
+        // Title, main menu Arcade, Jiro picked with the keyboard: the first match.
+        internal static BHMatch StartArcade(GameRunner run)
+        {
+            BHMatch.observer = null; // a program starts without one; an earlier game of this process may have left one
+            run.Press(Keys.Enter);
+            run.ChooseMode(BHModeType.Arcade);
+            run.WaitFor<BHCharSelect>();
+            run.Press(Keys.J);
+            return run.WaitFor<BHMatch>();
+        }
+
         internal static void PassWinScreen(GameRunner run)
         {
             run.WaitFor<BHWinScreen>();
@@ -188,13 +199,9 @@ namespace BattleHigh2.Tests
         [Fact]
         public void ArcadeWinsBringTheNextOpponentUntilTheTrialStopsAfterThree()
         {
-            BHMatch.observer = null;
             using (GameRunner run = new GameRunner())
             {
-                run.Press(Keys.Enter);
-                run.ChooseMode(BHModeType.Arcade);
-                run.WaitFor<BHCharSelect>();
-                run.Press(Keys.J);
+                StartArcade(run);
                 List<int> opponents = new List<int>();
                 for (int win = 1; win <= 3; win++)
                 {
@@ -215,13 +222,9 @@ namespace BattleHigh2.Tests
         [Fact]
         public void ArcadeLossOffersAContinueAndNoEndsInGameOver()
         {
-            BHMatch.observer = null;
             using (GameRunner run = new GameRunner())
             {
-                run.Press(Keys.Enter);
-                run.ChooseMode(BHModeType.Arcade);
-                run.WaitFor<BHCharSelect>();
-                run.Press(Keys.J);
+                StartArcade(run);
                 for (int loss = 1; loss <= 2; loss++)
                 {
                     TimeOutRounds(run, run.WaitFor<BHMatch>(), 1);

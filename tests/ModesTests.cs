@@ -166,14 +166,9 @@ namespace BattleHigh2.Tests
         public void ArcadeEndsWithTheFightersEndingAndCreditsAfterTheSeventhWinInTheFullGame()
         {
             Guide.SimulateTrialMode = false;
-            BHMatch.observer = null;
             using (GameRunner run = new GameRunner())
             {
-                run.Press(Keys.Enter);
-                run.ChooseMode(BHModeType.Arcade);
-                run.WaitFor<BHCharSelect>();
-                run.Press(Keys.J);
-                BHMatch match = run.WaitFor<BHMatch>();
+                BHMatch match = MatchTests.StartArcade(run);
                 ((int[])GameRunner.Field(BHMatch.observer, "_wins"))[2] = 6; // as if the first six opponents were beaten
                 MatchTests.TimeOutRounds(run, match, 0);
                 MatchTests.PassWinScreen(run);
