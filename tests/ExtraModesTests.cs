@@ -23,7 +23,6 @@ namespace BattleHigh2.Tests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome); // fresh game data, as on a first start
             BHRoot.GlobalSaveLoad = null;
             Guide.SimulateTrialMode = false;
-            BHMatch.observer = null; // a program starts without one; an earlier game of this process may have left one
             BHMatchBalls.level = -1;
         }
 

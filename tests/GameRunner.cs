@@ -31,6 +31,9 @@ namespace BattleHigh2.Tests
             FieldInfo soundState = typeof(SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
             soundState.SetValue(null, Enum.ToObject(soundState.FieldType, 0));
             SoundEffect.Initialize();
+            // A program starts with these statics empty; an earlier game of this test process may have left them set.
+            BHMatch.observer = null;
+            typeof(BHDemoReminder).GetField("active", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             Game.Exiting += new EventHandler<EventArgs>((s, e) => Exited = true);
             Game.InactiveSleepTime = TimeSpan.Zero;
             if (KeysField.GetValue(null) == null)

@@ -48,7 +48,6 @@ namespace BattleHigh2.Tests
         // Title, main menu Arcade, Jiro picked with the keyboard: the first match.
         internal static BHMatch StartArcade(GameRunner run)
         {
-            BHMatch.observer = null; // a program starts without one; an earlier game of this process may have left one
             run.Press(Keys.Enter);
             run.ChooseMode(BHModeType.Arcade);
             run.WaitFor<BHCharSelect>();

@@ -24,7 +24,6 @@ namespace BattleHigh2.Tests
             BHRoot.GlobalSaveLoad = null;
             BHJournal.AchievementIcon = null;
             typeof(BHPopupManager).GetProperty("Instance").SetValue(null, null);
-            typeof(BHDemoReminder).GetField("active", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         }
 
         public void Dispose()

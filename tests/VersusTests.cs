@@ -78,7 +78,6 @@ namespace BattleHigh2.Tests
         [Fact]
         public void VersusWaitsForASecondPadThatJoinsWithStartAndControlsPlayerTwo()
         {
-            BHMatch.observer = null; // a program starts without one; an earlier game of this process may have left one
             using (GameRunner run = new GameRunner())
             using (VirtualPad pad = new VirtualPad(run))
             {
