@@ -14,24 +14,13 @@ using Xunit;
 namespace BattleHigh2.Tests
 {
     // Challenge and Extracurriculars: full game only, so each test's own call leaves the trial.
-    public class ExtraModesTests : IDisposable
+    public class ExtraModesTests : FreshGameData
     {
-        readonly string dataHome = Path.Combine(Path.GetTempPath(), "bh2-extra-" + Guid.NewGuid().ToString("N"));
-
         public ExtraModesTests()
         {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome); // fresh game data, as on a first start
             BHRoot.GlobalSaveLoad = null;
             Guide.SimulateTrialMode = false;
             BHMatchBalls.level = -1;
-        }
-
-        public void Dispose()
-        {
-            Guide.SimulateTrialMode = true;
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
-            if (Directory.Exists(dataHome))
-                Directory.Delete(dataHome, true);
         }
 
         static GameRunner FullGame(BHModeType mode)

@@ -13,27 +13,21 @@ using Xunit;
 
 namespace BattleHigh2.Tests
 {
-    public class ModesTests : IDisposable
+    public class ModesTests : FreshGameData
     {
-        readonly string dataHome = Path.Combine(Path.GetTempPath(), "bh2-modes-" + Guid.NewGuid().ToString("N"));
-
         public ModesTests()
         {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome);
             // A program starts with empty statics; clear what an earlier game of this test process left there.
             BHRoot.GlobalSaveLoad = null;
             BHJournal.AchievementIcon = null;
             typeof(BHPopupManager).GetProperty("Instance").SetValue(null, null);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            Guide.SimulateTrialMode = true;
             foreach (Buttons b in BHInput.DefaultInputDict.Keys)
                 BHInput.InputDictionaries[0][b] = BHInput.DefaultInputDict[b];
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
-            if (Directory.Exists(dataHome))
-                Directory.Delete(dataHome, true);
+            base.Dispose();
         }
 
         static void Choose(GameRunner run, BHMenuList list, int choice, Keys key)

@@ -9,22 +9,11 @@ using Xunit;
 
 namespace BattleHigh2.Tests
 {
-    public class SaveLoadTests : IDisposable
+    public class SaveLoadTests : FreshGameData
     {
-        readonly string dataHome = Path.Combine(Path.GetTempPath(), "bh2-save-" + Guid.NewGuid().ToString("N"));
-
         public SaveLoadTests()
         {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome);
             BHRoot.ControllingPlayer = PlayerIndex.One;
-        }
-
-        public void Dispose()
-        {
-            Guide.SimulateTrialMode = true;
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
-            if (Directory.Exists(dataHome))
-                Directory.Delete(dataHome, true);
         }
 
         static void Run(BHSaveLoad saveLoad, bool save)
