@@ -1,3 +1,4 @@
+// Content-builder extension (placeholder effects): in place of the game's shaders, which need a compiler that does not run here, an effect that draws the sprite plainly and declares the parameters the code sets.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,3 +1,4 @@
+// Content-builder extension (placeholder videos): a video's size and length, for the game's Video stand-in, which shows a blank frame.
 using System.Globalization;
 using System.IO;
 using Microsoft.Xna.Framework.Content.Pipeline;

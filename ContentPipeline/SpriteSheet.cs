@@ -1,3 +1,4 @@
+// Content-builder extension (sprite sheets): builds a fighter's BHSpriteSheet, its textures inside the data object.
 using System.Collections.Generic;
 using System.IO;
 using System.Xml;
