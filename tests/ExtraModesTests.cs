@@ -18,7 +18,6 @@ namespace BattleHigh2.Tests
     {
         public ExtraModesTests()
         {
-            BHRoot.GlobalSaveLoad = null;
             Guide.SimulateTrialMode = false;
             BHMatchBalls.level = -1;
         }

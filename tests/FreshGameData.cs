@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using CydeVex;
 using Microsoft.Xna.Framework.GamerServices;
 
 namespace BattleHigh2.Tests
@@ -13,6 +14,7 @@ namespace BattleHigh2.Tests
         protected FreshGameData()
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome);
+            BHRoot.GlobalSaveLoad = null; // a program starts with none; an earlier game of this test process may have left one
         }
 
         public virtual void Dispose()

@@ -18,7 +18,6 @@ namespace BattleHigh2.Tests
         public ModesTests()
         {
             // A program starts with empty statics; clear what an earlier game of this test process left there.
-            BHRoot.GlobalSaveLoad = null;
             BHJournal.AchievementIcon = null;
             typeof(BHPopupManager).GetProperty("Instance").SetValue(null, null);
         }
