@@ -68,13 +68,7 @@ namespace BattleHigh2.Tests
                 run.Press(Keys.D);
                 run.Press(Keys.J);
                 run.WaitFor<BHCharSelect>();
-                BHFighterData data0 = new BHFighterData(), data1 = new BHFighterData();
-                BHCharSelect.CreateData(ref data0, BHCharSelect.JIRO_INDEX, 0);
-                BHCharSelect.CreateData(ref data1, BHCharSelect.SHINJI_INDEX, 0);
-                BHStageSelect.chosenIndex = 0;
-                run.Game.Components.Clear();
-                run.Game.Components.Add(new BHPreMatchLoader(run.Game, BHModeType.ExVolley, data0, data1, false));
-                jiro = GameRunner.Fighters(run.WaitFor<BHMatchVolley>())[0];
+                jiro = GameRunner.Fighters(MatchTests.LoadMatch<BHMatchVolley>(run, BHModeType.ExVolley, BHCharSelect.JIRO_INDEX, BHCharSelect.SHINJI_INDEX))[0];
                 for (int i = 0; i < 600 && jiro.Score == 0; i++)
                     run.Press(i % 20 < 5 ? Keys.D : Keys.I);
                 Assert.True(jiro.Score > 0, "the barrel took no hit");
@@ -172,12 +166,7 @@ namespace BattleHigh2.Tests
             {
                 run.Press(Keys.Enter);
                 BHMatchBalls.level = level;
-                BHFighterData data = new BHFighterData();
-                BHCharSelect.CreateData(ref data, BHCharSelect.JIRO_INDEX, 0);
-                BHStageSelect.chosenIndex = 0;
-                run.Game.Components.Clear();
-                run.Game.Components.Add(new BHPreMatchLoader(run.Game, BHModeType.ExBall, data, data, false));
-                BHMatchBalls match = run.WaitFor<BHMatchBalls>();
+                BHMatchBalls match = MatchTests.LoadMatch<BHMatchBalls>(run, BHModeType.ExBall, BHCharSelect.JIRO_INDEX, BHCharSelect.JIRO_INDEX);
                 BHBallParameters[] balls = (BHBallParameters[])GameRunner.Field(match, "_ballOrder");
                 Assert.Equal(BHMatchBalls.FINAL, balls[balls.Length - 1].textureName);
                 for (int i = 0; i < balls.Length - 1; i++)

@@ -19,13 +19,18 @@ namespace BattleHigh2.Tests
         static BHMatch StartMatch(GameRunner run, BHModeType mode, int p1, int p2)
         {
             run.Press(Microsoft.Xna.Framework.Input.Keys.Enter);
+            return LoadMatch<BHMatch>(run, mode, p1, p2);
+        }
+
+        internal static T LoadMatch<T>(GameRunner run, BHModeType mode, int p1, int p2) where T : BHMatch
+        {
             BHFighterData data0 = new BHFighterData(), data1 = new BHFighterData();
             BHCharSelect.CreateData(ref data0, p1, 0);
             BHCharSelect.CreateData(ref data1, p2, 0);
             BHStageSelect.chosenIndex = 0;
             run.Game.Components.Clear();
             run.Game.Components.Add(new BHPreMatchLoader(run.Game, mode, data0, data1, false));
-            return run.WaitFor<BHMatch>();
+            return run.WaitFor<T>();
         }
 
         static readonly FieldInfo Timer = typeof(BHMatch).GetField("timer", BindingFlags.NonPublic | BindingFlags.Instance);
