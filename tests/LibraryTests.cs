@@ -68,6 +68,10 @@ namespace BattleHigh2.Tests
             Assert.False(player.IsPlaying);
             Assert.Equal(0, CurrentFrame(player));
 
+            player.Play(0.1f);
+            player.Update(0.05f);
+            Assert.Equal(0, CurrentFrame(player)); // the second it stood stopped is not made up for
+
             player.Play(2);
             player.Update(1f / 60f);
             Assert.Equal(0, CurrentFrame(player));

@@ -67,7 +67,8 @@ namespace Flash2XNA
 
         public void Update(float elapsedSeconds)
         {
-            _timer += elapsedSeconds;
+            if (IsPlaying)
+                _timer += elapsedSeconds;
             if (IsPlaying && _timer >= _timerMax)
             {
                 _timer -= _timerMax;
