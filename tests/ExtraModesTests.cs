@@ -124,11 +124,28 @@ namespace BattleHigh2.Tests
                     observer.Update(new GameTime());
                 Assert.False(done[13]);
 
-                BHComboCounter.ChallengeComboList[0].Add(1030);
+                BHComboCounter.ChallengeComboList[0].AddRange(new[] { 1030, 124 }); // the combo's last move, then one more
                 for (int i = 0; i < 120; i++)
                     observer.Update(new GameTime());
                 Assert.True(done[13]);
                 Assert.Empty(BHComboCounter.ChallengeComboList[0]);
+            }
+        }
+
+        [Fact]
+        public void BashBallEndsInItsTallyWhenTheBallsKnockThePlayerOut()
+        {
+            using (GameRunner run = new GameRunner())
+            {
+                run.Press(Keys.Enter);
+                BHMatchBalls.level = 0;
+                BHMatchBalls match = MatchTests.LoadMatch<BHMatchBalls>(run, BHModeType.ExBall, BHCharSelect.JIRO_INDEX, BHCharSelect.JIRO_INDEX);
+                BHFighterBase jiro = GameRunner.Fighters(match)[0];
+                for (int i = 0; i < 3000 && !match.IsInGamePlay; i++)
+                    run.Frames(1);
+                jiro.Health = 1; // the next ball that hits him knocks him out
+                run.WaitFor<BHCharSelect>();
+                Assert.True(jiro.Health <= 0);
             }
         }
 

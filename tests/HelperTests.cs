@@ -36,5 +36,11 @@ namespace BattleHigh2.Tests
             Assert.True(IntersectionHelper.LineRectIntersection(box, new Vector2(0, 20), new Vector2(15, 20)));
             Assert.False(IntersectionHelper.LineRectIntersection(box, new Vector2(0, 0), new Vector2(5, 40)));
         }
+
+        [Fact]
+        public void RandomColourTakesItsAlphaInTheRangeOfItsChannels()
+        {
+            Assert.Equal(new Color(255, 0, 0, 255), new HelperRandom().RandColor(1, 1, 0, 0, 0, 0, 1, 1));
+        }
     }
 }

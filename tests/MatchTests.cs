@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using BattleHighLibrary.Characters;
 using BattleHighLibraryTwo.Input;
 using CydeVex;
 using CydeVex.Characters;
@@ -8,6 +9,7 @@ using CydeVex.Match;
 using CydeVex.Menu;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -102,6 +104,64 @@ namespace BattleHigh2.Tests
             finally
             {
                 Guide.SimulateTrialMode = true;
+            }
+        }
+
+        [Fact]
+        public void ProjectilesDrawTheirSpritesAndNotTheirHitBoxes()
+        {
+            // Hit boxes show in Training's collision view alone (BHMatch.DrawHitBoxes); SpriteBatch refuses a null texture.
+            for (int c = 0; c < 13; c++)
+            {
+                using (GameRunner run = new GameRunner())
+                {
+                    BHFighterBase fighter = GameRunner.Fighters(StartMatch(run, BHModeType.Training, c, BHCharSelect.JIRO_INDEX))[0];
+                    foreach (BHProjectile projectile in fighter.Projectiles)
+                    {
+                        MethodInfo activate = projectile.GetType().GetMethods().Where(m => m.Name == "Activate").OrderBy(m => m.GetParameters().Length).Last();
+                        activate.Invoke(projectile, activate.GetParameters().Select(p => p.ParameterType == typeof(Vector2) ? fighter.Position
+                            : p.ParameterType == typeof(float) ? 1f : (object)0).ToArray());
+                    }
+                    SpriteBatch sb = new SpriteBatch(run.Game.GraphicsDevice);
+                    Texture2D pixel = BHRoot.pixel;
+                    BHRoot.pixel = null;
+                    sb.Begin();
+                    try
+                    {
+                        fighter.Draw(ref sb, new GameTime());
+                    }
+                    finally
+                    {
+                        sb.End();
+                        sb.Dispose();
+                        BHRoot.pixel = pixel;
+                    }
+                }
+            }
+        }
+
+        [Fact]
+        public void FightersUseTheirOwnDescentAndAttackAndTheFullMultipliersWhenUnblocked()
+        {
+            using (GameRunner run = new GameRunner())
+            {
+                BHMatch match = StartMatch(run, BHModeType.Training, BHCharSelect.MAI_INDEX, BHCharSelect.JADA_INDEX);
+                BHFighterBase[] fighters = GameRunner.Fighters(match);
+                for (int i = 0; i < 3000 && !match.IsInGamePlay; i++)
+                    run.Frames(1);
+                run.Press(Keys.W);
+                for (int i = 0; i < 120 && (string)GameRunner.Field(fighters[0], "animCurrentAnimation") != "crys_jump_down"; i++)
+                    run.Frames(1);
+                Assert.Equal("crys_jump_down", GameRunner.Field(fighters[0], "animCurrentAnimation"));
+
+                Dictionary<int, object[]> states = (Dictionary<int, object[]>)GameRunner.Field(fighters[1].fsm, "stateDictionary");
+                Assert.Equal(11011, ((BHAttackParameters)((object[])states[11011][5])[0]).ID); // heavy Lightning Blast
+
+                MethodInfo damage = typeof(BHFighterBase).GetMethod("DetermineDamage", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(float), typeof(bool) }, null);
+                fighters[0].modifers.atkMultiplier = 2f;
+                fighters[0].modifers.atkChipMultiplier = 0.5f;
+                Assert.Equal(200f * fighters[1].modifers.defMultiplier, (float)damage.Invoke(fighters[1], new object[] { 100f, false }));
+                Assert.Equal(50f * fighters[1].modifers.defChipMultiplier, (float)damage.Invoke(fighters[1], new object[] { 100f, true }));
             }
         }
 
@@ -236,7 +296,9 @@ namespace BattleHigh2.Tests
                     run.WaitFor<BHContinue>(Keys.Enter);
                     if (loss == 1)
                     {
+                        float difficulty = GameObserver.difficulty;
                         run.Press(Keys.Enter); // yes: choose again and fight the same opponent
+                        Assert.Equal(difficulty - 0.5f, GameObserver.difficulty);
                         run.WaitFor<BHCharSelect>();
                         run.Press(Keys.J);
                         Assert.Equal(1, BHMatch.observer.continuesUsed);

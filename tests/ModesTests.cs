@@ -111,10 +111,16 @@ namespace BattleHigh2.Tests
                 Assert.NotNull(run.Find<BHEnding>());
                 run.Press(Keys.K);
                 Assert.Null(run.Find<BHEnding>());
+                Assert.False(BHSaveLoad.GameData.CharacterData[0].completedArcadeDreamMatch.unlocked.HasValue); // D moved the cursor only
 
                 run.Press(Keys.K);
                 Assert.Null(run.Find<BHJournal>());
                 Assert.NotNull(run.Find<BHMainMenu>());
+
+                run.Game.Components.Add(new BHEnding(run.Game, "Nobody", true)); // an ending whose video is not made yet: its text
+                run.Frames(10);
+                run.Press(Keys.K);
+                Assert.Null(run.Find<BHEnding>());
             }
         }
 

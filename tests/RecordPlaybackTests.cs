@@ -42,5 +42,17 @@ namespace BattleHigh2.Tests
             Assert.True(finished);
             Assert.False(player.Active);
         }
+
+        [Fact]
+        public void FakeInputMovesEveryButtonOnInTheSameUpdate()
+        {
+            BHFakeInput input = new BHFakeInput(null);
+            input.SetButtonState(BHInputButtons.Right, BHFakeInputState.WillPress);
+            input.SetButtonState(BHInputButtons.LPunch, BHFakeInputState.WillPress);
+            input.Update(At(0));
+
+            Assert.Equal(BHFakeInputState.Pressed, input.GetBtnState(BHInputButtons.Right));
+            Assert.Equal(BHFakeInputState.Pressed, input.GetBtnState(BHInputButtons.LPunch));
+        }
     }
 }

@@ -19,7 +19,10 @@ namespace BattleHigh2.Tests
         static void Run(BHSaveLoad saveLoad, bool save)
         {
             bool done = false;
-            saveLoad.LoadFinishAction = () => done = true;
+            if (save)
+                saveLoad.SaveFinishAction = () => done = true;
+            else
+                saveLoad.LoadFinishAction = () => done = true;
             Assert.True(saveLoad.RequestDevice(save));
             for (int i = 0; i < 500 && !done; i++)
                 Thread.Sleep(10);
@@ -65,6 +68,19 @@ namespace BattleHigh2.Tests
             Guide.SimulateTrialMode = true;
             Run(saveLoad, false);
             Assert.NotEqual(37, BHSaveLoad.GameData.BGMVol);
+        }
+
+        [Fact]
+        public void SavingAfterALoadThatFoundNoSignedInPlayerKeepsWhatWasPlayed()
+        {
+            BHSaveLoad saveLoad = new BHSaveLoad();
+            BHRoot.ControllingPlayer = PlayerIndex.Two; // no profile is signed in there: nothing is loaded, play starts on new data
+            Assert.False(saveLoad.RequestDevice(false));
+            BHRoot.ControllingPlayer = PlayerIndex.One;
+            BHSaveLoad.GameData.BGMVol = 37;
+            Run(saveLoad, true);
+
+            Assert.Equal(37, BHSaveLoad.GameData.BGMVol);
         }
     }
 }

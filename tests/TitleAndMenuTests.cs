@@ -38,6 +38,17 @@ namespace BattleHigh2.Tests
         }
 
         [Fact]
+        public void ANonLoopingListKeepsItsChoiceWhenOnlyEmptyCellsLieThatWay()
+        {
+            int empty = BHMenuList.EmptyChoice;
+            BHMenuList list = new BHMenuList(new[] { new[] { empty, 1 }, new[] { empty, 2 }, new[] { empty, empty } }, false, 1, 1);
+            list.moveDown();
+            Assert.Equal(2, list.CurrentChoice);
+            list.moveLeft();
+            Assert.Equal(2, list.CurrentChoice);
+        }
+
+        [Fact]
         public void ExitFromTheMainMenuEndsTheGame()
         {
             using (GameRunner run = new GameRunner())

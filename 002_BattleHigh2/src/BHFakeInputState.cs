@@ -24,7 +24,7 @@ namespace CydeVex.Characters
         /// <summary>
         /// Similar to Pressed in that you hold down the key, however, the key isn't really down in the next Update, it just looks that way.
         /// </summary>
-        WillPress = 0,
+        WillPress = 1,
 
         /// <summary>
         /// Means the key has been pressed.  In the next Update, this state turns into BHInputState.Down.

@@ -479,7 +479,8 @@ namespace CydeVex.Characters
         public void SetAllUp()
         {
             foreach (var b in _keyCollection)
-                SetButtonState(b, BHFakeInputState.Released);
+                if (dict[b] != BHFakeInputState.Up)
+                    SetButtonState(b, BHFakeInputState.Released);
         }
 
         public BHFakeInputState GetBtnState(BHInputButtons button)
@@ -495,16 +496,16 @@ namespace CydeVex.Characters
                 { 
                     case BHFakeInputState.WillPress:
                         dict[b] = BHFakeInputState.Pressed;
-                        return;
+                        break;
                     case BHFakeInputState.Pressed:
                         dict[b] = BHFakeInputState.Down;
-                        return; 
+                        break; 
                     case BHFakeInputState.WillRelease:
                         dict[b] = BHFakeInputState.Released;
-                        return; 
+                        break; 
                     case BHFakeInputState.Released:
                         dict[b] = BHFakeInputState.Up;
-                        return;
+                        break;
                 }
             }
 

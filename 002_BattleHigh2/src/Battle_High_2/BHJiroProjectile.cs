@@ -98,8 +98,6 @@ namespace CydeVex.Characters.Individual
             {
                 int cellNum = spriteSheet.Animations[curAnim][curFrame];
                 spriteBatch.Draw(spriteSheet.GetTexture(cellNum), Location, spriteSheet.GetRectangle(cellNum), Color.White, 0f, Vector2.Zero, 1f, player.Mirror, player.Depth - 0.01f);
-
-                spriteBatch.Draw(BHRoot.pixel, Bounds, Color.White);
             }
         }
 

@@ -234,7 +234,7 @@ namespace CydeVex.Characters.Individual
 
         protected override void PlayWinVO() {
             List<string> winVoList = new List<string>{
-                "VO\\Kaz_Win_A", "VO\\Kaz_Win_B", "VO\\Kaz_Win_C", "VO\\Kaz_Win_Versus_HW"
+                "VO\\Kaz_Win_A", "VO\\Kaz_Win_B", "VO\\Kaz_Win_C"
             };
             switch (opponent.ExtraParameters.CharIndex) {
                 case BHCharSelect.ARVID_INDEX:

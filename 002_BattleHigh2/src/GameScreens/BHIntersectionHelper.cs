@@ -96,7 +96,9 @@ namespace CydeVex
             if (Math.Abs(numerator2) <= 0.00001f) // check for colinear
             {
                 if (Math.Abs(denomenator) <= 0.00001f 
-                    && Math.Abs(numerator1) <= 0.00001f)
+                    && Math.Abs(numerator1) <= 0.00001f
+                    && Math.Max(Math.Min(x1, x2), Math.Min(x3, x4)) <= Math.Min(Math.Max(x1, x2), Math.Max(x3, x4))
+                    && Math.Max(Math.Min(y1, y2), Math.Min(y3, y4)) <= Math.Min(Math.Max(y1, y2), Math.Max(y3, y4)))
                 {
                     retVal = true;  // both zero -> colinear
                     intersectionPoint = (point1 + point2) / 2.0f;

@@ -212,7 +212,7 @@ namespace CydeVex.Menu
             quoteTime = Math.Min(quoteTime + seconds, endQBTime);
             winnerTime = Math.Min(winnerTime + seconds, endTime);
             portraitTime = Math.Min(portraitTime + seconds, endTime);
-            charNameTime = Math.Min(charNameTime + seconds, endQBTime);
+            charNameTime = Math.Min(charNameTime + seconds, endTime);
 
             if (input.CheckGamePadPress(Buttons.Start) ||
                 input.CheckGamePadPress(Buttons.A) || 

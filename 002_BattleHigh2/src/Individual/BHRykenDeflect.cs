@@ -69,7 +69,6 @@ namespace CydeVex.Characters.Individual
                 int anim = spriteSheet.Animations[ANIM][curFrame];
                 spriteBatch.Draw(spriteSheet.GetTexture(anim), Location, spriteSheet.GetRectangle(anim), 
                     Color.White, 0f, origin, 1f, player.Mirror, player.Depth - 0.01f);
-                spriteBatch.Draw(BHRoot.pixel, Bounds, Color.White);
             }
         }
 

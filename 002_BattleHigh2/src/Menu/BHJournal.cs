@@ -19,7 +19,7 @@ namespace CydeVex.Menu
         private BHInput input;
         private BHMenuList journalList;
         private int topChoice = 0;
-        private byte upHold = 0, downHold = 0;
+        private int upHold = 0, downHold = 0;
 
         private bool onEnding, onBackstory;
         private bool onSpecial;

@@ -105,6 +105,7 @@ namespace CydeVex
             if (prefixes == null)
             {
                 PreFixStrings = DefPreFixStrings.Clone() as string[];
+                Reset();
             }
             else
             {

@@ -81,8 +81,6 @@ namespace CydeVex.Characters.Individual
                 spriteBatch.Draw(spriteSheet.GetTexture(f), Location, spriteSheet.GetRectangle(f), Color.White,
                     this.player.Mirror == SpriteEffects.None ? 0 : (float)Math.PI,
                     origin, scale, SpriteEffects.None, this.player.Depth - 0.01f);
-
-                spriteBatch.Draw(BHRoot.pixel, this.Bounds, Color.White);
             }
         }
 

@@ -71,6 +71,7 @@ namespace CydeVex.Characters.Individual
                 float curSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
                 _activeTime += curSeconds;
                 UpdatePosition();
+                if (!Active) return;
 
                 //check projectiles
                 foreach (BHProjectile proj in this.target.Projectiles)

@@ -70,7 +70,6 @@ namespace CydeVex.Characters.Individual
                 int f = spriteSheet.Animations[this.ANIM][this.curFrame];
                 spriteBatch.Draw(spriteSheet.GetTexture(f), Location, spriteSheet.GetRectangle(f), Color.White, 0f,
                     origin, 1.0f, this.player.Mirror, this.player.Depth - 0.01f);
-                spriteBatch.Draw(BHRoot.pixel, this.Bounds, Color.White);
             }
         }
         

@@ -370,6 +370,8 @@ namespace CydeVex
                 }
             }
             stage.Dispose();
+            renderTarget.Dispose();
+            projTarget.Dispose();
 
             BHFighterBase.Match = null;
             fighters[0].Input.Dispose();

@@ -163,7 +163,7 @@ namespace CydeVex.Menu
                             string fileName = "SaveData.xml";
                             Stream xmlFile = container.OpenFile(fileName, FileMode.Create);
                             XmlSerializer Xseri = new XmlSerializer(typeof(BHGameData));
-                            if (!_hasGameData)
+                            if (!_hasGameData && GameData.CharacterData == null)
                             {
                                 GameData = NewData();
                             }
@@ -216,7 +216,7 @@ namespace CydeVex.Menu
                                 return;
                             }
 
-                            Stream xmlFile = cont.OpenFile(fileName, FileMode.Open, FileAccess.Read);
+                            using Stream xmlFile = cont.OpenFile(fileName, FileMode.Open, FileAccess.Read);
                             XmlSerializer Xseri = new XmlSerializer(typeof(BHGameData));
                             GameData = (BHGameData)Xseri.Deserialize(xmlFile);
                             if (BHRoot.GuideIsInTrial)
@@ -315,8 +315,9 @@ namespace CydeVex.Menu
                 BHInput.InputDictionaries[1][Buttons.RightTrigger] = BHInput.DefaultInputDict[Buttons.RightTrigger];
                 BHInput.InputDictionaries[1][Buttons.RightShoulder] = BHInput.DefaultInputDict[Buttons.RightShoulder];
             }
-            if (LoadFinishAction != null) LoadFinishAction();
-            LoadFinishAction = null;
+            if (load && LoadFinishAction != null) LoadFinishAction();
+            if (!load && SaveFinishAction != null) SaveFinishAction();
+            if (load) LoadFinishAction = null; else SaveFinishAction = null;
             deviceRequest = false;
         }
 

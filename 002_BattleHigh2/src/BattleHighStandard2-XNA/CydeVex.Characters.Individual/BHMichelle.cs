@@ -476,7 +476,7 @@ namespace CydeVex.Characters.Individual
 				{
 					case STATE_SLASH_0A_L:
 					case STATE_SLASH_0A_H:
-						PlaySFX(modifers.chargeLevel == 0 ? "VO\\Michelle_ScornfulSlashA" : "VO\\Michelle_ScornfulSlashB", true);
+						PlaySFX(modifers.chargeLevel == 0 ? "VO\\Michelle_ScornfulSlashA" : "VO\\Michelle_ScornfulSlashA_Anger", true);
 						break;
 					case STATE_SLASH_1A_L:
 					case STATE_SLASH_1A_H:
@@ -1044,7 +1044,7 @@ namespace CydeVex.Characters.Individual
 				}
 			}
 
-			if (input.testDirQueue(BHMatchInput.HCB, false))
+			if (!projectile.Active && input.testDirQueue(BHMatchInput.HCB, false))
 			{
 				if (input.testBtnQueue((int)BHInputButtons.LPunch))
 				{

@@ -272,7 +272,10 @@ namespace CydeVex.Menu
                         CHALLENGE_counter++;
                         
                         if (CHALLENGE_counter >= controllingCharExtras.ChallengeCombos[_wins[2]].Length)
+                        {
                             successTime = SuccessTimeSet;
+                            break;
+                        }
                     }
                 }
             }

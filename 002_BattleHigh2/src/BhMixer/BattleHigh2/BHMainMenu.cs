@@ -326,7 +326,7 @@ namespace CydeVex.Menu
                     }
                 }
                 float scale = (float)Math.Max(0, Math.Cos(curAngle + goalIncrement * i));
-                Vector2 size = BHCommandListViewer.CommandListFont.MeasureString("Version 1.1.1");
+                Vector2 size = BHCommandListViewer.CommandListFont.MeasureString("Version 1.1");
                 sb.DrawString(BHCommandListViewer.CommandListFont, "Version 1.1", new Vector2(640, 658.8f), Color.White, 0, size * 0.5f, 1f, SpriteEffects.None, 0);
                 sb.Draw(selections, SelectionCenter + offset, ModesRects[modeList.GetColRow(i, 0)], CenterColor, 0, ModeOrigins, scale, SpriteEffects.None, 0);
             }

@@ -256,7 +256,7 @@ namespace CydeVex.Characters.Individual
             fsm.AddState(STATE_LIGHTNING_BLAST_L, "EnterAttack", new object[] { "jad_lightning3", 1.72f, 145 }, "ExitAttack",
                 null, "UpdateLightning", new object[] { Parameters.GetAttackIndex(STATE_LIGHTNING_BLAST_L) });
             fsm.AddState(STATE_LIGHTNING_BLAST_H, "EnterAttack", new object[] { "jad_lightning3", 1f, 145 }, "ExitAttack",
-                null, "UpdateLightning", new object[] { Parameters.GetAttackIndex(STATE_LIGHTNING_BLAST_L) });
+                null, "UpdateLightning", new object[] { Parameters.GetAttackIndex(STATE_LIGHTNING_BLAST_H) });
 
             fsm.AddState(STATE_RAPID_LIGHTNING_L, "EnterRapidAttack", new object[] { "jad_super_lightning_combo", 1f, 100 }, "ExitAttack",
                 null, "UpdateRapidLightning", new object[] { Parameters.GetAttackIndex(STATE_RAPID_LIGHTNING_L) });
@@ -307,7 +307,10 @@ namespace CydeVex.Characters.Individual
         protected override bool CrouchingAttackCheck()
         {
             if (StandingSpecialCheck())
+            {
+                usedSpecial = true;
                 return true;
+            }
             else
                 return base.CrouchingAttackCheck();
         }

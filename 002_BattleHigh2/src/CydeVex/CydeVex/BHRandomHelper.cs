@@ -134,7 +134,7 @@ namespace CydeVex
         public Color RandColor(float minR, float maxR, float minG, float maxG, float minB, float maxB, float minA, float maxA)
         {
             Color color = this.RandColor(minR, maxR, minG, maxG, minB, maxB);
-            color.A = (byte)this.RandFloat(minA, maxA);
+            color.A = (byte)(this.RandFloat(minA, maxA) * 255);
 
             return color;
         }

@@ -221,6 +221,7 @@ namespace CydeVex.Menu
                                 BHMainMenu mainMenu = new BHMainMenu(Game);
                                 Game.Components.Add(mainMenu);
                             }
+                            return;
                         }
                         if (inputs[i].CheckGamePadPress(Buttons.DPadDown) || inputs[i].CheckThumbStickPress(true, true, true, -0.1f))
                         {

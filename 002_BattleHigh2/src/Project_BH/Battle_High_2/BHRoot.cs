@@ -381,10 +381,6 @@ namespace CydeVex
                 base.Update(gameTime);
                 return;
             }
-            if (Keyboard.GetState().IsKeyDown(Keys.D))
-            {
-                BHSaveLoad.GameData.CharacterData[0].completedArcadeDreamMatch = new UnlockStatus { unlocked = false, dateTime = DateTime.Now };
-            }
            
             #endregion
             base.Update(gameTime);

@@ -277,6 +277,7 @@ namespace CydeVex.Menu
                     if (input.CheckGamePadPress(Buttons.A) || input.CheckGamePadPress(Buttons.Start))
                     {
                         ReturnToMenu();
+                        return;
                     }
                     break;
                 case 8:

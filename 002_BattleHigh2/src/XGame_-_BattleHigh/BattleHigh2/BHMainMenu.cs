@@ -86,7 +86,7 @@ namespace CydeVex.Menu
             _observer.controllingCharExtras = null;
             _observer.ARCADE_score = 0;
 
-            GameObserver.difficulty = Math.Min(0.5f, GameObserver.difficulty - 0.5f);
+            GameObserver.difficulty = Math.Max(0.5f, GameObserver.difficulty - 0.5f);
 
             var csel = new BHCharSelect(Game, _observer.ModeType, true);
             Game.Components.Add(csel);

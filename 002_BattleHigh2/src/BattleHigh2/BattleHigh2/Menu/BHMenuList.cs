@@ -78,6 +78,8 @@ namespace CydeVex.Menu
                 if (choices[currentRow][currentCol] == EmptyChoice)
                 {
                     moveDown();
+                    if (choices[currentRow][currentCol] == EmptyChoice)
+                        currentRow--;
                 }
             }
             else
@@ -102,6 +104,8 @@ namespace CydeVex.Menu
                 if (choices[currentRow][currentCol] == EmptyChoice)
                 {
                     moveUp();
+                    if (choices[currentRow][currentCol] == EmptyChoice)
+                        currentRow++;
                 }
             }
             else
@@ -135,6 +139,8 @@ namespace CydeVex.Menu
                 if (choices[currentRow][currentCol] == EmptyChoice)
                 {
                     moveLeft();
+                    if (choices[currentRow][currentCol] == EmptyChoice)
+                        currentCol++;
                 }
             }
             else
@@ -159,6 +165,8 @@ namespace CydeVex.Menu
                 if (choices[currentRow][currentCol] == EmptyChoice)
                 {
                     moveRight();
+                    if (choices[currentRow][currentCol] == EmptyChoice)
+                        currentCol--;
                 }
             }
             else

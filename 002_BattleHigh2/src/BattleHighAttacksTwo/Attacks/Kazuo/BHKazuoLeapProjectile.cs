@@ -128,8 +128,6 @@ namespace CydeVex.Characters.Individual
                 int frame = spriteSheet.Animations[ANIM][curFrame];
                 spriteBatch.Draw(spriteSheet.GetTexture(frame), Location, spriteSheet.GetRectangle(frame), Color.White,
                         0, origin, 1f, player.Mirror, player.Depth - 0.01f);
-
-                spriteBatch.Draw(BHRoot.pixel, Bounds, Color.White);
             }
         }
 

@@ -386,6 +386,7 @@ namespace CydeVex.Characters.Individual
             {
                 PlaySFX(@"VO\Jiro_LandslideSmash", true);
             }
+            SFXToggle = !SFXToggle;
             smashCount++;
             EnterAttack(animation, rate, nextState);
             this.speed.X = speed * Side;

@@ -446,7 +446,7 @@ namespace CydeVex
                 carHealth[rectIndex] -= (atk.DamItems.Damage);
                 carTextureIndexes[rectIndex] = Math.Max(0, -1 * (int)Math.Floor(carHealth[rectIndex] / 150) + 4);
                 fighters[index].ComboCounter++;
-                fighters[0].storedScore += 100 * (ulong)fighters[0].ComboCounter * (ulong)fighters[0].ComboCounter;
+                fighters[index].storedScore += 100 * (ulong)fighters[index].ComboCounter * (ulong)fighters[index].ComboCounter;
                 fighters[index].Score += (ulong)(1000 * fighters[index].ComboCounter);
                 fighters[index].Energy += 10;
 

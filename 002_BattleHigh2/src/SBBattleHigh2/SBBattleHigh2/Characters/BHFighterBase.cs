@@ -1585,7 +1585,7 @@ namespace CydeVex.Characters
         }
         internal float DetermineDamage(float damage, bool isBlocking)
         {
-            if (isBlocking)
+            if (!isBlocking)
             {
                 return damage * opponent.modifers.atkMultiplier * modifers.defMultiplier;
             }
@@ -1692,7 +1692,6 @@ namespace CydeVex.Characters
             {
                 opponent.freeze = DEF_FREEZE;
             }
-            opponent.freeze = DEF_FREEZE;
             blockState = 0;
             Int32 test = 0;
             if (currentHitAttack.Target == BHAttackTargets.High)
@@ -2605,6 +2604,7 @@ namespace CydeVex.Characters
             if (!Match.IsInGamePlay)
             {
                 fsm.ChangeState(STATE_CROUCH_EXIT);
+                return;
             }
             if (this.CrouchingAttackCheck())
             {

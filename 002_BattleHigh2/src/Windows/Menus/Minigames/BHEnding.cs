@@ -37,7 +37,14 @@ namespace CydeVex.Menu
 
             //Add Video
             string videoFileName = @"Characters\" + characterName + @"\E\" + characterName + @" Final";
-            _video = game.Content.Load<Video>(videoFileName);
+            try
+            {
+                _video = game.Content.Load<Video>(videoFileName);
+            }
+            catch (ContentLoadException)
+            {
+                return; // no video yet: Draw shows the placeholder text
+            }
 
             _videoPlayer = new VideoPlayer();
             _videoPlayer.Volume = (float)(BHSaveLoad.GameData.BGMVol) * 0.01f;
@@ -47,6 +54,11 @@ namespace CydeVex.Menu
         protected override void Dispose(bool disposing)
         {
             _input.Dispose();
+            if (_videoPlayer != null && !_videoPlayer.IsDisposed)
+            {
+                _videoPlayer.Stop();
+                _videoPlayer.Dispose();
+            }
             base.Dispose(disposing);
         }
 

@@ -73,7 +73,6 @@ namespace CydeVex.Characters
                 int curFrame = 0;
                 int anim = spriteSheet.Animations[DEFAULT_ANIM][curFrame];
                 spriteBatch.Draw(spriteSheet.GetTexture(anim), Location, spriteSheet.GetRectangle(anim), Color.White, 0f, Vector2.Zero, 1f, player.Mirror, player.Depth - 0.01f);
-                spriteBatch.Draw(BHRoot.pixel, Bounds, Color.White);
             }
         }
 

@@ -119,8 +119,6 @@ namespace CydeVex.Characters.Individual
                     Location, spriteSheet.GetRectangle(index), Color.White,
                     0f, origin, scale, player.Mirror,
                     player.Depth - 0.01f);
-
-                spriteBatch.Draw(BHRoot.pixel, Bounds, Color.White);
             }
         }
 

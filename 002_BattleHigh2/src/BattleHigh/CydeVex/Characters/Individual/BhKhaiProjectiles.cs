@@ -113,8 +113,6 @@ namespace CydeVex.Characters.Individual
                     Location, spriteSheet.GetRectangle(index), Color.White,
                     0f, origin, 1f, player.Mirror,
                     player.Depth - 0.01f);
-
-                spriteBatch.Draw(BHRoot.pixel, Bounds, Color.White);
             }
         }
 

@@ -134,6 +134,7 @@ namespace CydeVex.Characters.Individual
         {
             attackIndex = 12030;
             curFrame = 0;
+            mirror = player.Mirror;
             this.Speed.X = speed;
             base.Activate(location, Speed);
         }

@@ -74,6 +74,7 @@ namespace CydeVex.Characters.Individual
             if (Active)
             {
                 UpdatePosition();
+                if (!Active) return;
 
                 foreach (BHProjectile projectile in target.Projectiles)
                 {

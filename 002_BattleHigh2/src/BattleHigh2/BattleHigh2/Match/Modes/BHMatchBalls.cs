@@ -128,7 +128,7 @@ namespace CydeVex
             // Adjust Ball Positions, set ball texture name, and texture bounding box
             foreach (var ball in _ballOrder)
             {
-                ball.position.X += stageMiddle + (side * ball.position.X);
+                ball.position.X = stageMiddle + (side * ball.position.X);
                 ball.position.Y *= heightLimit;
 
                 if (ball.textureName != FINAL)
@@ -279,19 +279,20 @@ namespace CydeVex
             const int allBallBonus = 10, completionBall = 10000000, hitBall = 10000000;
 
             winner = (fighters[0].Health > 0) ? fighters[0] : null;
+            Game.TargetElapsedTime = timeSpanDefault;
 
             if (winner != null)
                 winner.WinRound();
 
-            timer = 1f;
+            timer = (winner != null) ? 1f : -1f; // a knock-out stops the update that counts it down
             curBHTimer.tag = 0;
 
             Game.Components.Add(_scoreTallier);
             _scoreTallier.finishAction = ScoreTallyDone;
 
-            _scoreTallier.Start((ulong)Math.Ceiling(100*allBallBonus*winner.HealthPercent), (ulong)(hitBall*_ballsHit),
+            _scoreTallier.Start((ulong)Math.Ceiling(100*allBallBonus*fighters[0].HealthPercent), (ulong)(hitBall*_ballsHit),
                                 (ulong)(_ballsHit == _ballOrder.Length - 1 ? completionBall*100 : 0),
-                                !winner.isAI? winner.Input.Base : winner.opponent.Input.Base, ScorePrefixes);
+                                fighters[0].Input.Base, ScorePrefixes);
         }
 
         /// <summary>

@@ -90,8 +90,6 @@ namespace CydeVex.Characters.Individual
 
                 int indexB = spriteSheet.Animations[ANIM_RING][ringFrame];
                 spriteBatch.Draw(spriteSheet.GetTexture(indexB), ringLocation, spriteSheet.GetRectangle(indexB), Color.White, 0f, Vector2.Zero, 1f, player.Mirror, player.Depth - 0.015f);
-
-                spriteBatch.Draw(BHRoot.pixel, this.Bounds, Color.LightBlue);
             }
         }
         public override void UpdatePosition()

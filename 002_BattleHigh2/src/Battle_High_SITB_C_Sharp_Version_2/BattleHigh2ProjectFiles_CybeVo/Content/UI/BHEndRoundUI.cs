@@ -287,7 +287,7 @@ namespace CydeVex
             {
                 _yOffset = 0f;
                 _ySpeed *= -0.675f;
-                if (_ySpeed > -1f)
+                if (_ySpeed < -1f)
                     BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, _sfxChain, BHSaveLoad.GameData.SFXVol * 0.01f, 0f, DeterminePanning(ref _barrelPosition));
             }
 

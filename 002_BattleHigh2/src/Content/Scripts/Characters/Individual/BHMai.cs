@@ -109,9 +109,9 @@ namespace CydeVex.Characters.Individual
             fsm.AddState(101, "EnterAdvance", new object[] { "crys_walk_forward", 1f }, "ExitWalk", null, "UpdateWalk");
             fsm.AddState(102, "EnterRetreat", new object[] { "crys_walk_backward", 1f }, "ExitWalk", null, "UpdateWalk");
 
-            fsm.AddState(105, "EnterVerticalJump", new object[] { "crys_jump_up", 1.5f }, "", null, "UpdateJump", "cry_jump_down");
-            fsm.AddState(106, "EnterAdvanceJump", new object[] { "crys_jump_forward", 1.5f }, "", null, "UpdateJump", "cry_jump_down");
-            fsm.AddState(107, "EnterRetreatJump", new object[] { "crys_jump_backward", 1.5f }, "", null, "UpdateJump", "cry_jump_down");
+            fsm.AddState(105, "EnterVerticalJump", new object[] { "crys_jump_up", 1.5f }, "", null, "UpdateJump", "crys_jump_down");
+            fsm.AddState(106, "EnterAdvanceJump", new object[] { "crys_jump_forward", 1.5f }, "", null, "UpdateJump", "crys_jump_down");
+            fsm.AddState(107, "EnterRetreatJump", new object[] { "crys_jump_backward", 1.5f }, "", null, "UpdateJump", "crys_jump_down");
             fsm.AddState(103, "EnterAdvanceDash", new object[] { "crys_dash_forward", 2f }, "", null, "UpdateDash");
             fsm.AddState(104, "EnterRetreatDash", new object[] { "crys_dash_backward", 2f }, "", null, "UpdateDash");
             fsm.AddState(-103, "EnterIntAdvanceDash", new object[] { "crys_dash_forward", 2f }, "ExitIntDash", null, "UpdateIntDash", "crys_jump_down");
@@ -153,7 +153,7 @@ namespace CydeVex.Characters.Individual
             fsm.AddState(115, "EnterHitGround", new object[] { "crys_hit_high", "crys_hit_low", 100 }, "ExitHit");
             fsm.AddState(143, "EnterRecover", new object[] { 100 }, "");
             fsm.AddState(144, "EnterRecover", new object[] { 109 }, "");
-            fsm.AddState(145, "EnterAirRecover", new object[] { "crys_jump_down" }, "", null, "UpdateJump", "cry_jump_down");
+            fsm.AddState(145, "EnterAirRecover", new object[] { "crys_jump_down" }, "", null, "UpdateJump", "crys_jump_down");
             fsm.AddState(118, "EnterTrip", new object[] { "crys_fall_sweep", 3f }, "");
             fsm.AddState(146, "EnterFallLand", new object[] { "crys_slam", 2.5f }, "");
             fsm.AddState(147, "EnterFall", new object[] { "crys_fall_jump", 2f }, "", null, "UpdateFall");
@@ -168,7 +168,7 @@ namespace CydeVex.Characters.Individual
 
             fsm.AddState(142, "EnterLieDown", new object[] { "crys_knock_out" }, "ExitLieDown", null, "UpdateLieDown");
             fsm.AddState(123, "EnterFallBack", new object[] { "crys_fall_stand", 1f }, "", null, "UpdateFallBack");
-            fsm.AddState(139, "EnterWin", new object[] { "crys_win_pose", 1f, "cry_jump_down" }, "", null, "UpdateWin", "crys_win_pose");
+            fsm.AddState(139, "EnterWin", new object[] { "crys_win_pose", 1f, "crys_jump_down" }, "", null, "UpdateWin", "crys_win_pose");
             fsm.AddState(151, "EnterOverhead", new object[] { "crys_overhead", 2f, 109 }, "ExitAttack", null, "UpdateOverhead", Parameters.GetAttackIndex(150));
 
             fsm.AddState(190, "EnterStatusUp", new object[] { "crys_win_pose", 1f, 10f }, "ExitStatusUp", null, "UpdateStatusUp");

@@ -160,7 +160,8 @@ namespace CydeVex.Menu
 
 
             batch.Draw(BHRoot.pixel, BHRoot.RECT_GAME_WINDOW, _mainColor);
-            batch.Draw(_vP.GetTexture(), BHRoot.RECT_GAME_WINDOW, _videoColor);
+            if (_vP.State != MediaState.Stopped)
+                batch.Draw(_vP.GetTexture(), BHRoot.RECT_GAME_WINDOW, _videoColor);
 
             if ((this.counter % 64) < 32)
             {

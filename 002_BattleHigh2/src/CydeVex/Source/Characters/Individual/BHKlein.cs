@@ -680,7 +680,7 @@ namespace CydeVex.Characters.Individual
                     topLeft + ( new Vector2( 56.5f * Side - 13.5f, 12 ) ),
                     new Vector2( Side, _currentCard ) );
                 magicState = 1;
-                _currentProjectile = ( _currentProjectile + 1 ) % 8;
+                _currentProjectile = ( _currentProjectile + 1 ) % 16;
             }
             if( this.Position.Y >= MAIN_LANDING_Y && this.grounded != 1 )
             {

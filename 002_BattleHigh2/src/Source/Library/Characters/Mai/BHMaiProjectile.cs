@@ -68,7 +68,6 @@ namespace CydeVex.Characters.Individual
             {
                 int frameIndex = spriteSheet.Animations[ANIM][curFrame];
                 spriteBatch.Draw(spriteSheet.GetTexture(frameIndex), Location, spriteSheet.GetRectangle(frameIndex), curColor, 0f, Vector2.Zero, 1f, SpriteEffects.None, player.Depth - 0.01f);
-                spriteBatch.Draw(BHRoot.pixel, Bounds, Color.LightBlue);
             }
             
         }

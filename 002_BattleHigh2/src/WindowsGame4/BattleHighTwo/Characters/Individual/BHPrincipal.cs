@@ -535,7 +535,11 @@ namespace CydeVex.Characters.Individual
         }
         protected override bool CrouchingAttackCheck()
         {
-            if (StandingSpecialCheck()) return true;
+            if (StandingSpecialCheck())
+            {
+                usedSpecials = true;
+                return true;
+            }
             return base.CrouchingAttackCheck();
         }
         protected override bool JumpingAttackCheck()

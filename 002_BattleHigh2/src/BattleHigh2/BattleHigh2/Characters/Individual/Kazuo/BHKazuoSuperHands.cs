@@ -79,6 +79,8 @@ namespace CydeVex.Characters.Individual
 
                 if (previousFrame != curFrame)
                 {
+                    if (curFrame >= 8 && Location.X == float.MaxValue)
+                        Location.X = target.Position.X;
                     Vector2 tempLoc = Location - origin;
                     tempLoc.X -= width * .5f * (player.Side - 1);
                     Bounds = frameBounds[curFrame];
@@ -187,7 +189,6 @@ namespace CydeVex.Characters.Individual
             {
                 int index = spriteSheet.Animations[ANIM][curFrame];
                 spriteBatch.Draw(spriteSheet.GetTexture(index), Location, spriteSheet.GetRectangle(index), Color.White, 0, origin, 1f, player.Mirror, player.Depth - 0.01f);
-                spriteBatch.Draw(BHRoot.pixel, Bounds, Color.White);
             }
         }
 

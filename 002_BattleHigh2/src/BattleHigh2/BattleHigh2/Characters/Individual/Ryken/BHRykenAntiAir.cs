@@ -63,7 +63,6 @@ namespace CydeVex.Characters.Individual
             {
                 int index = spriteSheet.Animations[ANIM][curFrame];
                 spriteBatch.Draw(spriteSheet.GetTexture(index), Location, spriteSheet.GetRectangle(index), Color.White, 0, origin, 1f, player.Mirror, player.Depth - 0.01f);
-                spriteBatch.Draw(BHRoot.pixel, Bounds, Color.White);
             }
         }
 

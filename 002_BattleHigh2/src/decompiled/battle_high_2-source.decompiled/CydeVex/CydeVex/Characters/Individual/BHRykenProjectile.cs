@@ -81,7 +81,6 @@ namespace CydeVex.Characters.Individual
 			{
 				int num = spriteSheet.Animations[curAnim][curFrame];
 				spriteBatch.Draw(spriteSheet.GetTexture(num), Location, new Rectangle?(spriteSheet.GetRectangle(num)), Color.White, 0f, Vector2.Zero, 1f, player.Mirror, player.Depth - 0.01f);
-				spriteBatch.Draw(BHRoot.pixel, Bounds, Color.White);
 			}
 		}
 		public override void UpdatePosition()
