@@ -467,7 +467,7 @@ namespace CydeVex.Characters
                 if (curState == BHFakeInputState.Down || curState == BHFakeInputState.WillPress || curState == BHFakeInputState.Pressed)
                     return;
             }
-            else if (state == BHFakeInputState.WillRelease)
+            else if (state == BHFakeInputState.WillRelease || state == BHFakeInputState.Released)
             {
                 if (curState == BHFakeInputState.Up || curState == BHFakeInputState.WillRelease || curState == BHFakeInputState.Released)
                     return;
@@ -479,8 +479,7 @@ namespace CydeVex.Characters
         public void SetAllUp()
         {
             foreach (var b in _keyCollection)
-                if (dict[b] != BHFakeInputState.Up)
-                    SetButtonState(b, BHFakeInputState.Released);
+                SetButtonState(b, BHFakeInputState.Released);
         }
 
         public BHFakeInputState GetBtnState(BHInputButtons button)

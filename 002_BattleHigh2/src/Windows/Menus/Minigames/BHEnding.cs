@@ -126,12 +126,6 @@ namespace CydeVex.Menu
         private void LeaveEnding()
         {
             Dispose(true);
-            if (_videoPlayer != null)
-            {
-                if (_videoPlayer.State != MediaState.Stopped)
-                    _videoPlayer.Stop();
-                _videoPlayer.Dispose();
-            }
             if (_videoTexture != null)
             {
                 _videoTexture.Dispose();

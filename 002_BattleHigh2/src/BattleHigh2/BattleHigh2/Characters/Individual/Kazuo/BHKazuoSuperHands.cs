@@ -103,9 +103,6 @@ namespace CydeVex.Characters.Individual
                     }
                     if (curFrame >= 8 && curFrame < 11)
                     {
-                        if (Location.X == float.MaxValue)
-                            Location.X = target.Position.X;
-
                         if (!playedSfx)
                         {
                             BHFighterBase.Match.TriggerParticleInCam("Dust", Location);
