@@ -41,10 +41,10 @@ namespace CydeVex
         public static BHMatchDialogue dialogue = null;
 
         #region Rectangles and Vectors
-        public static Rectangle FINAL_DRAW_RECT = new Rectangle(0, 0, (1280), 720);
-        public static Rectangle GAME_RECT = new Rectangle(0, 0, (640), 360);
-        public static Rectangle STAGE_RECT = new Rectangle(0, 0, (800), 324);
-        public static Rectangle CHARACTER_BOUNDS = new Rectangle((50), 0, (700), 324);
+        public static Rectangle FINAL_DRAW_RECT = new Rectangle(0, 0, 1280, 720);
+        public static Rectangle GAME_RECT = new Rectangle(0, 0, 640, 360);
+        public static Rectangle STAGE_RECT = new Rectangle(0, 0, 800, 324);
+        public static Rectangle CHARACTER_BOUNDS = new Rectangle(50, 0, 700, 324);
         
         private readonly Color HIT_BOX_RED = new Color(1.0f, 0.0f, 0.0f, 0.3735f);
         private readonly Color HIT_BOX_BLUE = new Color(0.0f, 0.0f, 1.0f, 0.3735f);
@@ -263,9 +263,9 @@ namespace CydeVex
             PresentationParameters pp = game.GraphicsDevice.PresentationParameters;
 
             renderTarget = new RenderTarget2D(game.GraphicsDevice,
-                (int)GAME_RECT.Width, (int)GAME_RECT.Height);
+                GAME_RECT.Width, GAME_RECT.Height);
             projTarget = new RenderTarget2D(game.GraphicsDevice, 
-                (int)GAME_RECT.Width, (int)GAME_RECT.Height);
+                GAME_RECT.Width, GAME_RECT.Height);
 
             CamCenter = new Vector2(stageMiddle, 0);
 
@@ -432,11 +432,9 @@ namespace CydeVex
         
         private void UnloadContentImage()
         {
-            ContentManager _contentImage = (Game as BHRoot).contentImage;
-            _contentImage.Unload();
+            (Game as BHRoot).contentImage.Unload();
 
-            ContentManager _contentAudio = (Game as BHRoot).contentAudio;
-            _contentAudio.Unload();
+            (Game as BHRoot).contentAudio.Unload();
         }
         
         public virtual void Reset()
@@ -483,7 +481,7 @@ namespace CydeVex
         #region FSM
         public void enterMatchIntro()
         {
-            fighters[0].Score += (ulong)((observer != null && modeType == BHModeType.Arcade) ? observer.ARCADE_score : 0);
+            fighters[0].Score += (observer != null && modeType == BHModeType.Arcade) ? observer.ARCADE_score : 0;
 
             round = 0;
             timer = 0.5f;
@@ -584,7 +582,7 @@ namespace CydeVex
                     timer = GameData.RoundTimer;
                     break;
                 case BHModeType.ExCar:
-                    timer = 45f;
+                    timer = BHMatchCar.CAR_TIMER;
                     break;
                 default:
                     timer = float.PositiveInfinity;
@@ -791,14 +789,14 @@ namespace CydeVex
                     if(BHMatchCar.playerNumber == 1)
                     {
                         charIndex = fighters[0].ExtraParameters.CharIndex;
-                        score = (ulong)fighters[0].Score;
+                        score = fighters[0].Score;
                         BHCharSelect charSelect = new BHCharSelect(Game, modeType, false);
                         Game.Components.Add(charSelect);
                     }
                     else
                     {
                         charIndex = winner.ExtraParameters.CharIndex;
-                        score = (ulong)winner.Score;
+                        score = winner.Score;
                         BHWinScreen winScreen = new BHWinScreen(Game, winner, -1, -1, modeType);
                         Game.Components.Add(winScreen);
                     }
@@ -871,7 +869,7 @@ namespace CydeVex
                     observer.Update(gameTime);
                     if(modeType == BHModeType.Challenge)
                     {
-                        if(fighters[observer.controllingCharPlayerOne ? 0 : 1].fsm.State == BHMatch.STATE_MATCH_INTRO)
+                        if(fighters[observer.controllingCharPlayerOne ? 0 : 1].fsm.State == BHFighterBase.STATE_IDLE)
                         {
                             fighters[observer.controllingCharPlayerOne ? 0 : 1].Energy += 10f;
                         }

@@ -207,7 +207,7 @@ namespace CydeVex
             DrawFighterShadows(ref sb);
             DrawFighter(ref sb, gameTime, fighters[0]);
 
-            if (activateSuper == 255)
+            if (activateSuper == BYTE_NORMAL)
             {
                 DrawFinalEffects(ref sb);
             }
@@ -275,7 +275,7 @@ namespace CydeVex
         }
         public override void enterRoundEnd()
         {
-            fsm.ChangeState(102);
+            fsm.ChangeState(STATE_MATCH_END);
         }
         public override void Reset()
         {
@@ -398,9 +398,9 @@ namespace CydeVex
             {
                 curMessage = String.Empty;
 
-                if (fsm.State == 200)
+                if (fsm.State == STATE_ROUND_INTRO)
                 {
-                    fsm.ChangeState(0);
+                    fsm.ChangeState(STATE_GAMEPLAY);
                 }
             }
             else

@@ -103,7 +103,7 @@ namespace CydeVex
             this.input.Dispose();
             this.Dispose();
             if(startMatch)
-                fsm.ChangeState(100);
+                fsm.ChangeState(BHMatch.STATE_MATCH_INTRO);
         }
 
         public override void Draw(GameTime gameTime)

@@ -40,7 +40,7 @@ namespace CydeVex
         int[] _numOfBarrelHits = new int[2];
         Rectangle[] rects = new Rectangle[2];
 
-        private Curve xCurve = new Curve(), yCurve = new Curve(), aCurve = new Curve(), hACurve = new Curve(), hBCurve = new Curve();
+        private Curve xCurve = new Curve(), yCurve = new Curve(), aCurve = new Curve(), chainXCurve = new Curve(), chainYCurve = new Curve();
 
         int
             _breakerInt = -1;
@@ -57,7 +57,7 @@ namespace CydeVex
         BHAttackParameters atk;
 
         Vector2[]
-        Catman = new Vector2[4];
+        _chainPoints = new Vector2[4];
 
         private float _hitCharTime = 0f;
 
@@ -158,17 +158,17 @@ namespace CydeVex
 
                 hC4 = new CurveKey(1f, 144f);
 
-            hACurve.Keys.Add(hC1);
-            hACurve.Keys.Add(new CurveKey(0.5f, stageMiddle));
-            hACurve.Keys.Add(hC3);
+            chainXCurve.Keys.Add(hC1);
+            chainXCurve.Keys.Add(new CurveKey(0.5f, stageMiddle));
+            chainXCurve.Keys.Add(hC3);
 
 
-            hBCurve.Keys.Add(hC2);
-            hBCurve.Keys.Add(new CurveKey(0.6825f, 72f));
-            hBCurve.Keys.Add(hC4);
+            chainYCurve.Keys.Add(hC2);
+            chainYCurve.Keys.Add(new CurveKey(0.6825f, 72f));
+            chainYCurve.Keys.Add(hC4);
 
-            hACurve.ComputeTangents(CurveTangent.Smooth);
-            hBCurve.ComputeTangents(CurveTangent.Smooth);
+            chainXCurve.ComputeTangents(CurveTangent.Smooth);
+            chainYCurve.ComputeTangents(CurveTangent.Smooth);
         }
         #endregion
         #region Gameplay
@@ -238,7 +238,7 @@ namespace CydeVex
             {
                 Game.Components.Add(_scoreTallier);
                 _scoreTallier.finishAction = ScoreTallyDone;
-                _scoreTallier.Start((ulong)Math.Ceiling(1e8 * (_finalTime <= 99f ? ((float)_finalTime) / 99f : 0f)), (ulong)Math.Ceiling(1e8f * winner.HealthPercent), (ulong)Math.Ceiling(1e8 * _numOfBarrelHits[winner.FighterIndex]), (winner.isAI ? winner.opponent.Input.Base : winner.Input.Base), ScorePrefixes);
+                _scoreTallier.Start((ulong)Math.Ceiling(1e8 * (_finalTime <= 99f ? _finalTime / 99f : 0f)), (ulong)Math.Ceiling(1e8f * winner.HealthPercent), (ulong)Math.Ceiling(1e8 * _numOfBarrelHits[winner.FighterIndex]), (winner.isAI ? winner.opponent.Input.Base : winner.Input.Base), ScorePrefixes);
             }
 
         }
@@ -269,19 +269,19 @@ namespace CydeVex
 
             _yOffset += dT * _ySpeed;
 
-            Catman[1].X = xCurve.Evaluate(_barrelVal * 0.25f);
-            Catman[1].Y = yCurve.Evaluate(_barrelVal * 0.25f);
-            Catman[2].X = xCurve.Evaluate(_barrelVal * 0.75f);
-            Catman[2].Y = yCurve.Evaluate(_barrelVal * 0.75f);
-            Catman[3] = _barrelPosition;
+            _chainPoints[1].X = xCurve.Evaluate(_barrelVal * 0.25f);
+            _chainPoints[1].Y = yCurve.Evaluate(_barrelVal * 0.25f);
+            _chainPoints[2].X = xCurve.Evaluate(_barrelVal * 0.75f);
+            _chainPoints[2].Y = yCurve.Evaluate(_barrelVal * 0.75f);
+            _chainPoints[3] = _barrelPosition;
 
-            hACurve.Keys[1].Value = xCurve.Evaluate(Math.Sign(_barrelVal) * (_barrelVal * _barrelVal));
-            hACurve.Keys[2].Value = _barrelPosition.X;
-            hBCurve.Keys[1].Value = yCurve.Evaluate(_barrelVal * 0.15f) + _yOffset;
-            hBCurve.Keys[2].Value = _barrelPosition.Y;
+            chainXCurve.Keys[1].Value = xCurve.Evaluate(Math.Sign(_barrelVal) * (_barrelVal * _barrelVal));
+            chainXCurve.Keys[2].Value = _barrelPosition.X;
+            chainYCurve.Keys[1].Value = yCurve.Evaluate(_barrelVal * 0.15f) + _yOffset;
+            chainYCurve.Keys[2].Value = _barrelPosition.Y;
 
-            hACurve.ComputeTangents(CurveTangent.Smooth);
-            hBCurve.ComputeTangents(CurveTangent.Smooth);
+            chainXCurve.ComputeTangents(CurveTangent.Smooth);
+            chainYCurve.ComputeTangents(CurveTangent.Smooth);
 
             if (_yOffset > 0f && _ySpeed > 0f)
             {
@@ -299,16 +299,16 @@ namespace CydeVex
         {
             _barrelPerpAngle = _barrelAngle + MathHelper.PiOver2;
             float
-                cosA = (float)Math.Sin(_barrelAngle),
-                sinA = (float)Math.Cos(_barrelAngle),
-                cosPA = (float)Math.Sin(_barrelPerpAngle),
-                sinPA = (float)Math.Cos(_barrelPerpAngle);
+                sinA = (float)Math.Sin(_barrelAngle),
+                cosA = (float)Math.Cos(_barrelAngle),
+                sinPA = (float)Math.Sin(_barrelPerpAngle),
+                cosPA = (float)Math.Cos(_barrelPerpAngle);
 
-            _rectPoints[0].X = sinA * _barrelFrames[0].Width * 0.5f;
-            _rectPoints[0].Y = cosA * _barrelFrames[0].Width * 0.5f;
+            _rectPoints[0].X = cosA * _barrelFrames[0].Width * 0.5f;
+            _rectPoints[0].Y = sinA * _barrelFrames[0].Width * 0.5f;
             _rectPoints[0] += _barrelPosition;
-            _rectPoints[1].X = sinPA * _barrelFrames[0].Height;
-            _rectPoints[1].Y = cosPA * _barrelFrames[0].Height;
+            _rectPoints[1].X = cosPA * _barrelFrames[0].Height;
+            _rectPoints[1].Y = sinPA * _barrelFrames[0].Height;
             _rectPoints[1] += _rectPoints[0];
 
             _rectPoints[2].X = (float)Math.Cos(_barrelAngle) * _barrelFrames[0].Width * -0.5f;
@@ -327,9 +327,9 @@ namespace CydeVex
             Vector2.Lerp(ref _rectPoints[2], ref _rectPoints[3], 0.75f, out _rectPoints[9]);
 
 
-            float a = Math.Abs(_barrelAngle);
+            float absAngle = Math.Abs(_barrelAngle);
 
-            if (a < _narrowAngles[0] || a > _narrowAngles[1])
+            if (absAngle < _narrowAngles[0] || absAngle > _narrowAngles[1])
             {
                 MaxRect(0, 0, 2, 6, 7);
                 MaxRect(1, 6, 7, 1, 3);
@@ -464,15 +464,15 @@ namespace CydeVex
 
             _barrelHealth -= (atk.DamItems.Damage * fighters[fighterInt].modifers.atkMultiplier);
 
-            float a = (_barrelHealth / 1500f);
+            float healthRatio = (_barrelHealth / 1500f);
 
-            if (a < 0.75f)
+            if (healthRatio < 0.75f)
             {
                 _currentBarrelFrame = 1;
-                if (a < 0.5f)
+                if (healthRatio < 0.5f)
                 {
                     _currentBarrelFrame = 2;
-                    if (a < 0.25f)
+                    if (healthRatio < 0.25f)
                     {
                         _currentBarrelFrame = 3;
                     }
@@ -513,7 +513,7 @@ namespace CydeVex
             for (float i = 0f; i <= 0.95f; i += 0.0325f)
             {
                 prev = vec;
-                vec.X = hACurve.Evaluate(i);
+                vec.X = chainXCurve.Evaluate(i);
                 vec.Y = MathHelper.SmoothStep(0f, _barrelPosition.Y, i);
                 curRot = (float)Math.Atan2(prev.Y - vec.Y, prev.X - vec.X) + MathHelper.PiOver2;
                 sb.Draw(_chainTexture, vec, null, Color.White, curRot, Vector2.Zero, 1f, SpriteEffects.None, 0f);

@@ -166,19 +166,19 @@ namespace CydeVex
         {
             if (!this._draw) return;
             Vector2 tallyPosition = new Vector2(862, 218f);
-            Vector2 temp;
+            Vector2 textSize;
             for (int i = 0; i < ScoreStrings.Length; ++i)
             {
-                temp = TallyFont.MeasureString(ScoreStrings[i]);
+                textSize = TallyFont.MeasureString(ScoreStrings[i]);
                 if (i == 0)
-                    tallyPosition.X = 640f + temp.X * 0.5f;
+                    tallyPosition.X = 640f + textSize.X * 0.5f;
                 spriteBatch.Draw(BHRoot.pixel, tallyPosition + Vector2.One * 4, null, new Color(0, 0, 0, 192), 0f, Vector2.One,
-                    temp + Vector2.One * 8, SpriteEffects.None, 0f);
+                    textSize + Vector2.One * 8, SpriteEffects.None, 0f);
                 spriteBatch.DrawString(TallyFont, ScoreStrings[i], tallyPosition + Vector2.One * 4,
-                Color.Black, 0, temp, 1f, SpriteEffects.None, 0);
+                Color.Black, 0, textSize, 1f, SpriteEffects.None, 0);
 
                 spriteBatch.DrawString(TallyFont, ScoreStrings[i], tallyPosition,
-                    Color.White, 0, temp, 1f, SpriteEffects.None, 0);
+                    Color.White, 0, textSize, 1f, SpriteEffects.None, 0);
                 
                 tallyPosition.Y += 65;
             }

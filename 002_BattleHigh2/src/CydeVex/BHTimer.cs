@@ -41,11 +41,11 @@ namespace CydeVex
             return (time / startTime);
         }
 
-        public void Update(float gameTime)
+        public void Update(float elapsedSeconds)
         {
             if (!off)
             {
-                this.time -= gameTime;
+                this.time -= elapsedSeconds;
                 if (this.time <= 0f)
                 {
                     this.time = startTime;

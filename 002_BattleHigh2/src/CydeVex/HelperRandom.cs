@@ -104,9 +104,7 @@ namespace CydeVex
 
             int j = RandInt(0, i);
 
-            Object Belf = list[j];
-
-            return Belf;
+            return list[j];
         }
 
         #region Random vectors

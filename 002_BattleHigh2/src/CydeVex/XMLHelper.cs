@@ -11,20 +11,20 @@ namespace CydeVex
     {
         public static T ConvertXMLString<T>(string s)
         {
-            T obj = default(T);
+            T result = default(T);
             try
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(T));
                 using (StringReader txtReader = new StringReader(s))
                 {
-                    obj = (T)serializer.Deserialize(txtReader);
+                    result = (T)serializer.Deserialize(txtReader);
                 }
             }
             catch (Exception e)
             {
                 Console.WriteLine(e);
             }
-            return obj;
+            return result;
         }
 
         public static string ConvertObjectToXMLString<T>(T obj)
