@@ -176,13 +176,13 @@ namespace CydeVex.Characters
             base.Update(gameTime);
         }
 
-        private void AIDecisionMade(int side, string p, GameTime gameTime)
+        private void AIDecisionMade(int side, string action, GameTime gameTime)
         {
-            if (string.IsNullOrEmpty(p))
+            if (string.IsNullOrEmpty(action))
             {
                 return;
             }
-            switch (p)
+            switch (action)
             {
                 case DEF_ACTION_NONE:
                     return;
@@ -221,7 +221,7 @@ namespace CydeVex.Characters
                     _fakeInput.SetButtonState(BHInputButtons.Right, BHFakeInputState.WillRelease);
                     _fakeInput.SetButtonState(BHInputButtons.Up, BHFakeInputState.WillRelease);
                     _fakeInput.SetButtonState(BHInputButtons.Down, BHFakeInputState.WillRelease);
-                    ChooseNewAttackID(gameTime, _fighter.Side, recordSetDictionary[p]);
+                    ChooseNewAttackID(gameTime, _fighter.Side, recordSetDictionary[action]);
                     break;
             }
         }
@@ -319,11 +319,11 @@ namespace CydeVex.Characters
         private void ChooseNewAttackID(GameTime gameTime, int side, BHRecordSet set)
         {
             Console.WriteLine("This attack was chosen:  " + set.ID);
-            if ((char)set.ID[0] == '#')
+            if (set.ID[0] == '#')
             {
                 _fakeInput.SetButtonState(BHInputButtons.Up, BHFakeInputState.WillPress);
             }
-            else if ((char)set.ID[0] == '$')
+            else if (set.ID[0] == '$')
             {
                 PerformCrouch();
             }
@@ -339,8 +339,8 @@ namespace CydeVex.Characters
 
         private void PerformCrouch()
         {
-            if (_fighter.CurrentState == 109 ||
-                _fighter.CurrentState == 108)
+            if (_fighter.CurrentState == BHFighterBase.STATE_CROUCH ||
+                _fighter.CurrentState == BHFighterBase.STATE_CROUCH_ENTER)
             {
                 return;
             }
@@ -352,8 +352,7 @@ namespace CydeVex.Characters
 
         private void SetAttackInfoFromID(char p)
         {
-            char c = (char)p;
-            switch (c)
+            switch (p)
             {
                 case '!':
                 case '@':
@@ -403,13 +402,13 @@ namespace CydeVex.Characters
 
             if (approach)
             {
-                if (_fighter.CurrentState != 101)
+                if (_fighter.CurrentState != BHFighterBase.STATE_ADVANCE)
                 {
                     _fakeInput.SetButtonState(BHInputButtons.Left, BHFakeInputState.Released);
                     _fakeInput.SetButtonState(BHInputButtons.Right, BHFakeInputState.Released);
                     _fakeInput.SetButtonState((side == 1 ? BHInputButtons.Right : BHInputButtons.Left), BHFakeInputState.Pressed);
                 }
-                if (_fighter.CurrentState != 105)
+                if (_fighter.CurrentState != BHFighterBase.STATE_JMP)
                 {
                     if (DangerPointInRange())
                     {
@@ -420,13 +419,13 @@ namespace CydeVex.Characters
             }
             else
             {
-                if (_fighter.CurrentState != 102)
+                if (_fighter.CurrentState != BHFighterBase.STATE_RETREAT)
                 {
                     _fakeInput.SetButtonState(BHInputButtons.Left, BHFakeInputState.Released);
                     _fakeInput.SetButtonState(BHInputButtons.Right, BHFakeInputState.Released);
                     _fakeInput.SetButtonState((side != 1 ? BHInputButtons.Right : BHInputButtons.Left), BHFakeInputState.Pressed);
                 }
-                if (!crouch && _fighter.CurrentState != 105)
+                if (!crouch && _fighter.CurrentState != BHFighterBase.STATE_JMP)
                 {
                     if (DangerPointInRange())
                     {
@@ -438,8 +437,8 @@ namespace CydeVex.Characters
                     }
                 }
             }
-            if (crouch && _fighter.CurrentState != 109 &&
-                _fighter.CurrentState != 108)
+            if (crouch && _fighter.CurrentState != BHFighterBase.STATE_CROUCH &&
+                _fighter.CurrentState != BHFighterBase.STATE_CROUCH_ENTER)
             {
                 _fakeInput.SetButtonState(BHInputButtons.Down, BHFakeInputState.WillPress);
             }

@@ -663,7 +663,7 @@ namespace CydeVex.Characters
                 UpdateAnimation(elapsedSeconds);
             }
             #region Debug
-            if (input.Base.CheckGamePadPress(Buttons.Start) && Match.State != 201)
+            if (input.Base.CheckGamePadPress(Buttons.Start) && Match.State != BHMatch.STATE_ROUND_OUTRO)
             {
                 BHMatch.pause = true;
                 BHPauseMenu.Activate(game, this.extraParameters.CharIndex, input.Base);
@@ -1693,27 +1693,27 @@ namespace CydeVex.Characters
                 opponent.freeze = DEF_FREEZE;
             }
             blockState = 0;
-            Int32 test = 0;
+            Int32 startFrame = 0;
             if (currentHitAttack.Target == BHAttackTargets.High)
             {
-                test = spriteSheet.Animations[highAnim].Length - 6;
-                PlayAnimation(highAnim, test);
+                startFrame = spriteSheet.Animations[highAnim].Length - 6;
+                PlayAnimation(highAnim, startFrame);
             }
             else
             {
-                test = spriteSheet.Animations[lowAnim].Length - 6;
-                PlayAnimation(lowAnim, test);
+                startFrame = spriteSheet.Animations[lowAnim].Length - 6;
+                PlayAnimation(lowAnim, startFrame);
             }
             nextState = next;
             HitMovementReaction(currentHitAttack, false);
         }
-        protected void PlayDamageSFX(BHAttackStrength bHAttackStrength)
+        protected void PlayDamageSFX(BHAttackStrength strength)
         {
             if (_sfxDamage != null)
             {
-                Int32 prePos;
+                Int32 sfxIndex;
                 Int32 pos;
-                switch (bHAttackStrength)
+                switch (strength)
                 {
                     case BHAttackStrength.Light:
                         pos = 0;
@@ -1726,10 +1726,10 @@ namespace CydeVex.Characters
                         pos = 1;
                         break;
                 }
-                prePos = BHRoot.random.RandInt(0, _sfxDamage[pos].Length);
-                if (prePos != _sfxDamage[pos].Length)
+                sfxIndex = BHRoot.random.RandInt(0, _sfxDamage[pos].Length);
+                if (sfxIndex != _sfxDamage[pos].Length)
                 {
-                    BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.Attacks[_sfxDamage[pos][prePos]], BHSaveLoad.GameData.VOVol * 0.01f, 0, Match.DeterminePanning(ref Position));
+                    BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.Attacks[_sfxDamage[pos][sfxIndex]], BHSaveLoad.GameData.VOVol * 0.01f, 0, Match.DeterminePanning(ref Position));
                 }
             }
         }
@@ -2345,26 +2345,26 @@ namespace CydeVex.Characters
             }
             else
             {
-                bool flag;
+                bool isHit;
                 switch (atk.Target)
                 {
                     case BHAttackTargets.Low:
-                        flag = opponent.blockState % 2 == 0 || !opponent.modifers.canBlock;
+                        isHit = opponent.blockState % 2 == 0 || !opponent.modifers.canBlock;
                         break;
                     case BHAttackTargets.Overhead:
-                        flag = opponent.blockState < 2 || !opponent.modifers.canBlock;
+                        isHit = opponent.blockState < 2 || !opponent.modifers.canBlock;
                         break;
                     case BHAttackTargets.Unblockable:
-                        flag = false;
+                        isHit = false;
                         break;
                     case BHAttackTargets.Air:
-                        flag = true;
+                        isHit = true;
                         break;
                     default:
-                        flag = opponent.blockState == 0 || !opponent.modifers.canBlock;
+                        isHit = opponent.blockState == 0 || !opponent.modifers.canBlock;
                         break;
                 }
-                if (flag)
+                if (isHit)
                 {
                     opponent.HitByAttack(atk);
                 }
@@ -2861,12 +2861,12 @@ namespace CydeVex.Characters
                     break;
             }
         }
-        internal virtual void AIUpdate(List<string> aiDecisions, BHAIInput bHAIInput, BHFakeInput _fakeInput, GameTime gameTime)
+        internal virtual void AIUpdate(List<string> aiDecisions, BHAIInput ai, BHFakeInput fakeInput, GameTime gameTime)
         {
-            this.opponent.AIOpponentCheck(bHAIInput, ref bHAIInput.opponentState, true);
-            Single minient, maxient;
-            bHAIInput.DistanceFromOpponent(out minient, out maxient);
-            switch (bHAIInput.fighterState)
+            this.opponent.AIOpponentCheck(ai, ref ai.opponentState, true);
+            Single distX, distY;
+            ai.DistanceFromOpponent(out distX, out distY);
+            switch (ai.fighterState)
             {
                 case BHAIOpponentState.Attacking:
                 case BHAIOpponentState.AttackO:
@@ -2889,14 +2889,14 @@ namespace CydeVex.Characters
                     return;
 
             }
-            if (bHAIInput.DangerPointInRange())
+            if (ai.DangerPointInRange())
             {
                 aiDecisions.Add("BLOCK_HIGH");
             }
-            switch (bHAIInput.opponentState)
+            switch (ai.opponentState)
             {
                 case BHAIOpponentState.Throw:
-                    if (minient < 150.0)
+                    if (distX < 150.0)
                     {
 
                         aiDecisions.Add("JUMP");
@@ -2905,13 +2905,13 @@ namespace CydeVex.Characters
                 case BHAIOpponentState.AttackO:
                 case BHAIOpponentState.AttackAA:
                 case BHAIOpponentState.AttackHigh:
-                    if (minient < 150.0)
+                    if (distX < 150.0)
                     {
                         aiDecisions.Add("BLOCK_HIGH");
                     }
                     break;
                 case BHAIOpponentState.AttackLow:
-                    if (minient < 150.0)
+                    if (distX < 150.0)
                     {
                         aiDecisions.Add("BLOCK_LOW");
                     }
@@ -2920,7 +2920,7 @@ namespace CydeVex.Characters
                 case BHAIOpponentState.Retreating:
                 case BHAIOpponentState.Idle:
                 case BHAIOpponentState.Crouch:
-                    if (!bHAIInput.attackPlayer.Active)
+                    if (!ai.attackPlayer.Active)
                     {
                         aiDecisions.Add("RAND_ATK");
                     }

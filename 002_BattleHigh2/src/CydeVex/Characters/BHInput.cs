@@ -455,9 +455,9 @@ namespace CydeVex.Characters
             _keyCollection = dict.Keys.ToArray();
         }
 
-        public void SetButtonState(BHInputButtons Buttons, BHFakeInputState state)
+        public void SetButtonState(BHInputButtons button, BHFakeInputState state)
         {
-            BHFakeInputState curState = dict[Buttons];
+            BHFakeInputState curState = dict[button];
 
             if (curState == state)
                 return;
@@ -473,7 +473,7 @@ namespace CydeVex.Characters
                     return;
             }
 
-            dict[Buttons] = state;
+            dict[button] = state;
         }
 
         public void SetAllUp()
