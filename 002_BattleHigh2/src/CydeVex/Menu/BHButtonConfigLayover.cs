@@ -75,7 +75,7 @@ namespace CydeVex.Menu
 		{
 			base.Initialize();
 		}
-		private void Added(object obj, EventArgs args)
+		private void Added(object sender, EventArgs args)
 		{
 			while (list.CurrentChoice != 0)
 			{
@@ -107,11 +107,9 @@ namespace CydeVex.Menu
 				{
 					if (input.CheckGamePadPress(Microsoft.Xna.Framework.Input.Buttons.A))
 					{
-						Microsoft.Xna.Framework.Input.Buttons[] array = BHInput.DefaultInputDict.Keys.ToArray();
-						Microsoft.Xna.Framework.Input.Buttons[] array2 = array;
-						foreach (Microsoft.Xna.Framework.Input.Buttons index2 in array2)
+						foreach (Microsoft.Xna.Framework.Input.Buttons button in BHInput.DefaultInputDict.Keys.ToArray())
 						{
-							inputDict[index2] = BHInput.DefaultInputDict[index2];
+							inputDict[button] = BHInput.DefaultInputDict[button];
 						}
 						BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.MenuSelect, (float)BHSaveLoad.GameData.SFXVol * 0.01f, 0.25f, 0f);
 					}
@@ -132,12 +130,11 @@ namespace CydeVex.Menu
 					break;
 				default:
 				{
-					Microsoft.Xna.Framework.Input.Buttons[] array = buttonList;
-					foreach (Microsoft.Xna.Framework.Input.Buttons _button in array)
+					foreach (Microsoft.Xna.Framework.Input.Buttons button in buttonList)
 					{
-						if (input.CheckGamePadPress(_button))
+						if (input.CheckGamePadPress(button))
 						{
-							inputDict[_button] = bhbList[list.CurrentChoice];
+							inputDict[button] = bhbList[list.CurrentChoice];
 							BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.MenuSelect, (float)BHSaveLoad.GameData.SFXVol * 0.01f, 0f, 0f);
 						}
 					}
@@ -230,18 +227,17 @@ namespace CydeVex.Menu
 					}
 					else
 					{
-						string text = lineExt;
-						string[] obj = new string[4]
+						string[] parts = new string[4]
 						{
-							text,
+							lineExt,
 							StringHelper.GetInstructionalText("Slash", null),
 							null,
 							null
 						};
 						char c = buttonToChar[key];
-						obj[2] = c.ToString();
-						obj[3] = "";
-						lineExt = string.Concat(obj);
+						parts[2] = c.ToString();
+						parts[3] = "";
+						lineExt = string.Concat(parts);
 					}
 				}
 				line += lineExt;

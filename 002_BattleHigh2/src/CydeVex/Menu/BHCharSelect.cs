@@ -21,7 +21,7 @@ namespace CydeVex.Menu
         public static Texture2D[] palettePieces = new Texture2D[4];
         #region Constants
 
-        public static readonly string[] Modes = { "Jiro", "Shinji", "Kazuo", "Michelle", "Bryan", "Ryken",
+        public static readonly string[] CharacterNames = { "Jiro", "Shinji", "Kazuo", "Michelle", "Bryan", "Ryken",
                                                 "Arvid", "Mai", "Khai", "H.W.", 
                                                 "Klein", "Jada","Principal"
                                             };
@@ -43,7 +43,7 @@ namespace CydeVex.Menu
         private string[] topMessage = { "PRESS START TO JOIN", "PLEASE WAIT" };
 
 
-        private Vector2[] ModeOrigins = new Vector2[13];
+        private Vector2[] NameOrigins = new Vector2[13];
 
         private BHInput[] inputs = new BHInput[2];
         private BHMenuList[] charLists = new BHMenuList[2];
@@ -132,11 +132,11 @@ namespace CydeVex.Menu
                     break;
             }
             
-            int modesIndex = 0;
-            foreach (string s in Modes)
+            int nameIndex = 0;
+            foreach (string s in CharacterNames)
             {
-                ModeOrigins[modesIndex] = BHRoot.fontDebug.MeasureString(s) * 0.5f;
-                modesIndex++;
+                NameOrigins[nameIndex] = BHRoot.fontDebug.MeasureString(s) * 0.5f;
+                nameIndex++;
             }
             topMessageMeasurements = new Vector2[topMessage.Length];
             for (var i = 0; i < topMessage.Length; i++)
@@ -159,7 +159,7 @@ namespace CydeVex.Menu
                 base.Update(gameTime);
                 return;
             }
-            if ((object)inputs[1] == null)
+            if (inputs[1] == null)
             {
                 BHMatchCar.playerNumber = 1;
                 if (modeType==BHModeType.Versus || modeType==BHModeType.ExVolley || modeType == BHModeType.ExCar)
@@ -231,7 +231,7 @@ namespace CydeVex.Menu
                             }
                             else
                             {
-                                _paletteSelectors[i].index = (_paletteSelectors[i].index + 1) % 16;
+                                _paletteSelectors[i].index = (_paletteSelectors[i].index + 1) % BHPaletteSelector.PALETTE_TOTAL;
                             }
                             BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.MenuClick, BHSaveLoad.GameData.SFXVol * 0.01f, 0f, (2 * i) - 1);
                         }
@@ -243,7 +243,7 @@ namespace CydeVex.Menu
                             }
                             else
                             {
-                                _paletteSelectors[i].index = (_paletteSelectors[i].index - 1 + 16) % 16;
+                                _paletteSelectors[i].index = (_paletteSelectors[i].index - 1 + BHPaletteSelector.PALETTE_TOTAL) % BHPaletteSelector.PALETTE_TOTAL;
                             }
                             BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.MenuClick, BHSaveLoad.GameData.SFXVol * 0.01f, 0f, (2 * i) - 1);
                         }
@@ -348,7 +348,7 @@ namespace CydeVex.Menu
                                         break;
                                     case BHModeType.Challenge:
                                     case BHModeType.Training:
-                                        if ((object)inputs[1 - i] == null)
+                                        if (inputs[1 - i] == null)
                                         {
                                             inputs[1 - i] = BHInput.GenerateInput(Game, BHRoot.ControllingPlayer);
                                             charLists[1 - i] = charLists[i].Clone(3, 1);
@@ -454,9 +454,9 @@ namespace CydeVex.Menu
         #endregion
         protected override void Dispose(bool disposing)
         {
-            if ((object)inputs[0] != null)
+            if (inputs[0] != null)
                 inputs[0].Dispose();
-            if ((object)inputs[1] != null)
+            if (inputs[1] != null)
                 inputs[1].Dispose();
 
             base.Dispose(disposing);
@@ -502,31 +502,31 @@ namespace CydeVex.Menu
 #else
             sb.Draw(CharIcons, CharIconsPosition, CharIconSourceRects[0], Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0.5f);
 #endif
-            int testing = 0;
+            int modeRectIndex = 0;
             switch (modeType)
             {
                 case (BHModeType.Versus):
-                    testing = 1;
+                    modeRectIndex = (int)BHModeType.Versus;
                     break;
                 case (BHModeType.Challenge):
-                    testing = 2;
+                    modeRectIndex = (int)BHModeType.Challenge;
                     break;
                 case (BHModeType.Training):
-                    testing = 3;
+                    modeRectIndex = (int)BHModeType.Training;
                     break;
                 case (BHModeType.Arcade):
-                    testing = 0;
+                    modeRectIndex = (int)BHModeType.Arcade;
                     break;
                 default:
-                    testing = JADA_INDEX;
+                    modeRectIndex = (int)BHModeType.Extracurriculars;
                     break;
             }
-            sb.Draw(BHMainMenu.selections, new Vector2(640, 620), BHMainMenu.ModesRects[testing], Color.White, 0f, new Vector2(BHMainMenu.selections.Width * 0.5f,0), 1f, SpriteEffects.None, 0f);
+            sb.Draw(BHMainMenu.selections, new Vector2(640, 620), BHMainMenu.ModesRects[modeRectIndex], Color.White, 0f, new Vector2(BHMainMenu.selections.Width * 0.5f,0), 1f, SpriteEffects.None, 0f);
             Color titleColor = Color.White;
 
             for (int i = 0; i < charLists.Length; ++i)
             {
-                if ((object)charLists[i] != null)
+                if (charLists[i] != null)
                 {
                     Vector2 iconPos = Vector2.Zero;
                     SpriteEffects iconFlip = SpriteEffects.None;
@@ -566,7 +566,7 @@ namespace CydeVex.Menu
                         if (titleColor != Color.Black)
                         {
                             sb.DrawString(BHRoot.fontLarge,
-                                          Modes[charLists[i].CurrentChoice],
+                                          CharacterNames[charLists[i].CurrentChoice],
                                           new Vector2(BHRoot.RECT_TITLE_SAFE.X + 45, 55),
                                           Color.Black,
                                           0f,
@@ -576,7 +576,7 @@ namespace CydeVex.Menu
                                           0.5f);
 
                             sb.DrawString(BHRoot.fontLarge,
-                                          Modes[charLists[i].CurrentChoice],
+                                          CharacterNames[charLists[i].CurrentChoice],
                                           new Vector2(BHRoot.RECT_TITLE_SAFE.X + 40, 50),
                                           titleColor,
                                           0f,
@@ -589,21 +589,21 @@ namespace CydeVex.Menu
                     else
                     {
                         sb.DrawString(BHRoot.fontLarge,
-                                      Modes[charLists[i].CurrentChoice],
+                                      CharacterNames[charLists[i].CurrentChoice],
                                       new Vector2(BHRoot.RECT_TITLE_SAFE.Right - 45, 55),
                                       Color.Black,
                                       0f,
-                                      BHRoot.fontLarge.MeasureString(Modes[charLists[i].CurrentChoice]) * new Vector2(1f, 0f),
+                                      BHRoot.fontLarge.MeasureString(CharacterNames[charLists[i].CurrentChoice]) * new Vector2(1f, 0f),
                                       1f,
                                       SpriteEffects.None,
                                       0.5f);
 
                         sb.DrawString(BHRoot.fontLarge,
-                                      Modes[charLists[i].CurrentChoice],
+                                      CharacterNames[charLists[i].CurrentChoice],
                                       new Vector2(BHRoot.RECT_TITLE_SAFE.Right - 40, 50),
                                       titleColor,
                                       0f,
-                                      BHRoot.fontLarge.MeasureString(Modes[charLists[i].CurrentChoice]) * new Vector2(1f, 0f),
+                                      BHRoot.fontLarge.MeasureString(CharacterNames[charLists[i].CurrentChoice]) * new Vector2(1f, 0f),
                                       1f,
                                       SpriteEffects.None,
                                       0.4f);
@@ -642,7 +642,7 @@ namespace CydeVex.Menu
             {
                 if (IconBlinks[0] % 64 < 32)
                 {
-                    if ((object)inputs[1] == null || (object)inputs[0] == null)
+                    if (inputs[1] == null || inputs[0] == null)
                     {
                         
 

@@ -129,7 +129,7 @@ namespace CydeVex.Menu
 
             if (input.CheckGamePadPress(Buttons.Start) || input.CheckGamePadPress(Buttons.Y))
             {
-                TestCurrentReaction();
+                OpenCurrentEntry();
             }
 
             onBackstory = false;
@@ -154,7 +154,7 @@ namespace CydeVex.Menu
             base.Update(gameTime);
         }
 
-        private void TestCurrentReaction()
+        private void OpenCurrentEntry()
         {
             int idx = journalList.CurrentChoice;
             if (!BHAchievementSet.achievements[idx].IsUnlocked().HasValue) return;
@@ -164,7 +164,7 @@ namespace CydeVex.Menu
             string name = "Backstory";
             if (a.charID >= 0)
             {
-                name = BHCharSelect.Modes[a.charID].Replace(".", "");
+                name = BHCharSelect.CharacterNames[a.charID].Replace(".", "");
             }
 
             switch (a.achivementType)
@@ -226,7 +226,7 @@ namespace CydeVex.Menu
             sb.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, BHRoot.defaultSpriteMatrix);
             sb.Draw(BHMainMenu.backgroundTexture, BHRoot.RECT_GAME_WINDOW, Color.Gray);
             sb.Draw(BHMainMenu.backgroundTextureInk, BHRoot.RECT_GAME_WINDOW, Color.Gray);
-            sb.Draw(BHMainMenu.selections, new Vector2(640f, 50f), BHMainMenu.ModesRects[4], Color.White, 0f,
+            sb.Draw(BHMainMenu.selections, new Vector2(640f, 50f), BHMainMenu.ModesRects[(int)BHModeType.Journal], Color.White, 0f,
                 new Vector2(BHMainMenu.selections.Width * 0.5f, 0), 1f, SpriteEffects.None, 0f);
             int idx = topChoice*6;
             for (int row = 0; row < 3; row++)
@@ -238,12 +238,12 @@ namespace CydeVex.Menu
                     
                     bool? unlocked = BHAchievementSet.achievements[idx].IsUnlocked();
 
-                    bool skipName = !unlocked.HasValue;
+                    bool locked = !unlocked.HasValue;
 
                     sb.Draw(BHJournal.AchievementIcon, new Vector2(175+186*col,175+row*120),
                         new Rectangle(1+col*93,1+(row+topChoice)*93,92,92), clr, 0f,
                         new Vector2(46,46), 1f, SpriteEffects.None, 0.1f);
-                    if (skipName)
+                    if (locked)
                     {
                         sb.Draw(BHRoot.PadlockSystem, new Vector2(175 + 186 * col, 125 + 120 * row),
                          null, clr, 0, new Vector2(BHRoot.PadlockSystem.Width * 0.5f, 0), 0.5f, SpriteEffects.None, 0f);
@@ -252,12 +252,12 @@ namespace CydeVex.Menu
                 }
             }
 
-            bool foo = BHAchievementSet.achievements[journalList.CurrentChoice].IsUnlocked().HasValue;
+            bool currentUnlocked = BHAchievementSet.achievements[journalList.CurrentChoice].IsUnlocked().HasValue;
             sb.DrawString(GameObserver.ChallengeFont,
                         String.Format("{0}:  {1}\n{2}",
                             journalList.CurrentChoice+1,
                             BHAchievementSet.achievements[journalList.CurrentChoice].title,
-                            foo? BHAchievementSet.achievements[journalList.CurrentChoice].unlockedText : BHAchievementSet.achievements[journalList.CurrentChoice].lockedText),
+                            currentUnlocked? BHAchievementSet.achievements[journalList.CurrentChoice].unlockedText : BHAchievementSet.achievements[journalList.CurrentChoice].lockedText),
                         new Vector2(80f, 500f), Color.White);
 
             DrawInstruction(ref sb);

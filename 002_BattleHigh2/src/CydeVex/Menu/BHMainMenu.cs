@@ -189,7 +189,7 @@ namespace CydeVex.Menu
                 }
             }
 
-            curAngle = (.9f) * curAngle + (.1f) * goalAngle;
+            curAngle = .9f * curAngle + .1f * goalAngle;
 
             base.Update(gameTime);
         }
@@ -224,8 +224,8 @@ namespace CydeVex.Menu
                     }
                     else
                     {
-                        BHJournal na = new BHJournal(Game);
-                        Game.Components.Add(na);
+                        BHJournal journal = new BHJournal(Game);
+                        Game.Components.Add(journal);
                     }
                     break;
                 case BHModeType.Extracurriculars:
@@ -236,8 +236,8 @@ namespace CydeVex.Menu
                     }
                     else
                     {
-                        BHMiniGameSelect n = new BHMiniGameSelect(Game);
-                        Game.Components.Add(n);
+                        BHMiniGameSelect miniGameSelect = new BHMiniGameSelect(Game);
+                        Game.Components.Add(miniGameSelect);
                     }
                     break;
                 case BHModeType.Exit:
@@ -310,7 +310,7 @@ namespace CydeVex.Menu
                     CenterColor.B = 32;                    
                     CenterColor.G = 0;                    
                 }
-                if (BHJournal.newEntry && modeList.GetColRow(i, 0) == 4)
+                if (BHJournal.newEntry && modeList.GetColRow(i, 0) == (int)BHModeType.Journal)
                 {
                     flicker += 16;
                     if (CenterColor.R == CenterColor.G)

@@ -32,7 +32,7 @@ namespace CydeVex.Menu
                 new int[]{(int)BHModeType.ExCar, (int)BHModeType.ExVolley, (int)BHModeType.ExBall}
             };
 
-            int[][] menuL =
+            int[][] ballLevels =
                  {
                      new int[]{ 0 },
                      new int[]{ 1 },
@@ -44,7 +44,7 @@ namespace CydeVex.Menu
                      new int[]{ 7 } 
                  };
 
-            _ballList = new BHMenuList(menuL, true);
+            _ballList = new BHMenuList(ballLevels, true);
             _menuList = new BHMenuList(initial, true);
         }
 
@@ -173,7 +173,7 @@ namespace CydeVex.Menu
 
             sb.Draw(BHMainMenu.selections, 
                     new Vector2(640f, 50f),
-                    BHMainMenu.ModesRects[11],
+                    BHMainMenu.ModesRects[(int)BHModeType.Extracurriculars],
                     Color.White, 
                     0f, 
                     new Vector2(

@@ -65,13 +65,13 @@ namespace CydeVex.Menu
                 case 0:
                     if (checkLeftPress(input))
                     {
-                        BHSaveLoad.GameData.Difficulty = (float)Math.Max(1.0f, BHSaveLoad.GameData.Difficulty - 1.0f);
+                        BHSaveLoad.GameData.Difficulty = Math.Max(1.0f, BHSaveLoad.GameData.Difficulty - 1.0f);
                         SecondaryString[0] = BHSaveLoad.GameData.Difficulty.ToString();
                         BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.MenuClick, (float)(BHSaveLoad.GameData.SFXVol) * 0.01f, 0.0f, -1.0f);
                     }
                     if (checkRightPress(input))
                     {
-                        BHSaveLoad.GameData.Difficulty = (float)Math.Min(8.0f, BHSaveLoad.GameData.Difficulty + 1.0f);
+                        BHSaveLoad.GameData.Difficulty = Math.Min(8.0f, BHSaveLoad.GameData.Difficulty + 1.0f);
                         SecondaryString[0] = BHSaveLoad.GameData.Difficulty.ToString();
                         BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.MenuClick, (float)(BHSaveLoad.GameData.SFXVol) * 0.01f, 0.0f, 1.0f);
                     }
@@ -80,14 +80,14 @@ namespace CydeVex.Menu
                     if (checkLeftPress(input))
                     {
                         BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.MenuClick, (float)(BHSaveLoad.GameData.SFXVol) * 0.01f, 0.0f, -1.0f);
-                        RoundTimeIndex = (int)Math.Max(0, RoundTimeIndex - 1);
+                        RoundTimeIndex = Math.Max(0, RoundTimeIndex - 1);
                         SecondaryString[1] = RoundTimeValues[RoundTimeIndex].ToString();
                         BHSaveLoad.GameData.RoundTimer = RoundTimeValues[RoundTimeIndex];
                     }
                     if (checkRightPress(input))
                     {
                         BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.MenuClick, (float)(BHSaveLoad.GameData.SFXVol) * 0.01f, 0.0f, 1.0f);
-                        RoundTimeIndex = (int)Math.Min(RoundTimeValues.Length - 1, RoundTimeIndex + 1);
+                        RoundTimeIndex = Math.Min(RoundTimeValues.Length - 1, RoundTimeIndex + 1);
                         SecondaryString[1] = RoundTimeValues[RoundTimeIndex].ToString();
                         BHSaveLoad.GameData.RoundTimer = RoundTimeValues[RoundTimeIndex];
                     }
@@ -386,7 +386,7 @@ namespace CydeVex.Menu
             sb.Draw(BHMainMenu.backgroundTexture, BHRoot.RECT_GAME_WINDOW, Color.DarkGray);
             sb.Draw(BHMainMenu.backgroundTextureInk, BHRoot.RECT_GAME_WINDOW, Color.DarkGray);
 
-            sb.Draw(BHMainMenu.selections, new Vector2(640, 50), BHMainMenu.ModesRects[5], Color.White, 0f,
+            sb.Draw(BHMainMenu.selections, new Vector2(640, 50), BHMainMenu.ModesRects[(int)BHModeType.Options], Color.White, 0f,
                         new Vector2((float)BHMainMenu.selections.Width * 0.5f, 0.0f), 1f, SpriteEffects.None, 0f);
 
             Color c = Color.White;

@@ -139,7 +139,7 @@ namespace CydeVex.Menu
 
                 if (nextOpponentIndex == int.MinValue)
                 {
-                    Ending = new BHEnding(Game, BHCharSelect.Modes[BHMatch.observer.controllingCharExtras.CharIndex].Replace(".", ""), false);
+                    Ending = new BHEnding(Game, BHCharSelect.CharacterNames[BHMatch.observer.controllingCharExtras.CharIndex].Replace(".", ""), false);
                     LoadContent();
                     return;
                 }
@@ -208,8 +208,7 @@ namespace CydeVex.Menu
             loadMessage = "Loading Stage:  ";
             BHStage stage = new BHStage(Game, BHStageSelect.Stages[BHStageSelect.chosenIndex]);
             BHMatchInput[] inputs = new BHMatchInput[2];
-            BHInput input0 = BHInput.GenerateInput(Game, BHRoot.ControllingPlayer);
-            inputs[0] = new BHMatchInput(Game, input0, -1, 0);
+            inputs[0] = new BHMatchInput(Game, BHInput.GenerateInput(Game, BHRoot.ControllingPlayer), -1, 0);
 
             if (BHRoot.ControllingPlayer != BHRoot.SubPlayer)
             {

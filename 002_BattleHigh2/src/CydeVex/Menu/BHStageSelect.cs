@@ -173,8 +173,8 @@ namespace CydeVex.Menu
                 curDrawPos.X = (float)Math.Cos(currentAngle + i * angleMargin) * 300f + 580f;
                 curDrawPos.Y = (float)Math.Sin(currentAngle + i * angleMargin) * 75f + BHRoot.RECT_TITLE_SAFE.Center.Y;
 
-                curDrawRect.X = (DrawRectX[i] % 4) * (425);
-                curDrawRect.Y = (int)Math.Floor(((float)DrawRectX[i]) * 0.25f) * (260);
+                curDrawRect.X = (DrawRectX[i] % 4) * 425;
+                curDrawRect.Y = (int)Math.Floor(((float)DrawRectX[i]) * 0.25f) * 260;
 
                 float layerDepth = 1f - (curDrawPos.Y / (BHRoot.RECT_TITLE_SAFE.Center.Y + 75f));
 

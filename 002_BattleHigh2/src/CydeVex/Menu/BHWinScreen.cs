@@ -128,7 +128,7 @@ namespace CydeVex.Menu
                                                                                 "");
             finalQuote = finalQuote.Replace("   ", "");
             StringHelper.WrapString(ref finalQuote, BHRoot.fontLarge,
-                                    (int)(quoteBoxRect.Width - 38), out finalQuote);
+                                    quoteBoxRect.Width - 38, out finalQuote);
 
 
             portrait = BHRoot.CharLargePortraits[winner.ExtraParameters.CharIndex];

@@ -158,7 +158,7 @@ namespace CydeVex.Menu
 
         public void initArcadeOrder()
         {
-            int rect;
+            int opponent;
             List<int> opponentPool = new List<int>() {
                 0,
                 1,
@@ -180,13 +180,13 @@ namespace CydeVex.Menu
             opponentPool.Remove(controllingCharExtras.BossIndex);
             while (OpponentList.Count < 5)
             {
-                rect = opponentPool[BHRoot.random.RandInt(0, Math.Max(0, opponentPool.Count - 1))];
-                OpponentList.Add(rect);
-                opponentPool.Remove(rect);
+                opponent = opponentPool[BHRoot.random.RandInt(0, Math.Max(0, opponentPool.Count - 1))];
+                OpponentList.Add(opponent);
+                opponentPool.Remove(opponent);
             }
             OpponentList.Insert(3, controllingCharExtras.SubBossIndex);
             OpponentList.Add(controllingCharExtras.BossIndex);
-            OpponentList.Add(12);
+            OpponentList.Add(BHCharSelect.PRINCIPAL_INDEX);
 
             ARCADE_score = 0;
         }
@@ -319,24 +319,24 @@ namespace CydeVex.Menu
             {
                 Rectangle draw = new Rectangle(80, 155, 0, 0);
                 Color bg = new Color(0, 0, 0, 192);
-                Color tem;
+                Color textColor;
                 bool change = false;
 
                 for (int i = 0; i < controllingCharExtras.ChallengeComboText[_wins[2]].Length; i++)
                 {
-                    Vector2 rect = BHCommandListViewer.CommandListFont.MeasureString(controllingCharExtras.ChallengeComboText[_wins[2]][i]);
-                    draw.Width = (int)rect.X + 40;
-                    draw.Height = (int)rect.Y;
+                    Vector2 textSize = BHCommandListViewer.CommandListFont.MeasureString(controllingCharExtras.ChallengeComboText[_wins[2]][i]);
+                    draw.Width = (int)textSize.X + 40;
+                    draw.Height = (int)textSize.Y;
                     spriteBatch.Draw(BHRoot.pixel, draw, bg);
                     draw.Y += 27;
                     if ((change = i < CHALLENGE_counter) == true)
-                        tem = Color.Red;
+                        textColor = Color.Red;
                     else
-                        tem = Color.White;
+                        textColor = Color.White;
 
                     spriteBatch.DrawString(BHCommandListViewer.CommandListFont, controllingCharExtras.ChallengeComboText[_wins[2]][i],
                         new Vector2(100, 155 + 27 * i),
-                        tem);
+                        textColor);
                 }
                 change = change || BHSaveLoad.GameData.CharacterData[controllingCharExtras.CharIndex].challengesCompleted[_wins[2]];
                 spriteBatch.DrawString(ChallengeFont,
