@@ -161,7 +161,7 @@ namespace CydeVex.Characters.Individual
             fsm.AddState(128, "EnterAttack", new object[] { "rom_jump_LP", 2.0f, -2 }, "ExitAttack", null, "UpdateJumpAttack", new object[] { this.Parameters.GetAttackIndex(128) });
             fsm.AddState(129, "EnterAttack", new object[] { "rom_jump_HP", 2.0f, -2 }, "ExitAttack", null, "UpdateJumpAttack", new object[] { this.Parameters.GetAttackIndex(129) });
             
-            fsm.AddState(STATE_BELLY_BUMP_LIGHT, "EnterAttack", new object[] { "rom_belly_bump", 2.0f, 100 }, "ExitAttack", null, "UpdateBellyBump", new object[] { this.Parameters.GetAttackIndex(STATE_BELLY_BUMP_LIGHT), 2.0f, ANIM_MAX });
+            fsm.AddState(STATE_BELLY_BUMP_LIGHT, "EnterAttack", new object[] { "rom_belly_bump", 2.0f, 100 }, "ExitAttack", null, "UpdateBellyBump", new object[] { this.Parameters.GetAttackIndex(STATE_BELLY_BUMP_LIGHT), 2.0f, 0.1f });
             fsm.AddState(STATE_BELLY_BUMP_HEAVY, "EnterAttack", new object[] { "rom_belly_bump", 2.0f, 100 }, "ExitAttack", null, "UpdateBellyBump", new object[] { this.Parameters.GetAttackIndex(STATE_BELLY_BUMP_HEAVY), 2.5f, 0.05f });
 
             fsm.AddState(STATE_LEAP_LIGHT, "EnterLeap", new object[] { "rom_jump_jack", 2.0f, -2, 75f }, "ExitAttack", null, "UpdateLeap", new object[] { this.Parameters.GetAttackIndex(STATE_LEAP_LIGHT), 1.0f / 60.0f });
@@ -511,7 +511,7 @@ namespace CydeVex.Characters.Individual
         public void EnterCrouchHK(string anim, float rate, int nextState)
         {
             this.speed.X = 5f * Side;
-            this.friction = ANIM_MAX;
+            this.friction = 0.1f;
             Match.TriggerParticleInCam("Dash" + Side, this.Position);
             base.EnterAttack(anim, rate, nextState);
         }

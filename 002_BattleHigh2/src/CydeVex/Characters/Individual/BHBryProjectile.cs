@@ -82,7 +82,7 @@ namespace CydeVex.Characters.Individual
 			particleSpeed = Speed.Length();
 			Speed.X *= -0.25f;
 			Speed.Y = -4;
-			curColor.A = (byte)128;
+			curColor.A = 128;
 			inBB = true;
 		}
 		public override void TriggerDestroyParticle()
@@ -94,8 +94,8 @@ namespace CydeVex.Characters.Individual
 		{
 			if (Active)
 			{
-				int num = spriteSheet.Animations[curAnim][curFrame];
-				spriteBatch.Draw(spriteSheet.GetTexture(num), Location, new Rectangle?(spriteSheet.GetRectangle(num)), curColor, 0f, Vector2.Zero, 1f, player.Mirror, player.Depth - 0.01f);
+				int frameIndex = spriteSheet.Animations[curAnim][curFrame];
+				spriteBatch.Draw(spriteSheet.GetTexture(frameIndex), Location, spriteSheet.GetRectangle(frameIndex), curColor, 0f, Vector2.Zero, 1f, player.Mirror, player.Depth - 0.01f);
 			}
 		}
 		public override void UpdatePosition()
@@ -130,7 +130,7 @@ namespace CydeVex.Characters.Individual
 			Bounds.Height = BOUNDS[index].Height;
 			curFrame = 0;
 			Speed = speed;
-			location.X += ((-0.5f * (float)side) + 0.5f) * (float)(-(float)Bounds.Width);
+			location.X += ((-0.5f * (float)side) + 0.5f) * -(float)Bounds.Width;
 			base.Activate(location, Speed);
 		}
 		public override void CreateDestroyParticle()

@@ -147,10 +147,10 @@ namespace CydeVex.Characters.Individual
             #endregion
             #region Pain and being hit Ground
             fsm.AddState(121, "EnterHitAir", new object[] { "bry_hit_jump_down" }, "", null, "");//FINAL
-            fsm.AddState(119, "EnterHitGround", new object[] { "bry_hit_crouch", "bry_hit_crouch", (int)109 }, "ExitHit", null, ""); //FINAL
-            fsm.AddState(115, "EnterHitGround", new object[] { "bry_hit_high", "bry_hit_low", (int)100 }, "ExitHit", null, ""); //FINAL
-            fsm.AddState(143, "EnterRecover", new object[] { (int)100 }, "", null, ""); //FINAL
-            fsm.AddState(144, "EnterRecover", new object[] { (int)109 }, "", null, ""); //FINAL
+            fsm.AddState(119, "EnterHitGround", new object[] { "bry_hit_crouch", "bry_hit_crouch", 109 }, "ExitHit", null, ""); //FINAL
+            fsm.AddState(115, "EnterHitGround", new object[] { "bry_hit_high", "bry_hit_low", 100 }, "ExitHit", null, ""); //FINAL
+            fsm.AddState(143, "EnterRecover", new object[] { 100 }, "", null, ""); //FINAL
+            fsm.AddState(144, "EnterRecover", new object[] { 109 }, "", null, ""); //FINAL
             fsm.AddState(145, "EnterAirRecover", new object[] { "bry_jump_down" }, "", null, "UpdateJump", new object[] { "bry_jump_down" }); //FINAL
             fsm.AddState(118, "EnterTrip", new object[] { "bry_fall_sweep", 3.0f }, "", null, ""); //FINAL
             fsm.AddState(146, "EnterFallLand", new object[] { "bry_slam", 2.5f }, "", null, ""); //FINAL
@@ -161,11 +161,11 @@ namespace CydeVex.Characters.Individual
             #region Grapple
             fsm.AddState(136, "EnterAttack", new object[] { "bry_throw_whiff", 2.25f, 100 }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex(148) });
             fsm.AddState(STATE_SLAM_THROW_ATTEMPT, "EnterAttack", new object[] { "bry_throw_whiff", 1.75f, 100 }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex(STATE_SLAM_THROW_ATTEMPT) });
-            fsm.AddState(STATE_SLAM_THROW, "EnterThrow", new object[] { "bry_throw_back", "bry_throw_back_fall", (int)146, 2.0f },
+            fsm.AddState(STATE_SLAM_THROW, "EnterThrow", new object[] { "bry_throw_back", "bry_throw_back_fall", 146, 2.0f },
                 "ExitThrow", new object[] { 200f, 146 }, "UpdateThrow", new object[] { STATE_SLAM_THROW });
-            fsm.AddState(160, "EnterThrow", new object[] { "bry_throw_front", "bry_throw_front_fall", (int)-1, 2.0f },
+            fsm.AddState(160, "EnterThrow", new object[] { "bry_throw_front", "bry_throw_front_fall", -1, 2.0f },
                 "ExitThrow", new object[] { 50f, 146 }, "UpdateFrontThrow", new object[] { 160 });
-            fsm.AddState(161, "EnterThrow", new object[] { "bry_throw_front", "bry_throw_front_fall", (int)-1, 2.0f },
+            fsm.AddState(161, "EnterThrow", new object[] { "bry_throw_front", "bry_throw_front_fall", -1, 2.0f },
                 "ExitThrow", new object[] { 50f, 146 }, "UpdateFrontThrow", new object[] { 161 });
             fsm.AddState(170, "EnterBeingThrown", null, "ExitBeingThrown", null, "");
             #endregion

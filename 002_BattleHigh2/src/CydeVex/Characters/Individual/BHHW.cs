@@ -533,16 +533,16 @@ namespace CydeVex.Characters.Individual {
 				case 126:
 				case 127:
 				case 133:
-				case 5010:
-				case 5011:
-				case 5020:
-				case 5028:
-				case 5029:
-				case 5030:
-				case 5031:
-				case 5040:
-				case 5100:
-				case 5101:
+				case STATE_LOW_DASH_LIGHT:
+				case STATE_LOW_DASH_HEAVY:
+				case STATE_DASH_FOLLOW_UP:
+				case STATE_BUSTER_INTRO_LIGHT:
+				case STATE_BUSTER_INTRO_HEAVY:
+				case STATE_BUSTER_LIGHT:
+				case STATE_BUSTER_HEAVY:
+				case STATE_SUPER_BUSTER:
+				case STATE_BUSTER_INTRO:
+				case STATE_SUPER_BUSTER_INTRO:
 					if (this.attackState == 1) {
 						inState = BHAIOpponentState.AttackHigh;
 					} else {

@@ -833,20 +833,19 @@ namespace CydeVex.Characters.Individual
         public override void AIOpponentCheck(BHAIInput ai, ref BHAIOpponentState inState, bool assignDanger)
         {
             base.AIOpponentCheck(ai, ref inState, assignDanger);
-            int st = fsm.State;
 
-            switch (st)
+            switch (fsm.State)
             {
                 case 124:
                 case 125:
                 case 127:
                 case 132:
                 case 133:
-                case 11000:
-                case 11001:
-                case 11020:
-                case 11021:
-                case 11030:
+                case STATE_LIGHTNING_WHIP_L:
+                case STATE_LIGHTNING_WHIP_H:
+                case STATE_RAPID_LIGHTNING_L:
+                case STATE_RAPID_LIGHTNING_H:
+                case STATE_LIGHTNING_SUPER:
                     if (attackState == 1)
                         inState = BHAIOpponentState.AttackHigh;
                     else
@@ -860,8 +859,8 @@ namespace CydeVex.Characters.Individual
                     else
                         inState = BHAIOpponentState.Attacking;
                     break;
-                case 11010:
-                case 11011:
+                case STATE_LIGHTNING_BLAST_L:
+                case STATE_LIGHTNING_BLAST_H:
                     if (attackState == 1)
                         inState = BHAIOpponentState.AttackAA;
                     else

@@ -427,7 +427,7 @@ namespace CydeVex.Characters.Individual
             if (juggleCount < 2)
             {
                 if (opponent.fsm.State == STATE_FALLING
-                    || opponent.fsm.State == 122)
+                    || opponent.fsm.State == STATE_HIT_LAUNCHED)
                 {
                     opponent.canBeHit = true;
                     juggleCount++;
@@ -610,8 +610,8 @@ namespace CydeVex.Characters.Individual
                 {
                     if (i.Active)
                     {
-                        ai.dangerPoints.X = (float)Math.Min(ai.dangerPoints.X, i.Location.X);
-                        ai.dangerPoints.Y = (float)Math.Min(ai.dangerPoints.Y, i.Location.Y);
+                        ai.dangerPoints.X = Math.Min(ai.dangerPoints.X, i.Location.X);
+                        ai.dangerPoints.Y = Math.Min(ai.dangerPoints.Y, i.Location.Y);
                     }
                 }
             }

@@ -87,7 +87,7 @@ namespace CydeVex.Characters.Individual
             {
                 int spriteIndex = spriteSheet.Animations[ANIM][curFrame];
                 spriteBatch.Draw(spriteSheet.GetTexture(spriteIndex), this.Location, spriteSheet.GetRectangle(spriteIndex),
-                            Color.White, 0f, Vector2.Zero, 1f, (SpriteEffects)player.Mirror, player.Depth - 0.01f);
+                            Color.White, 0f, Vector2.Zero, 1f, player.Mirror, player.Depth - 0.01f);
             }
         }
 

@@ -220,10 +220,10 @@ namespace CydeVex.Characters.Individual
         public override void UpdateThrow(int index) {
 
             if (animCurrentFrame >= spriteSheet.Animations[animCurrentAnimation].Length) {
-                opponent.fsm.ChangeState(146);
+                opponent.fsm.ChangeState(STATE_FALL_LAND);
             }
 
-            if (opponent.fsm.State == 170) {
+            if (opponent.fsm.State == STATE_BEING_THROWN) {
                 opponent.UpdateBeingThrown(index);
             }
             else {
@@ -348,15 +348,15 @@ namespace CydeVex.Characters.Individual
             }
             else {
                 opponent.currentHitAttack = superProjectile.attackParameters;
-                opponent.fsm.ChangeState(122);
+                opponent.fsm.ChangeState(STATE_HIT_LAUNCHED);
                 opponent.speed.Y = -15f;
                 opponent.gravity = DEF_GRAVITY;
                 opponent.canBeHit = true;
                 opponent.Position.X = superProjectile.Location.X;
                 opponent.speed.X = (Position.X - opponent.Position.X) / 80;
 
-                opponent.Health -= DetermineDamage(Max_Energy, false);
-                PlaySFX("Kaz_Slam", ANIM_MAX, false);
+                opponent.Health -= DetermineDamage(300f, false);
+                PlaySFX("Kaz_Slam", 0.1f, false);
                 Vector2 p = superProjectile.Location + Vector2.UnitY * -50f;
                 Match.TriggerParticleInCam("Dust", p);
                 Match.TriggerParticleInCam("Dash1", p);
@@ -438,7 +438,7 @@ namespace CydeVex.Characters.Individual
                         }
                     }
                     else if (animCurrentFrame >= 12) {
-                        fsm.ChangeState(100);
+                        fsm.ChangeState(STATE_IDLE);
                     }
                 }
             }
@@ -458,7 +458,7 @@ namespace CydeVex.Characters.Individual
         public void EnterRush(string animation, float rate, int nextState, int startFrame) {
             Input.cleanAllBtnHold();
             // test the flags
-            if (opponent.fsm.State == 147 || opponent.fsm.State == 122) {
+            if (opponent.fsm.State == STATE_FALLING || opponent.fsm.State == STATE_HIT_LAUNCHED) {
                 opponent.canBeHit = true;
             }
             base.EnterAttack(animation, rate, nextState);
@@ -594,7 +594,7 @@ namespace CydeVex.Characters.Individual
             superProjectile.Activate(opponent.Position, rate, 9300);
 
             // test the flags
-            if (opponent.fsm.State == 147 || opponent.fsm.State == 122) {
+            if (opponent.fsm.State == STATE_FALLING || opponent.fsm.State == STATE_HIT_LAUNCHED) {
                 opponent.canBeHit = true;
             }
         } // end of enterSuper_Tombstone
@@ -617,7 +617,7 @@ namespace CydeVex.Characters.Individual
             // enter the animation
             animRate = 1.205f;
             PlayAnimation(animCurrentAnimation, 12);
-            nextState = 100;
+            nextState = STATE_IDLE;
         } // end of enterSpecial_LeapFollowUp
         public void UpdateLeapFollowUp(BHAttackParameters attackParameters) {
             if (!leapProjectile.Active && animCurrentFrame >= 14 && animCurrentFrame < 16) {
@@ -717,7 +717,7 @@ namespace CydeVex.Characters.Individual
                     input.cleanDirQueue();
                     Match.activateSuper = (byte)this.FighterIndex;
                     SuperToken = false;
-                    fsm.ChangeState(190);
+                    fsm.ChangeState(STATE_STATUS_UP);
                     return true;
                 }
             }

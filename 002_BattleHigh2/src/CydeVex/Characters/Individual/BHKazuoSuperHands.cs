@@ -207,7 +207,7 @@ namespace CydeVex.Characters.Individual
             curFrame = 0;
             frameRate = animRate;
             location.X = float.MaxValue;
-            location.Y = 324f;
+            location.Y = BHFighterBase.MAIN_LANDING_Y;
             playedSfx = false;
             base.Activate(location, Vector2.Zero);
         }

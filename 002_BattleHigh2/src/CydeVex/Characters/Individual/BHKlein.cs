@@ -334,7 +334,7 @@ namespace CydeVex.Characters.Individual
                     "ExitAttack", null, "UpdateHandAttack",
                     new object[] {
                     Parameters.GetAttackIndex( STATE_HAND_ATTACK_H ),
-                    new Vector2(10, ANIM_MAX), 128 });
+                    new Vector2(10, 0.1f), 128 });
 
             fsm.AddState( STATE_WHIRLWIND_L, "EnterWhirlwind",
                     new object[] { "kle_jump_whirlwind_punch", 1f, STATE_RECOVER_AIR },
@@ -441,7 +441,7 @@ namespace CydeVex.Characters.Individual
                 PlayAnimation( anim );
                 _currentCard = cardType;
 
-                if( ( shuffleCount = (byte)( shuffleCount + 1 ) ) >= 20 )
+                if( ++shuffleCount >= 20 )
                     TestAchievement( 7 );
 
                 BHComboCounter.ChallengeComboList[ FighterIndex ].Add( 10099 );
@@ -539,7 +539,7 @@ namespace CydeVex.Characters.Individual
             }
             SFXToggle = !SFXToggle;
             speed.Y *= 0.015f;
-            friction = ANIM_MAX;
+            friction = 0.1f;
             gravity = 0.0001f;
             EnterAttack( anim, rate, nextState );
         }
@@ -673,7 +673,7 @@ namespace CydeVex.Characters.Individual
         {
             if( magicState == 0 && animCurrentFrame >= 4 )
             {
-                if( ( projectilesThrown = (byte)( projectilesThrown + 1 ) ) >= 52 )
+                if( ++projectilesThrown >= 52 )
                     TestAchievement( 9 );
 
                 Projectiles[ _currentProjectile ].Activate(

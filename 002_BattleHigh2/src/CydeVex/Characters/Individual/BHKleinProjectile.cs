@@ -32,10 +32,10 @@ namespace CydeVex.Characters.Individual
         {
             particleDictionary = new Dictionary<int, string>()
             {
-                {10040, spadeRef},
-                {10041, heartRef},
-                {10043, diamondRef},
-                {10042, clubRef}
+                {BHKlein.STATE_MAGIC_CHANGE_SPADE, spadeRef},
+                {BHKlein.STATE_MAGIC_CHANGE_HEART, heartRef},
+                {BHKlein.STATE_MAGIC_CHANGE_DIAMOND, diamondRef},
+                {BHKlein.STATE_MAGIC_CHANGE_CLUB, clubRef}
             };
 
             if (diamondCurve == null)
@@ -56,7 +56,7 @@ namespace CydeVex.Characters.Individual
             easyDestroy = true;
             canDeflect = true;
 
-            this.Bounds.Width = Bounds.Height = (int)(32);
+            this.Bounds.Width = Bounds.Height = 32;
             this.attackIndex = 10040;
             particleColor = new Color(8, 12, 48);
 
@@ -106,16 +106,16 @@ namespace CydeVex.Characters.Individual
         {
             switch (cardType)
             {
-                case 10042:
+                case BHKlein.STATE_MAGIC_CHANGE_CLUB:
                     player.PlaySFX("KleinClub", pitch, false);
                     break;
-                case 10043:
+                case BHKlein.STATE_MAGIC_CHANGE_DIAMOND:
                     this.player.PlaySFX("KleinDiamond", pitch, false);
                     break;
-                case 10041:
+                case BHKlein.STATE_MAGIC_CHANGE_HEART:
                     this.player.PlaySFX("KleinHeart", pitch, false);
                     break;
-                case 10040:
+                case BHKlein.STATE_MAGIC_CHANGE_SPADE:
                 default:
                     this.player.PlaySFX("KleinSpade", pitch, false);
                     break;
@@ -132,21 +132,21 @@ namespace CydeVex.Characters.Individual
             this.PlaySFX(0.0f);
             switch (cardType)
             {
-                case 10042:
+                case BHKlein.STATE_MAGIC_CHANGE_CLUB:
                     _gravity = 0.5f;
                     speed.X = speed.X * 3.75f;
                     break;
-                case 10043:
+                case BHKlein.STATE_MAGIC_CHANGE_DIAMOND:
                     speed.X = 0f;
                     _gravity = 0;
                     break;
-                case 10041:
+                case BHKlein.STATE_MAGIC_CHANGE_HEART:
                     Vector2 contactLocation = Vector2.Subtract(player.opponent.Position, player.Position);
                     contactLocation.Normalize();
                     speed = contactLocation * 5.0f;
                     _gravity = 0f;
                     break;
-                case 10040:
+                case BHKlein.STATE_MAGIC_CHANGE_SPADE:
                 default:
                     speed.Y = 2.5f;
                     _gravity = -0.3575f;
@@ -175,8 +175,8 @@ namespace CydeVex.Characters.Individual
             Bounds.X = (int)Location.X;
             Bounds.Y = (int)Location.Y;
             ParticleEffect pe = BHMatch.particleEffectDict[this.particleDictionary[cardType]];
-            if (cardType == 10040 ||
-                cardType == 10042)
+            if (cardType == BHKlein.STATE_MAGIC_CHANGE_SPADE ||
+                cardType == BHKlein.STATE_MAGIC_CHANGE_CLUB)
             {
                 pe[1].ReleaseRotation.Value = _angle;
             }
@@ -194,7 +194,7 @@ namespace CydeVex.Characters.Individual
             Console.WriteLine(cardType);
             switch (cardType)
              {
-                 case 10040:
+                 case BHKlein.STATE_MAGIC_CHANGE_SPADE:
                      if (Location.Y < 150)
                          _gravity = 0.3575f;
 
@@ -205,7 +205,7 @@ namespace CydeVex.Characters.Individual
                      }
                      break;
 
-                 case 10041:
+                 case BHKlein.STATE_MAGIC_CHANGE_HEART:
                      Speed = Speed * 0.98f;
                      if (_activeTime >= 2)
                      {
@@ -214,7 +214,7 @@ namespace CydeVex.Characters.Individual
                      }
                      break;
 
-                case 10042:
+                case BHKlein.STATE_MAGIC_CHANGE_CLUB:
                      if (Location.Y + 32 > 324)
                      {
                          Speed.Y *= -0.8f;
@@ -226,7 +226,7 @@ namespace CydeVex.Characters.Individual
                      }
                      break;
 
-                 case 10043:
+                 case BHKlein.STATE_MAGIC_CHANGE_DIAMOND:
                  default:
                      Speed.X = Math.Max(0, diamondCurve.Evaluate(_activeTime)) * side;
                      break;

@@ -88,7 +88,7 @@ namespace CydeVex.Characters.Individual
 
             FighterModifiers modifiers = FighterModifiers.Default;
             modifiers.superArmorOn = true;
-            statusComponent = new BHStatusComponent(this, modifiers, new Vector4(ANIM_MAX, 0.2f, 0.5f, 0));
+            statusComponent = new BHStatusComponent(this, modifiers, new Vector4(0.1f, 0.2f, 0.5f, 0));
 
             AddSFX(game, "Mai");
 
@@ -405,9 +405,7 @@ namespace CydeVex.Characters.Individual
                     break;
             }
 
-            string send = BHRoot.random.RandomChoiceFromList(choices);
-
-            PlaySFX(send, true);
+            PlaySFX(BHRoot.random.RandomChoiceFromList(choices), true);
         }
         public override void EnterWin(string anim, float rate, string animJump)
         {
@@ -487,8 +485,8 @@ namespace CydeVex.Characters.Individual
                 case 125:
                 case 132:
                 case 133:
-                case 8010:
-                case 8011:
+                case STATE_EXTEND_LIGHT:
+                case STATE_EXTEND_HEAVY:
                     if (attackState == ATTACK_ACTIVE)
                     {
                         inState = BHAIOpponentState.AttackHigh;
@@ -510,8 +508,8 @@ namespace CydeVex.Characters.Individual
                         inState = BHAIOpponentState.Attacking;
                     }
                     break;
-                case 8000:
-                case 8001:
+                case STATE_ANTI_AIR_LIGHT:
+                case STATE_ANTI_AIR_HEAVY:
                     if (attackState == ATTACK_ACTIVE)
                     {
                         inState = BHAIOpponentState.AttackAA;
@@ -539,9 +537,9 @@ namespace CydeVex.Characters.Individual
                     break;
             }
         }
-        internal override void AIUpdate(List<string> aiDecisions, BHAIInput bHAIInput, BHFakeInput _fakeInput, GameTime gameTime)
+        internal override void AIUpdate(List<string> aiDecisions, BHAIInput ai, BHFakeInput fakeInput, GameTime gameTime)
         {
-            base.AIUpdate(aiDecisions, bHAIInput, _fakeInput, gameTime);
+            base.AIUpdate(aiDecisions, ai, fakeInput, gameTime);
         }
     }
 }

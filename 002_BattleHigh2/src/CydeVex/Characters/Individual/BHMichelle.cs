@@ -462,8 +462,8 @@ namespace CydeVex.Characters.Individual
 			airLink++;
 			EnterAttack(anim, rate, nextState);
 			grounded = 0;
-			friction = ANIM_MAX;
-			speed.Y *= ANIM_MAX;
+			friction = 0.1f;
+			speed.Y *= 0.1f;
 			gravity = 0.0f;
 			slashState = 0;
 			if (alt) this.animCurrentFrame = 7;
@@ -497,7 +497,7 @@ namespace CydeVex.Characters.Individual
 			EnterAttack(anim, rate, nextState);
 		
 
-			friction = ANIM_MAX;
+			friction = 0.1f;
 			slashState = 0;
 			if (startFrame != null) this.animCurrentFrame = (int)startFrame;
 		}
@@ -520,7 +520,7 @@ namespace CydeVex.Characters.Individual
 					{
 						Match.TriggerParticleInCam("Dash" + Side, this.Position);
 						speed.X = Side * (light ? 9f : 12.5f);
-						friction = ANIM_MAX;
+						friction = 0.1f;
 						speed.Y = 0;
 						gravity = 0;
 						slashState = 1;
@@ -575,7 +575,7 @@ namespace CydeVex.Characters.Individual
 					{
 						Match.TriggerParticleInCam("Dash" + Side, this.Position);
 						speed.X = Side * (light ? 9f : 12.5f);
-						friction = ANIM_MAX;
+						friction = 0.1f;
 						speed.Y = 0;
 						gravity = 0;
 						slashState = 1;
@@ -670,7 +670,7 @@ namespace CydeVex.Characters.Individual
 					if (animCurrentFrame >= 4)
 					{
 						speed.X = Side * (light ? 9f : 12.5f);
-						friction = ANIM_MAX;
+						friction = 0.1f;
 						speed.Y = 0;
 						gravity = 0;
 						slashState = 1;
@@ -719,7 +719,7 @@ namespace CydeVex.Characters.Individual
 					if (animCurrentFrame >= 9)
 					{
 						speed.X = Side * (light ? 9f : 12.5f);
-						friction = ANIM_MAX;
+						friction = 0.1f;
 						speed.Y = 0;
 						gravity = 0;
 						slashState = 1;

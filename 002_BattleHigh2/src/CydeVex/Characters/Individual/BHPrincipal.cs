@@ -110,27 +110,27 @@ namespace CydeVex.Characters.Individual
         #region Overrides
         protected override void PlayWinVO()
         {
-            List<string> listOfString = new List<string>();
+            List<string> winVoList = new List<string>();
 
-            listOfString.Add("VO\\Pri_WinA");
-            listOfString.Add("VO\\Pri_WinB");
-            listOfString.Add("VO\\Pri_WinC");
-            listOfString.Add("VO\\Pri_WinD");
+            winVoList.Add("VO\\Pri_WinA");
+            winVoList.Add("VO\\Pri_WinB");
+            winVoList.Add("VO\\Pri_WinC");
+            winVoList.Add("VO\\Pri_WinD");
 
             switch (opponent.ExtraParameters.CharIndex)
             {
-                case 6:
-                    listOfString.Add("VO\\Pri_Win_Versus_Arvid");
+                case BHCharSelect.ARVID_INDEX:
+                    winVoList.Add("VO\\Pri_Win_Versus_Arvid");
                     break;
-                case 4:
-                    listOfString.Add("VO\\Pri_Win_Versus_Bryan");
+                case BHCharSelect.BRYAN_INDEX:
+                    winVoList.Add("VO\\Pri_Win_Versus_Bryan");
                     break;
-                case 5:
-                    listOfString.Add("VO\\Pri_Win_Versus_Ryken");
+                case BHCharSelect.RYKEN_INDEX:
+                    winVoList.Add("VO\\Pri_Win_Versus_Ryken");
                     break;
             }
 
-            PlayRandomSFX(listOfString, true);
+            PlayRandomSFX(winVoList, true);
 
         }
         protected override void BuildFSM()
@@ -207,9 +207,9 @@ namespace CydeVex.Characters.Individual
             //Throw
             fsm.AddState(136, "EnterAttack", new object[3] { "pri_throw_whiff", 2.25f, 100 }, "ExitAttack", null, "UpdateAttack", new object[1] { Parameters.GetAttackIndex(148) });
             fsm.AddState(160, "EnterThrow", new object[] { "pri_throw_back", "pri_throw_front_fall", 146, 2f },
-                "ExitThrow", new object[] { 50f, 146 }, "UpdateThrow", new object[] { (int)160 });
+                "ExitThrow", new object[] { 50f, 146 }, "UpdateThrow", new object[] { 160 });
             fsm.AddState(161, "EnterThrow", new object[] { "pri_throw_back", "pri_throw_front_fall", 146, 2f },
-                "ExitThrow", new object[] { 50f, 146 }, "UpdateThrow", new object[] { (int)161 });
+                "ExitThrow", new object[] { 50f, 146 }, "UpdateThrow", new object[] { 161 });
 
             //Being Thrown
             fsm.AddState(170, "EnterBeingThrown", null, "ExitBeingThrown", null, "", null);
@@ -385,13 +385,13 @@ namespace CydeVex.Characters.Individual
             animCurrentFrame = 5;
             switch (opponent.fsm.State)
             {
-                case (111):
-                case (112):
-                case (113):
-                case (114):
+                case STATE_BLOCK_HIGH:
+                case STATE_BLOCK_MID:
+                case STATE_BLOCK_LOW:
+                case STATE_BLOCK_AIR:
                     break;
                 default:
-                    opponent.fsm.ChangeState(170);
+                    opponent.fsm.ChangeState(STATE_BEING_THROWN);
                     fsm.ChangeState(STATE_SUPER_START_SUCCESS);
                     superSuccessProj.Activate(0.5f*(opponent.Position + superProj.HitPos), Vector2.Zero);
                     break;
@@ -427,7 +427,7 @@ namespace CydeVex.Characters.Individual
                     selfAttackState = 1;
                     Position.Y = landingY;
 
-                    fsm.ChangeState(109);
+                    fsm.ChangeState(STATE_CROUCH);
                 }
             }
         }
@@ -452,7 +452,7 @@ namespace CydeVex.Characters.Individual
                         PlaySFX("PriEnergyPunch", false);
                     SFXToggle = !SFXToggle;
                     speed.X = Side * (light ? (12.5f) : (18));
-                    friction = (light ? (ANIM_MAX) : (0.125f));
+                    friction = (light ? 0.1f : 0.125f);
                     selfAttackState = 1;
                     oppCanCornerPushBack = false;
                 }
@@ -573,7 +573,7 @@ namespace CydeVex.Characters.Individual
                 else if (input.testDirQueue(BHMatchInput.Downx3, false) && input.testBtnQueue(1024))
                 {
                     Match.activateSuper = (byte)FighterIndex;
-                    fsm.ChangeState(190);
+                    fsm.ChangeState(STATE_STATUS_UP);
                     input.cleanBtnQueue();
                     input.cleanDirQueue();
                     SuperToken = false;
@@ -730,14 +730,14 @@ namespace CydeVex.Characters.Individual
             switch (fsm.State) {
                 case STATE_RAPID_PUNCH_L:
                 case STATE_RAPID_PUNCH_H:
-                case (124):
-                case (125):
-                case (126):
-                case (127):
-                case (132):
-                case (133):
-                case (12000):
-                case (12001):
+                case 124:
+                case 125:
+                case 126:
+                case 127:
+                case 132:
+                case 133:
+                case STATE_CHARGE_LP:
+                case STATE_CHARGE_HP:
                     if (attackState == 1) {
                         inState = BHAIOpponentState.AttackHigh;
                     } else {
@@ -756,8 +756,8 @@ namespace CydeVex.Characters.Individual
                         inState = BHAIOpponentState.Attacking;
                     }
                     break;
-                case (134):
-                case (135):
+                case 134:
+                case 135:
                     if (attackState == 1) {
                         inState = BHAIOpponentState.AttackLow;
                     } else {

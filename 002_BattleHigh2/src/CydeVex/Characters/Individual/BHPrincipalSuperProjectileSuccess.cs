@@ -54,7 +54,7 @@ namespace CydeVex.Characters.Individual {
                             player.opponent.currentHitAttack = atkIndexes[1];
                             player.opponent.HitByAttack(player.opponent.currentHitAttack);
                             player.ShadowLength = 0;
-                            player.fsm.ChangeState(100);
+                            player.fsm.ChangeState(BHFighterBase.STATE_IDLE);
                         }
                         break;
                     case 21:
@@ -72,13 +72,13 @@ namespace CydeVex.Characters.Individual {
         }
         public override void Draw(GameTime gameTime, ref SpriteBatch spriteBatch, ref BHSpriteSheet spriteSheet) {
             if (Active) {
-                int num = spriteSheet.Animations[curAnim][curFrame];
-                Rectangle rectangle = spriteSheet.GetRectangle(num);
-                Vector2 origin = spriteSheet.GetOrigin(num);
+                int index = spriteSheet.Animations[curAnim][curFrame];
+                Rectangle rectangle = spriteSheet.GetRectangle(index);
+                Vector2 origin = spriteSheet.GetOrigin(index);
                 if (mirror == SpriteEffects.FlipHorizontally) {
                     origin.X = rectangle.Width - origin.X;
                 }
-                spriteBatch.Draw(spriteSheet.GetTexture(num), Location, rectangle, Color.White, 0.0f, origin, 1.0f, mirror, player.Depth - 0.01f);
+                spriteBatch.Draw(spriteSheet.GetTexture(index), Location, rectangle, Color.White, 0.0f, origin, 1.0f, mirror, player.Depth - 0.01f);
             }
         }
         public override void Activate(Vector2 location, Vector2 speed) {

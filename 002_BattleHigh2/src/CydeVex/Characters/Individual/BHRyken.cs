@@ -84,12 +84,12 @@ namespace CydeVex.Characters.Individual
 
             switch(opponent.ExtraParameters.CharIndex)
             {
-                case 6: //Arvid
+                case BHCharSelect.ARVID_INDEX: //Arvid
                     {
                         vos.Add("VO\\Ryken_Win_Versus_Arvid");
                     }
                     break;
-                case 9: //Hong Wei
+                case BHCharSelect.HW_INDEX: //Hong Wei
                     {
                         vos.Add("VO\\Ryken_Win_Versus_HW_A");
                         vos.Add("VO\\Ryken_Win_Versus_HW_B");

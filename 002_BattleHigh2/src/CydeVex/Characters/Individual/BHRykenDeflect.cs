@@ -66,8 +66,8 @@ namespace CydeVex.Characters.Individual
         {
             if (Active)
             {
-                int anim = spriteSheet.Animations[ANIM][curFrame];
-                spriteBatch.Draw(spriteSheet.GetTexture(anim), Location, spriteSheet.GetRectangle(anim), 
+                int index = spriteSheet.Animations[ANIM][curFrame];
+                spriteBatch.Draw(spriteSheet.GetTexture(index), Location, spriteSheet.GetRectangle(index), 
                     Color.White, 0f, origin, 1f, player.Mirror, player.Depth - 0.01f);
             }
         }

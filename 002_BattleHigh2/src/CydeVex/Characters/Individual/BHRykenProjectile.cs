@@ -28,7 +28,7 @@ namespace CydeVex.Characters.Individual
 			Speed.X = speed;
 			Speed.Y = 0f;
 			this.frameRate = frameRate;
-			curAnim = "ryken_electric_ball";
+			curAnim = ANIM;
 			Bounds.X = int.MinValue;
 			Bounds.Y = int.MinValue;
 			particleColor = new Color(24, 8, 36);
@@ -79,8 +79,8 @@ namespace CydeVex.Characters.Individual
 		{
 			if (Active)
 			{
-				int num = spriteSheet.Animations[curAnim][curFrame];
-				spriteBatch.Draw(spriteSheet.GetTexture(num), Location, new Rectangle?(spriteSheet.GetRectangle(num)), Color.White, 0f, Vector2.Zero, 1f, player.Mirror, player.Depth - 0.01f);
+				int index = spriteSheet.Animations[curAnim][curFrame];
+				spriteBatch.Draw(spriteSheet.GetTexture(index), Location, spriteSheet.GetRectangle(index), Color.White, 0f, Vector2.Zero, 1f, player.Mirror, player.Depth - 0.01f);
 			}
 		}
 		public override void UpdatePosition()

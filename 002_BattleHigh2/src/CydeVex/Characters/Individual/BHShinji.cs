@@ -109,7 +109,7 @@ namespace CydeVex.Characters.Individual
 
             int oppIndex = opponent.ExtraParameters.CharIndex;
 
-            if (oppIndex == 9)
+            if (oppIndex == Menu.BHCharSelect.HW_INDEX)
             {
                 sfxWinList.Add("VO\\Shinji_Win_Versus_HW_A");
                 sfxWinList.Add("VO\\Shinji_Win_Versus_HW_B");
@@ -186,7 +186,7 @@ namespace CydeVex.Characters.Individual
             fsm.AddState(128, "EnterAttack", new object[] { "aeg_jump_HP", 2f, -2 }, "ExitAttack", null, "UpdateJumpAttack", new object[] { Parameters.GetAttackIndex(128) });
             fsm.AddState(129, "EnterAttack", new object[] { "aeg_jump_LP", 2f, -2 }, "ExitAttack", null, "UpdateJumpAttack", new object[] { Parameters.GetAttackIndex(129) });
 
-            fsm.AddState(STATE_ELBOW_LIGHT, "EnterRushAttack", new object[] { "aeg_elbow_dash", 3f, 100 }, "ExitAttack", null, "UpdateRushAttack", new object[] { Parameters.GetAttackIndex(STATE_ELBOW_LIGHT), 10.0f, ANIM_MAX });
+            fsm.AddState(STATE_ELBOW_LIGHT, "EnterRushAttack", new object[] { "aeg_elbow_dash", 3f, 100 }, "ExitAttack", null, "UpdateRushAttack", new object[] { Parameters.GetAttackIndex(STATE_ELBOW_LIGHT), 10.0f, 0.1f });
             fsm.AddState(STATE_ELBOW_HEAVY, "EnterRushAttack", new object[] { "aeg_elbow_dash", 3f, 100 }, "ExitAttack", null, "UpdateRushAttack", new object[] { Parameters.GetAttackIndex(STATE_ELBOW_HEAVY), 12.0f, 0.125f });
 
             fsm.AddState(STATE_BULLET_LIGHT, "EnterBulletAttack", new object[] { "aeg_anti_air", 8f, -2 }, "ExitAttack", null, "UpdateBulletAttack", new object[] { Parameters.GetAttackIndex(STATE_BULLET_LIGHT), 2f, -10f });
@@ -280,7 +280,7 @@ namespace CydeVex.Characters.Individual
         public void EnterSuperCombo(string anim, float rate, int nextState)
         {
             this.PlaySFX("VO\\Shinji_HurricaneFinale", true);
-            if (opponent.fsm.State == 147 || opponent.fsm.State == 122)
+            if (opponent.fsm.State == STATE_FALLING || opponent.fsm.State == STATE_HIT_LAUNCHED)
                 opponent.canBeHit = true;
             
             
@@ -313,13 +313,13 @@ namespace CydeVex.Characters.Individual
                     canBeHit = false;
                     attackState = 1;
 
-                    float sfxPan = close ? 0.125f : 0.5f;
+                    float sfxPitch = close ? 0.125f : 0.5f;
 
                     if (sameSide)
-                        sfxPan *= -1;
+                        sfxPitch *= -1;
 
                     BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.Attacks["ATK2"],
-                        (float)Menu.BHSaveLoad.GameData.SFXVol * 0.01f, sfxPan, Match.DeterminePanning(ref Position));
+                        (float)Menu.BHSaveLoad.GameData.SFXVol * 0.01f, sfxPitch, Match.DeterminePanning(ref Position));
                 }
                 #endregion
             }
@@ -388,7 +388,7 @@ namespace CydeVex.Characters.Individual
         #region Super Update
         public void UpdateSuperCombo()
         {
-            UpdateSuper(superAttackList[(byte)(Math.Min(superAttackState,(byte)3))]);
+            UpdateSuper(superAttackList[Math.Min(superAttackState,(byte)3)]);
 
             //State 0 = kick, super jump
             //State 1 = second kick, jumping
@@ -410,7 +410,7 @@ namespace CydeVex.Characters.Individual
                     superAttackState = 1;
                     attackState = 0;
                     speed.Y = -5f;
-                    if (opponent.fsm.State == 147 || opponent.fsm.State == 122)
+                    if (opponent.fsm.State == STATE_FALLING || opponent.fsm.State == STATE_HIT_LAUNCHED)
                         opponent.canBeHit = true;
                     gravity = DEF_GRAVITY;
                 }
@@ -424,7 +424,7 @@ namespace CydeVex.Characters.Individual
                     attackState = 0;
                     superAttackState = 2; 
                     speed.Y = -5f;
-                    if (opponent.fsm.State == 147 || opponent.fsm.State == 122)
+                    if (opponent.fsm.State == STATE_FALLING || opponent.fsm.State == STATE_HIT_LAUNCHED)
                         opponent.canBeHit = true;
                     gravity = DEF_GRAVITY;
                 }
@@ -437,7 +437,7 @@ namespace CydeVex.Characters.Individual
                        (float)Menu.BHSaveLoad.GameData.SFXVol * 0.01f, 0f, Match.DeterminePanning(ref Position));
                     superAttackState = 3;
                     attackState = 0;
-                    if (opponent.fsm.State == 147 || opponent.fsm.State == 122)
+                    if (opponent.fsm.State == STATE_FALLING || opponent.fsm.State == STATE_HIT_LAUNCHED)
                         opponent.canBeHit = true;
                     speed.Y = -7.5f;
                     gravity = DEF_GRAVITY;
@@ -449,9 +449,9 @@ namespace CydeVex.Characters.Individual
                 {
                     if (attackState == 3)
                     {
-                        freeze = Math.Max(0.7f / superAttackState, (float)DEF_FREEZE);
+                        freeze = Math.Max(0.7f / superAttackState, DEF_FREEZE);
                         opponent.freeze = freeze;
-                        if (opponent.fsm.State == 147 || opponent.fsm.State == 122)
+                        if (opponent.fsm.State == STATE_FALLING || opponent.fsm.State == STATE_HIT_LAUNCHED)
                             opponent.canBeHit = true;
                         if (superAttackState < 10)
                         {
@@ -468,7 +468,7 @@ namespace CydeVex.Characters.Individual
                     if (Position.Y >= landingY)
                     {
                         ShadowLength = 0;
-                        this.fsm.ChangeState(100);
+                        this.fsm.ChangeState(STATE_IDLE);
                     }
                 }
             }
@@ -600,7 +600,7 @@ namespace CydeVex.Characters.Individual
 
         public void EnterBulletAttack(string anim, float rate, int nextState)
         {
-            if (opponent.fsm.State == 147 || opponent.fsm.State == 122)
+            if (opponent.fsm.State == STATE_FALLING || opponent.fsm.State == STATE_HIT_LAUNCHED)
                 opponent.canBeHit = true;
 
             if (SFXToggle)
@@ -643,7 +643,7 @@ namespace CydeVex.Characters.Individual
                         BHMatch.particleEffectDict["Dust"].Trigger(ref Position);
                     
                     canBeHit = true;
-                    fsm.ChangeState(100);
+                    fsm.ChangeState(STATE_IDLE);
                 }
             }
         }
